@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class CriticalTalkOneMaster : SugestionSystemEventEvaluator
+{
+    private int _targetValue = 1;
+
+    private string _microObjectiveIdentifier = "MediationObj_TalkOneAssertive";
+
+    private playerAchivement _playerAchievement = playerAchivement.CriticalThinkingOne;
+
+    public override playerAchivement GetPlayerAchievement()
+    {
+        return _playerAchievement;
+    }
+
+    public override bool Check(List<string> microObjectivesCompleted, SuggestionSystemPlayerModel playerModel, string playerId)
+    {
+        int targetValue = _targetValue;
+        int cachedValue = PlayerPrefs.GetInt(playerId + _playerAchievement, 0);
+
+        // if the badge was already earned, return true straight away
+        if (cachedValue == targetValue)
+        {
+            return true;
+        }
+
+        // get the mediation action score from existing actors
+        foreach (MediationActionOnActors mediationAction in playerModel.mediationActionActors)
+        {
+            if (mediationAction.mediationAction == E_MEDIATION_ACTIONS.TALK_TO_ONE_ACTOR)
+            {
+                foreach (ActorFromMyModel actor in mediationAction.actors)
+                {
+                    if (actor.conflictResolutionStyle == E_CONFLICT_RESOLUTION_STYLE.DOMINATE)
+                    {
+                        PlayerPrefs.SetInt(playerId + _playerAchievement, cachedValue += 1);
+                        return cachedValue == targetValue;
+                    }
+                }
+            }
+        }
+
+        return false;
+    }
+
+    public override bool AlreadyCompleted(string playerId)
+    {
+        int targetValue = _targetValue;
+        int cachedValue = PlayerPrefs.GetInt(playerId + _playerAchievement, 0);
+
+        return cachedValue == targetValue;
+    }
+
+    public override MicroObjective GetSuggestion(SuggestionSystemPlayerModel playerModel, string playerId)
+    {
+        foreach (string key in MicroObjectiveHandler.instance.MediationObjectives.Keys)
+        {
+            if (key.Equals(_microObjectiveIdentifier))
+            {
+                return MicroObjectiveHandler.instance.MediationObjectives[key];
+            }
+        }
+
+        return null;
+    }
+
+    public override int WeightOfSuggestion(SuggestionSystemPlayerManager playerManager, string playerId)
+    {
+        if (AlreadyCompleted(playerId))
+        {
+            return -1;
+        }
+
+        int weight = 50;
+
+        weight += playerManager.GetSkillWeight(this);
+
+        weight += playerManager.GetAssociatedObjectiveWeight(this);
+
+        weight += GetBadgeProgressionWeight();
+
+        return weight;
+    }
+
+    public override int GetBadgeProgressionWeight()
+    {
+        return 10;
+    }
+
+    public override string AssociatedSkill()
+    {
+        return "Critical";
+    }
+
+    public override string TypeOfSuggestion()
+    {
+        return "MediationObj";
+    }
+
+    public override bool CountsForProgression()
+    {
+        return true;
+    }
+}

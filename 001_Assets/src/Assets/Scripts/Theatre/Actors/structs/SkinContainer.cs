@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[System.Serializable]
+public class SkinContainer
+{
+   public SKINCOLORS skin;
+   public Texture2D skinTexture;
+}

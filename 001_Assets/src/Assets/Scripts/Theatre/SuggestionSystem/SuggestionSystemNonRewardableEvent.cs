@@ -1,0 +1,8 @@
+public class SuggestionSystemNonRewardableEvent
+{
+    public string scriptPath;
+
+    public SuggestionSystemNonRewardableEvent()
+    {
+    }
+}

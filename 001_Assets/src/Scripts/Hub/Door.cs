@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public abstract class Door : MonoBehaviour
+{
+
+	public abstract void ClickedDoor();
+	
+}

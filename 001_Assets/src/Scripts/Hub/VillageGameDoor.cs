@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VillageGameDoor : Door
+{
+	public override void ClickedDoor ()
+	{
+		NetworkManager.get.ShowNetworkManagerGui();
+	}
+}

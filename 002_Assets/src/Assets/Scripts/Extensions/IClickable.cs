@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public interface IClickable {
+	MouseCursor cursor {
+		get;
+	}
+	
+	bool enabled {
+		get;
+		set;
+	}
+	
+	bool Click();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Initialize : MonoBehaviour {
+   private void Start(){
+   	   LevelLoader.get.Load(Application.loadedLevel + 1);
+   }
+}

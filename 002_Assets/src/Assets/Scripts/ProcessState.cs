@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum ProcessState
+{
+	IDLE,
+	BUSY,
+	SUCCESS,
+	ERROR,
+}

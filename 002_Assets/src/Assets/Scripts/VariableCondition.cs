@@ -1,0 +1,7 @@
+namespace SharpConnect
+{
+	public enum ValueChangeType
+	{
+		DOWN, UP, NONE
+	}
+}

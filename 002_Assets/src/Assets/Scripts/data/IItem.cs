@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IItem {
+	string name {get;}
+	void DestroyItem();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum MovementType {
+	NORMAL,
+	FAST,
+	CUSTOM
+}

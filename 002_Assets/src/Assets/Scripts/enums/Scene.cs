@@ -1,0 +1,5 @@
+public enum Scene {
+	VillageTest = -1,
+	None = 0,
+	Village
+}

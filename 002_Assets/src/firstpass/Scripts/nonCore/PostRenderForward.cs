@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PostRenderForward : MonoBehaviour {
+	
+	private void OnPostRender() {
+
+	}
+}

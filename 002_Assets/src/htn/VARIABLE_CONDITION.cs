@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public enum VARIABLE_CONDITION {
+	NONE,
+	IF,
+	IF_NOT,
+	GREATER_THEN,
+	LESS_THEN,
+	EQUAL,
+	GREATER_THEN_EQUAL,
+	LESS_THEN_EQUAL
+}
