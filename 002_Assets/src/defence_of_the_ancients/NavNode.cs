@@ -120,6 +120,22 @@ public class NavNode : MeshNode {
 		return smallest;
 	}
 	
+	/// <summary>
+	/// Whether this node and the other have an edge in common, and which.
+	/// </summary>
+	public bool SharesEdge(NavNode other, out Line edge) {
+		foreach(Line line in GetLines()) {
+			foreach(Line otherLine in other.GetLines()) {
+				if(line.Equals(otherLine)) {
+					edge = line;
+					return true;
+				}
+			}
+		}
+		edge = null;
+		return false;
+	}
+	
 	public void AddToOpenList() {
 		m_InOpen = m_Round;
 		open.Add(this);

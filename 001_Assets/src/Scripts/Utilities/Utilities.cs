@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public static class Utilities
 {
@@ -154,9 +155,150 @@ public static class Utilities
 	{
 		return new Vector3 (x: v1.x * v2.x, y: v1.y * v2.y, z: v1.z * v2.z);
 	}
+
+	/// <summary>
+	/// The volume of a box of the given size.
+	/// </summary>
+	public static float Volume (Vector3 size)
+	{
+		return Mathf.Abs (size.x * size.y * size.z);
+	}
+
+	/// <summary>
+	/// The point at the given distance, zenith (from the up axis) and azimuth, in radians.
+	/// </summary>
+	public static Vector3 SphericalToVector3 (float distance, float zenith, float azimuth)
+	{
+		return new Vector3 (distance * Mathf.Sin (zenith) * Mathf.Cos (azimuth), distance * Mathf.Cos (zenith), distance * Mathf.Sin (zenith) * Mathf.Sin (azimuth));
+	}
+
+	/// <summary>
+	/// The position on the ground plane (x, z).
+	/// </summary>
+	public static Vector2 Vector3ToVector2 (this Vector3 v)
+	{
+		return new Vector2 (v.x, v.z);
+	}
+
+	/// <summary>
+	/// The colour whose red, green, blue and alpha are the vector's components.
+	/// </summary>
+	public static Color VectorToColor (Vector4 v)
+	{
+		return new Color (v.x, v.y, v.z, v.w);
+	}
 	
 	#endregion
 	
+	#region Utilities_Collections
+
+	/// <summary>
+	/// Removes the null entries of an array.
+	/// </summary>
+	public static void TrimArray<T> (ref T[] array) where T : class
+	{
+		List<T> kept = new List<T> ();
+		foreach (T item in array)
+		{
+			if (item != null && !item.Equals (null))
+			{
+				kept.Add (item);
+			}
+		}
+		array = kept.ToArray ();
+	}
+
+	/// <summary>
+	/// Removes an item from anywhere in a stack, keeping the order of the others.
+	/// </summary>
+	public static void Remove<T> (T item, ref Stack<T> stack)
+	{
+		List<T> items = new List<T> (stack);
+		items.Remove (item);
+		items.Reverse ();
+		stack = new Stack<T> (items);
+	}
+
+	/// <summary>
+	/// Whether the list is in the comparer's order.
+	/// </summary>
+	public static bool IsSorted<T> (List<T> list, IComparer<T> comparer)
+	{
+		for (int i = 1; i < list.Count; i++)
+		{
+			if (comparer.Compare (list[i - 1], list[i]) > 0)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	#endregion
+
+	#region Utilities_String
+
+	/// <summary>
+	/// Trims the white space around a string.
+	/// </summary>
+	public static void Prune (ref string text)
+	{
+		text = text.Trim ();
+	}
+
+	/// <summary>
+	/// The name of the last folder of a path.
+	/// </summary>
+	public static string GetDirectoryName (string path)
+	{
+		return System.IO.Path.GetFileName (path.TrimEnd ('/', '\\'));
+	}
+
+	#endregion
+
+	#region Utilities_Unity
+
+	public static bool IsEqual (Resolution a, Resolution b)
+	{
+		return a.width == b.width && a.height == b.height && a.refreshRate == b.refreshRate;
+	}
+
+	/// <summary>
+	/// Finds the component of type T on the game object of the given name.
+	/// </summary>
+	public static T FindComponentByName<T> (string name) where T : Component
+	{
+		GameObject go = GameObject.Find (name);
+		return go != null ? go.GetComponent<T> () : null;
+	}
+
+	/// <summary>
+	/// Whether the game object is one of the ancestors or a descendent of one of them.
+	/// </summary>
+	public static bool isDescendentOf (GameObject go, GameObject[] ancestors)
+	{
+		foreach (GameObject ancestor in ancestors)
+		{
+			if (ancestor != null && go.transform.IsChildOf (ancestor.transform))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Sets whether the style stretches to fill the width and height it is given.
+	/// </summary>
+	public static GUIStyle SetStretchWidthHeight (this GUIStyle style, bool width, bool height)
+	{
+		style.stretchWidth = width;
+		style.stretchHeight = height;
+		return style;
+	}
+
+	#endregion
+
 	#region Utilities_Math
 
 	//Donno where to put this function

@@ -1,3 +1,4 @@
+public delegate void Callback();
 public delegate void ProcessInput();
 
 public delegate void IntCallback(int value);

@@ -1,16 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-public enum Scene {
-	MainMenu,
-	GameRoom,
-	Prototype,
-	NavMeshTestbed,
-	Audio,
-	GameRoom2,
-	ObjectTest
-}
-	
 public class LevelLoader : MonoBehaviour {
 	public Font font;
 	public float fadeDuration;

@@ -277,7 +277,7 @@ public class GameController : MonoBehaviour, IStorable {
 		InfoController.get.Clear();
 		GUIController.get.Clear();
 		CameraController.get.Clear();
-		IngameGUI.get.Clear();
+		InGameGUI.get.Clear();
 	}
 	#endregion
 

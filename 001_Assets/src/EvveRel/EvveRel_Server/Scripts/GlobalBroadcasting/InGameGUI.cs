@@ -36,4 +36,9 @@ public class InGameGUI : MonoBehaviour{
 	public virtual void Init(){
 		
 	}
+
+	// The scene is being cleared: the next access finds or makes the in-game GUI of the new scene
+	public void Clear(){
+		instance = null;
+	}
 }

@@ -1,0 +1,17 @@
+public enum playerAchivement
+{
+	None,
+	CreativeThinkingOne,
+	CreativeThinkingTwo,
+	CreativeThinkingThree,
+	CreativeThinkingFour,
+	CriticalThinkingOne,
+	CriticalThinkingTwo,
+	CriticalThinkingThree,
+	CriticalThinkingFour,
+	EmotionalOne,
+	EmotionalTwo,
+	EmotionalThree,
+	PerceptualOne,
+	PerceptualTwo
+}

@@ -1,0 +1,6 @@
+public enum AspectMode {
+	FREE,
+	NORMAL,
+	WIDE,
+	THREE_TWO
+}

@@ -1,0 +1,8 @@
+public enum CurveID {
+	NONE,
+	EASE_IN,
+	EASE_OUT,
+	EASE_IN_OUT,
+	OSCILLATE_OUT,
+	GRITTY
+}

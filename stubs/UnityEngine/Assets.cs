@@ -1,0 +1,164 @@
+// Stand-in for Unity's assets and Resources.Load: text files under Resources/ become TextAssets; a component type asked
+// of a prefab path gives a prefab (an object outside the scene) holding it, built the way the host registered for that
+// path; art and sound that are not there become blank placeholders named after their path.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine.Internal;
+
+namespace UnityEngine {
+	public class Texture : Object {
+		public int width = 64, height = 64;
+		public FilterMode filterMode;
+		public TextureWrapMode wrapMode;
+	}
+	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureWrapMode { Repeat, Clamp }
+	public class Texture2D : Texture {
+		public Texture2D() { }
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public void SetPixel(int x, int y, Color c) { }
+		public Color GetPixel(int x, int y) { return Color.clear; }
+		public void Apply() { }
+	}
+	public class RenderTexture : Texture {
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+		public static RenderTexture active;
+	}
+	public class TextAsset : Object {
+		public string text = string.Empty;
+		public byte[] bytes = new byte[0];
+		public override string ToString() { return text; }
+	}
+	public class Font : Object { }
+	public class Shader : Object {
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+	public class Material : Object {
+		public Color color = Color.white;
+		public Texture mainTexture;
+		public Shader shader;
+		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
+		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+		public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; shader = source.shader; foreach (var p in source.properties) properties[p.Key] = p.Value; }
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(string contents) { }
+		public bool HasProperty(string property) { return property == "_Color" || property == "_MainTex" || properties.ContainsKey(property); }
+		public Color GetColor(string property) { object v; return property == "_Color" ? color : properties.TryGetValue(property, out v) ? (Color)v : Color.clear; }
+		public void SetColor(string property, Color c) { if (property == "_Color") color = c; else properties[property] = c; }
+		public Texture GetTexture(string property) { object v; return property == "_MainTex" ? mainTexture : properties.TryGetValue(property, out v) ? (Texture)v : null; }
+		public void SetTexture(string property, Texture t) { if (property == "_MainTex") mainTexture = t; else properties[property] = t; }
+		public void SetTextureOffset(string property, Vector2 offset) { if (property == "_MainTex") mainTextureOffset = offset; else properties[property + "_ST_offset"] = offset; }
+		public void SetTextureScale(string property, Vector2 scale) { if (property == "_MainTex") mainTextureScale = scale; else properties[property + "_ST_scale"] = scale; }
+		public void SetFloat(string property, float f) { properties[property] = f; }
+		public bool SetPass(int pass) { return true; }
+	}
+	public class Mesh : Object {
+		public Vector3[] vertices = new Vector3[0];
+		public Vector3[] normals = new Vector3[0];
+		public Vector2[] uv = new Vector2[0];
+		int[][] subMeshes = { new int[0] };
+		public int subMeshCount { get { return subMeshes.Length; } set { Array.Resize(ref subMeshes, value); for (int i = 0; i < value; i++) if (subMeshes[i] == null) subMeshes[i] = new int[0]; } }
+		public int[] triangles { get { return subMeshes.SelectMany(s => s).ToArray(); } set { subMeshes = new[] { value ?? new int[0] }; } }
+		public int[] GetTriangles(int submesh) { return subMeshes[submesh]; }
+		public void SetTriangles(int[] triangles, int submesh) { subMeshes[submesh] = triangles; }
+		public Bounds bounds {
+			get {
+				if (vertices.Length == 0) return new Bounds();
+				Bounds b = new Bounds(vertices[0], Vector3.zero);
+				foreach (Vector3 v in vertices) b.Encapsulate(v);
+				return b;
+			}
+		}
+		public void RecalculateBounds() { }
+		public void RecalculateNormals() { }
+		public void Clear() { vertices = new Vector3[0]; subMeshes = new[] { new int[0] }; }
+	}
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public class AnimationClip : Object {
+		public float length = 1;
+		public WrapMode wrapMode;
+	}
+	public class AudioClip : Object {
+		public float length = 1;
+		public bool isReadyToPlay { get { return true; } }
+		public int samples { get { return (int)(length * frequency); } }
+		public int frequency = 44100, channels = 1;
+	}
+
+	public static class Resources {
+		/// <summary>The folder that stands for the project's Resources folders.</summary>
+		public static string Root = "Resources";
+		/// <summary>How the prefab at a path is built (the values its prefab would hold); registered by the host.</summary>
+		public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>();
+		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+		static readonly string[] textExt = { ".txt", ".xml", ".bytes", ".json", ".csv", ".html", ".htm", ".yaml" };
+		static readonly string[] imageExt = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".gif", ".bmp", ".tif", ".tiff", ".exr" };
+		static readonly string[] audioExt = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
+
+		internal static void Reset() { cache.Clear(); }
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path, Type type) {
+			if (type == null) type = typeof(Object);
+			Object asset;
+			if (!cache.TryGetValue(path, out asset) || asset.destroyed) {
+				asset = FromFile(path);
+				if (asset == null && Prefabs.ContainsKey(path)) asset = Prefab(path, null);
+				if (asset == null && typeof(Component).IsAssignableFrom(type)) asset = Prefab(path, type);
+				if (asset == null) {
+					Type blank = type == typeof(Texture) ? typeof(Texture2D) : type;
+					if (typeof(Texture).IsAssignableFrom(blank) || blank == typeof(AudioClip) || blank == typeof(Material) || blank == typeof(Mesh)
+						|| blank == typeof(Font) || blank == typeof(AnimationClip) || blank == typeof(GUISkin)) {
+						asset = blank == typeof(Material) ? new Material((Shader)null) : (Object)Activator.CreateInstance(blank, true);
+						asset.name = path;
+					}
+					else return null;
+				}
+				cache[path] = asset;
+			}
+			GameObject go = asset as GameObject;
+			if (go != null && typeof(Component).IsAssignableFrom(type)) {
+				Component c = go.GetComponent(type);
+				if (c == null) {
+					bool was = Engine.creatingAsset;
+					Engine.creatingAsset = true;
+					try { c = go.AddComponent(type); } finally { Engine.creatingAsset = was; }
+				}
+				return c;
+			}
+			return type.IsInstanceOfType(asset) ? asset : null;
+		}
+
+		static GameObject Prefab(string path, Type type) {
+			bool was = Engine.creatingAsset;
+			Engine.creatingAsset = true;
+			try {
+				GameObject go = new GameObject(Path.GetFileName(path));
+				Action<GameObject> build;
+				if (Prefabs.TryGetValue(path, out build)) build(go);
+				if (type != null && go.GetComponent(type) == null) go.AddComponent(type);
+				return go;
+			} finally {
+				Engine.creatingAsset = was;
+			}
+		}
+
+		static Object FromFile(string path) {
+			string dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? string.Empty), name = Path.GetFileName(path);
+			if (!Directory.Exists(dir)) return null;
+			string file = Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name && !f.EndsWith(".meta"));
+			if (file == null) return null;
+			string ext = Path.GetExtension(file).ToLowerInvariant();
+			if (textExt.Contains(ext)) return new TextAsset { name = name, text = File.ReadAllText(file), bytes = File.ReadAllBytes(file) };
+			if (imageExt.Contains(ext)) return new Texture2D { name = name };
+			if (audioExt.Contains(ext)) return new AudioClip { name = name };
+			return null;
+		}
+
+		public static void UnloadUnusedAssets() { }
+		public static void UnloadAsset(Object asset) { }
+	}
+}
