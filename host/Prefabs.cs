@@ -18,6 +18,14 @@ namespace Host {
 					.Select(name => Resources.Load("Localization/English/" + name, typeof(TextAsset)) as TextAsset).Where(t => t != null).ToArray();
 			};
 			Resources.Prefabs["Standard/EditMode/AssetController"] = go => go.AddComponent<AssetController>().BuildPathLists();
+			Framework();
+			Theatre();
+			Village();
 		}
+
+		// Each part of the game registers its prefabs in its own file (Prefabs.<Part>.cs)
+		static partial void Framework();
+		static partial void Theatre();
+		static partial void Village();
 	}
 }

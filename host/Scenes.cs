@@ -15,11 +15,24 @@ namespace Host {
 			new KeyValuePair<string, Action>("Hub", Hub),
 		};
 
-		public static IEnumerable<string> Names { get { return list.Select(s => s.Key); } }
+		// Each part of the game adds its scenes in its own file (Scenes.<Part>.cs)
+		static partial void FrameworkScenes(List<KeyValuePair<string, Action>> scenes);
+		static partial void TheatreScenes(List<KeyValuePair<string, Action>> scenes);
+		static partial void VillageScenes(List<KeyValuePair<string, Action>> scenes);
+
+		static List<KeyValuePair<string, Action>> All() {
+			List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>(list);
+			FrameworkScenes(scenes);
+			TheatreScenes(scenes);
+			VillageScenes(scenes);
+			return scenes;
+		}
+
+		public static IEnumerable<string> Names { get { return All().Select(s => s.Key); } }
 
 		public static void Register() {
 			Engine.Scenes.Clear();
-			Engine.Scenes.AddRange(list);
+			Engine.Scenes.AddRange(All());
 		}
 
 		/// <summary>Level 0: Initialize loads level 1 through the LevelLoader.</summary>
