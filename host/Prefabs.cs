@@ -19,12 +19,14 @@ namespace Host {
 			};
 			Resources.Prefabs["Standard/EditMode/AssetController"] = go => go.AddComponent<AssetController>().BuildPathLists();
 			Framework();
+			Media();
 			Theatre();
 			Village();
 		}
 
 		// Each part of the game registers its prefabs in its own file (Prefabs.<Part>.cs)
 		static partial void Framework();
+		static partial void Media();
 		static partial void Theatre();
 		static partial void Village();
 	}

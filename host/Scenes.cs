@@ -17,12 +17,14 @@ namespace Host {
 
 		// Each part of the game adds its scenes in its own file (Scenes.<Part>.cs)
 		static partial void FrameworkScenes(List<KeyValuePair<string, Action>> scenes);
+		static partial void MediaScenes(List<KeyValuePair<string, Action>> scenes);
 		static partial void TheatreScenes(List<KeyValuePair<string, Action>> scenes);
 		static partial void VillageScenes(List<KeyValuePair<string, Action>> scenes);
 
 		static List<KeyValuePair<string, Action>> All() {
 			List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>(list);
 			FrameworkScenes(scenes);
+			MediaScenes(scenes);
 			TheatreScenes(scenes);
 			VillageScenes(scenes);
 			return scenes;
