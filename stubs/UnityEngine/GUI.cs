@@ -509,6 +509,7 @@ namespace UnityEngine {
 		public static void BeginArea(Rect r) { BeginArea(r, GUIContent.none, GUIStyle.none); }
 		public static void BeginArea(Rect r, GUIStyle style) { BeginArea(r, GUIContent.none, style); }
 		public static void BeginArea(Rect r, string text) { BeginArea(r, new GUIContent(text), GUIStyle.none); }
+		public static void BeginArea(Rect r, string text, GUIStyle style) { BeginArea(r, new GUIContent(text), style); }
 		public static void BeginArea(Rect r, Texture image) { BeginArea(r, new GUIContent(image), GUIStyle.none); }
 		public static void BeginArea(Rect r, GUIContent c, GUIStyle style) { GUI.BeginGroup(r, c, style); }
 		public static void EndArea() { GUI.EndGroup(); }

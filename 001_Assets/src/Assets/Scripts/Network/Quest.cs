@@ -447,7 +447,7 @@ public class Quest : MonoBehaviour {
 
 	private questConflictLevelClassification CalculateGenericQuest(AdaptationResponse ar)
 	{
-		float temp = (ar.valueChangeType == ValueChangeType.negative ? -ar.changeToConflictValue : ar.changeToConflictValue);
+		float temp = (ar.valueChangeType == ValueChangeType.DOWN ? -ar.changeToConflictValue : ar.changeToConflictValue);
 		questConflictLevelClassification returner = questConflictLevelClassification.None;
 
 			if(temp < levelOneQuestsUpperbound  )

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public delegate void EnergyObjectCollision(int fruitId);
+
 public class EnergyObject : MonoBehaviour
 {
     public int fruitId;
