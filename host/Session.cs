@@ -28,9 +28,10 @@ namespace Host {
 				case "click": return Click(arg);
 				case "clickat": {
 					string[] xy = arg.Split(' ');
+					int button = xy.Length > 2 ? int.Parse(xy[2]) : 0;
 					Input.MoveMouse(float.Parse(xy[0]), float.Parse(xy[1]));
-					Input.Press(0); Frames(1);
-					Input.Release(0); Frames(1);
+					Input.Press(button); Frames(1);
+					Input.Release(button); Frames(1);
 					return string.Empty;
 				}
 				case "mouse": {
@@ -50,7 +51,7 @@ namespace Host {
 				case "quit": Engine.Quit(); return string.Empty;
 			}
 			if (words[0].StartsWith("#")) return string.Empty;
-			return "unknown command: " + words[0] + " (frames N, click TEXT, clickat X Y, mouse X Y, down, up, type TEXT, key KEY, screen, quit)";
+			return "unknown command: " + words[0] + " (frames N, click TEXT, clickat X Y [BUTTON], mouse X Y, down, up, type TEXT, key KEY, screen, quit)";
 		}
 
 		static KeyCode Key(string name) {

@@ -51,11 +51,13 @@ namespace UnityEngine {
 		public GUIContent(GUIContent src) { text = src.text; tooltip = src.tooltip; image = src.image; }
 	}
 
+	[Serializable]
 	public class GUIStyleState {
 		public Texture2D background;
 		public Color textColor = Color.black;
 	}
 
+	[Serializable]
 	public class GUIStyle {
 		public string name = string.Empty;
 		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
@@ -235,7 +237,7 @@ namespace UnityEngine {
 
 		internal static bool Clicked(Rect r, GUIContent c, GUIStyle style, bool hasRect) {
 			Event e = Event.current;
-			if (!enabled || e.button != 0) return false;
+			if (!enabled) return false;
 			if (e.type == EventType.MouseDown && Hit(r, c, style, hasRect)) { e.Use(); return false; }
 			if (e.type == EventType.MouseUp && Hit(r, c, style, hasRect)) {
 				e.Use();

@@ -124,6 +124,7 @@ namespace UnityEngine {
 		public Transform transform { get { return hitCollider == null ? null : hitCollider.transform; } }
 	}
 
+	[Serializable]
 	public sealed class RectOffset {
 		public int left, right, top, bottom;
 		public RectOffset() { }

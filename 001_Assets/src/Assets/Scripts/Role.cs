@@ -92,8 +92,8 @@ public class Role : MonoBehaviour
 		else 
 			if(playersex == playerSex.Female)
 		{
-			clothMaterial.mainTexture = rsc.femaleSkinTexture;
-			skinMaterial.mainTexture  = rsc.femaleClothesTexture;
+			skinMaterial.mainTexture  = rsc.femaleSkinTexture;
+			clothMaterial.mainTexture = rsc.femaleClothesTexture;
 		}
 
 		avatarModel.renderer.materials = new Material[] {skinMaterial, clothMaterial};

@@ -953,16 +953,19 @@ public class Player : MonoBehaviour {
 	private void TestingSetup()
 	{
 		Debug.Log("test setup");
+		NetworkManager.get.thisPlayer = this;
 		cameraBehaviour = Camera.main.GetComponentInChildren<VillageCameraBehaviour>();
 		cameraBehaviour.target = this.transform;
 		
 		playerID = 0;
-		_logger = new XMLLogger(playerName);
+		house = HouseManager.get.GetHouseGameObjectFromID(playerID);
+		produceComponent = house.GetComponent<House>().produceComponent;
 		
 		playerRole = this.GetComponent<Role>();
 		playerRole.SetupRole(playerID);
 		playerRole.playersex = playerSex.Male;
 		playerName = GetPlayerName();
+		_logger = new XMLLogger(playerName);
 		
 		channeling = this.GetComponent<Channeling>();
 		Channeling.craftingEvent += ChannelingStatus;
@@ -977,6 +980,7 @@ public class Player : MonoBehaviour {
 		
 		playerInventory = this.GetComponent<VillageInventory>();
 		playerInventory.owner = this;
+		playerInventory.eventInventory += UpdateSaveFileWithInventory;
 		
 		stealComponent = this.GetComponent<Steal>();
 		stealComponent.SetupSteal(this);
@@ -986,6 +990,8 @@ public class Player : MonoBehaviour {
 		
 		InGameGUI.get.Init();
 		GameGUI.get.SetupGameGUI(this);
+		GameGUI.get.SetupPopUp();
+		NetworkManager.get.SendNewlySpawnedPlayerFromClient(playerID, playerName, playerNameNotLocalized, networkView.viewID);
 		
 		moodNameBehavior.SetCamera(Camera.mainCamera.transform);
 		moodNameBehavior.SetPlayerName(((RoleEnum)playerID).ToString());
@@ -1007,7 +1013,10 @@ public class Player : MonoBehaviour {
 		{
 			villageBadgesHandler = new VillageBadgesHandler();
 		}
+		villageBadgesHandler.unlockedAchivement += ShowUnlockedBadgeMessage;
 		
+		NetworkManager.get.playerSaveFile = new PlayerSaveFile(playerID, NetworkManager.get.latestConnectedGameName, energy);
+		NetworkManager.get.playerSaveFile.SetNewQuest(questComponent.levelQuest, questComponent.activeQuestContainers);
 		NetworkManager.get.HideNetworkManagerGui();
 	}
 	#endregion

@@ -293,13 +293,16 @@ public class NetworkManager : MonoBehaviour
 	{
 	}
 
-	// Leaving the game (the HUD's quit button disconnects): back to the Hub
+	// Leaving the game (the HUD's quit button disconnects): back to the Hub, with a new GUI, as the Hub's doors leave
 	private void OnDisconnectedFromServer()
 	{
 		if (disconnectEvent != null)
 		{
 			disconnectEvent();
 		}
+		HideNetworkManagerGui();
 		Application.LoadLevel("Hub");
+		if (GUIController.exist)
+			Destroy(GUIController.get.gameObject);
 	}
 }

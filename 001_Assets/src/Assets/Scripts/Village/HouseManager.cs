@@ -15,6 +15,7 @@ public class HouseManager : MonoBehaviour
             if (instance == null)
             {
                 instance = Instantiate(Resources.Load("Village/HouseManager", typeof(HouseManager))) as HouseManager;
+                instance.Init();
             }
             return instance;
         }
