@@ -376,8 +376,8 @@ public class VillageInventory : MonoBehaviour
         if (elementsInInventory <= 1 || item.stackSize <= 1)
             return;
 
-        this.AddItemToInventory(item.fatherObj, 1, false);
         item.stackSize -= 1;
+        this.AddItemToInventory(item.fatherObj, 1, false);
     }
 
     public List<LogItemElement> GetAmountOfItemsInInventory()
