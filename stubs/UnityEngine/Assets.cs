@@ -97,7 +97,15 @@ namespace UnityEngine {
 		static readonly string[] imageExt = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".gif", ".bmp", ".tif", ".tiff", ".exr" };
 		static readonly string[] audioExt = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
 
-		internal static void Reset() { cache.Clear(); }
+		// A new run: the loaded assets are gone, so the game's singletons that hold them load them anew.
+		internal static void Reset() {
+			foreach (Object asset in cache.Values) {
+				GameObject go = asset as GameObject;
+				if (go != null) foreach (Transform t in go.transform.AllChildren()) { t.gameObject.destroyed = true; foreach (Component c in t.gameObject.components) c.destroyed = true; }
+				asset.destroyed = true;
+			}
+			cache.Clear();
+		}
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
