@@ -82,7 +82,14 @@ namespace UnityEngine {
 	}
 	public class AudioClip : Object {
 		public float length = 1;
-		public bool isReadyToPlay { get { return true; } }
+		internal WWW download;
+		public bool isReadyToPlay {
+			get {
+				if (download == null || !download.isDone) return download == null;
+				if (download.error != null) destroyed = true;
+				return !destroyed;
+			}
+		}
 		public int samples { get { return (int)(length * frequency); } }
 		public int frequency = 44100, channels = 1;
 	}

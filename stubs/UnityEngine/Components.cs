@@ -347,7 +347,8 @@ namespace UnityEngine {
 			get { float t = startedAt < 0 ? 0 : (pausedAt >= 0 ? pausedAt : Time.time) - startedAt; return clip == null ? 0 : loop ? Mathf.Repeat(t, clip.length) : t; }
 			set { startedAt = Time.time - value; }
 		}
-		public void Play() { startedAt = Time.time; pausedAt = -1; }
+		/// <summary>Plays from the start, or on from where it was paused.</summary>
+		public void Play() { if (pausedAt >= 0) UnPause(); else startedAt = Time.time; }
 		public void Play(ulong delay) { Play(); }
 		public void Stop() { startedAt = pausedAt = -1; }
 		public void Pause() { if (startedAt >= 0 && pausedAt < 0) pausedAt = Time.time; }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's WWW and WWWForm: real HTTP through .NET. isDone waits (up to the timeout) for the answer,
-// so that runs repeat frame for frame.
+// Stand-in for Unity's WWW and WWWForm: real HTTP through .NET. isDone is false in the frame the request is made and
+// from the next frame on waits (up to the timeout) for the answer, so that runs repeat frame for frame.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -18,6 +18,8 @@ namespace UnityEngine {
 		byte[] body;
 		string failure;
 		bool finished;
+		readonly int startFrame = Time.frameCount;
+		AudioClip clip;
 
 		public string url { get; private set; }
 		public WWW(string url) {
@@ -35,6 +37,7 @@ namespace UnityEngine {
 		public bool isDone {
 			get {
 				if (finished) return true;
+				if (Time.frameCount == startFrame) return false;
 				try {
 					if (request != null) {
 						HttpResponseMessage r = request.GetAwaiter().GetResult();
@@ -52,8 +55,9 @@ namespace UnityEngine {
 		public string error { get { return isDone ? failure : null; } }
 		public byte[] bytes { get { return isDone && body != null ? body : new byte[0]; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-		/// <summary>The answer as a clip named after the URL (its sound is not decoded: nothing is played).</summary>
-		public AudioClip audioClip { get { return isDone && failure == null ? new AudioClip { name = url } : null; } }
+		/// <summary>The answer as a clip named after the URL, ready once the answer is in and destroyed when the request
+		/// failed (its sound is not decoded: nothing is played).</summary>
+		public AudioClip audioClip { get { return clip ?? (clip = new AudioClip { name = url, download = this }); } }
 		public AudioClip GetAudioClip(bool threeD) { return audioClip; }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }

@@ -10,7 +10,7 @@ public class WebLogger : MonoBehaviour
 	private static Dictionary<string, int> bn;
 	
 	/// <summary> The PHP file for the webserver to run </summary>
-	private string url = "http://www.stats.example/utils/store.php";
+	public string url = "http://www.stats.example/utils/store.php";
 	
 	#region Singleton
 

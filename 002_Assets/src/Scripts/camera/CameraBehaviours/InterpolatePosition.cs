@@ -38,9 +38,29 @@ public class InterpolatePosition : CameraBehaviour, IStorable {
 		}
 	}
 	
+	// The player (on layer 10, as the camera areas know him)
+	protected Transform player;
+	
 	// Methods
+	// The shot tracks the player between the points the handles frame (handle + offset), and is blended in from where
+	// the camera was over lerpTime
 	public override void Execute(CameraController camera) {
 		base.Execute(camera);
+		if (player == null) {
+			foreach (Collider collider in Object.FindObjectsOfType(typeof(Collider))) {
+				if (collider.gameObject.layer == 10) {
+					player = collider.transform;
+					break;
+				}
+			}
+		}
+		Vector3 from = position1 + offset1;
+		Vector3 track = position2 + offset2 - from;
+		float t = player != null && track.sqrMagnitude > 0 ? Mathf.Clamp01(Vector3.Dot(player.position - from, track) / track.sqrMagnitude) : 0;
+		float blend = lerpTime > 0 ? Mathf.Clamp01((Time.time - startTime) / lerpTime) : 1;
+		camera.CutTo(Vector3.Lerp(startPosition, Vector3.Lerp(position1, position2, t), blend),
+			Quaternion.Slerp(startRotation, Quaternion.Slerp(rotation1, rotation2, t), blend),
+			Mathf.Lerp(startFov, Mathf.Lerp(fov1, fov2, t), blend));
 	}
 	
 	// Implements IStorable

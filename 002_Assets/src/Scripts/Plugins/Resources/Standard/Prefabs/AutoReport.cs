@@ -3,6 +3,9 @@ using System.Net;
 using System.Text.RegularExpressions;
 
 public static class AutoReport {
+	/// <summary> The Scout page bugs are submitted to </summary>
+	public static string url = "http://203.0.113.10/fogbugz/scoutSubmit.asp";
+
 	public static void SubmitBug(string errorDescription) {
 		SubmitBug(errorDescription, string.Empty);
 	}
@@ -18,7 +21,7 @@ public static class AutoReport {
 			client.QueryString.Add("ScoutArea", "Misc");
 			client.QueryString.Add("ForceNewBug", "0");
 
-			byte[] result = client.DownloadData("http://203.0.113.10/fogbugz/scoutSubmit.asp");
+			byte[] result = client.DownloadData(url);
 		}
 	}
 
