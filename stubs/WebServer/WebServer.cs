@@ -54,7 +54,7 @@ namespace WebServer {
 					Received.Add(line);
 					File.AppendAllText(store, line + "\n");
 				}
-				answer = Encoding.UTF8.GetBytes(path.EndsWith(".asp") ? "<Success>Bug " + Received.Count + " stored</Success>" : "stored");
+				answer = Encoding.UTF8.GetBytes(path.EndsWith(".asp") ? "<Success>Bug " + Received.FindAll(l => l.Contains(".asp ")).Count + " stored</Success>" : "stored");
 			}
 			context.Response.OutputStream.Write(answer, 0, answer.Length);
 			context.Response.Close();

@@ -41,6 +41,149 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void SoundsPlayPauseWithTheGameAndGoAfterTheirLength() {
+			Start("NavMeshTestbed");
+			Do("frames 1");
+			AudioController audio = AudioController.get;
+			audio.PlaySound("click", AudioController.Pauseable(true), AudioController.Volume(0.5f));
+			audio.PlaySound("music", "click", AudioController.Loop(true));
+			audio.PlaySound("click", new AudioController.Option(AudioController.Option.Type.NONE));
+			Assert.Contains("Unknow Audio options type NONE", Log);
+			Do("frames 1");
+			AudioSource click = audio.GetComponents<AudioSource>().First(s => s.volume == 0.5f);
+			Assert.True(click.isPlaying);
+			Assert.Equal("click", click.clip.name);
+
+			GameController.get.PauseGame();
+			Assert.False(click.isPlaying);
+			GameController.get.UnpauseGame();
+			Assert.True(click.isPlaying);
+			audio.SetSoundVolume("music", 2);
+			Assert.Equal(1, audio.GetComponents<AudioSource>().Count(s => s.loop && s.volume == 1));
+			Do("frames 40");
+			Assert.False(audio.IsPlaying("click"));
+			Assert.True(audio.IsPlaying("music"));
+			audio.StopSound("music");
+			Do("frames 1");
+			Assert.Empty(audio.GetComponents<AudioSource>().Where(s => s.clip != null));
+			audio.Play(new[] { "click" });
+			Assert.True(audio.GetComponents<AudioSource>().Single(s => s.clip != null).isPlaying);
+
+			audio.ToggleSoundMute();
+			Assert.Equal(0, AudioListener.volume);
+			Assert.True(InfoController.get.IsVariableSet("SoundMute"));
+			audio.ToggleSoundMute();
+			Assert.Equal(1, audio.masterVolume);
+		}
+
+		[Fact]
+		public void VoicePlaysTheLocalizedClipOrFetchesItFromTheFileServer() {
+			Serve();
+			Start("NavMeshTestbed");
+			Do("frames 1");
+			VoiceController.get.Play("greeting");
+			Do("frames 2");
+			AudioSource voice = AudioController.get.GetComponent<AudioSource>();
+			Assert.Equal("greeting", voice.clip.name);
+
+			VoiceController.get.Play("welcome", true);
+			Do("frames 3");
+			voice = AudioController.get.GetComponent<AudioSource>();
+			Assert.Equal(server.Url + "/voice/english/welcome.ogg", voice.clip.name);
+			Assert.True(AudioController.get.IsPlaying("VoiceController"));
+
+			VoiceController.get.Play("farewell", true);
+			Do("frames 3");
+			Assert.Contains("AudioClip became null, this should only happen if a www error occured", Log);
+			Assert.False(AudioController.get.IsPlaying("VoiceController"));
+		}
+
+		[Fact]
+		public void WebLogPostsToTheStatsServerAndBugsAreReported() {
+			Serve();
+			Start("NavMeshTestbed");
+			WebLogger.Log("Level", 3);
+			WebLogger.Log("Spot", new Vector3(1, 2, 3), true);
+			AutoReport.SubmitBug("Crash in the village", "frame 12");
+			Do("frames 2");
+			string session = InfoController.get.GetVariable<string>("SessionID");
+			Assert.Contains("POST /utils/store.php sessionid=" + session + "&name=Level&type=float&data=3", server.Received);
+			Assert.Contains("Data type (UnityEngine.Vector3) not supported", Log);
+			Assert.Contains("POST /utils/store.php sessionid=" + session + "&name=Spot&type=string&data=%281.0%2C+2.0%2C+3.0%29&append=true", server.Received);
+			Assert.Contains("GET /fogbugz/scoutSubmit.asp Description=Crash%20in%20the%20village&Extra=frame%2012&ScoutUserName=Scout&ScoutProject=AutoReports&ScoutArea=Misc&ForceNewBug=0", server.Received);
+			Assert.Equal(server.Received, File.ReadAllLines(Path.Combine(temp, "received.txt")));
+		}
+
+		[Fact]
+		public void CameraAreasTrackThePlayerBlendBetweenAreasAndAreRestored() {
+			Start("NavMeshTestbed");
+			Do("frames 2");
+			CameraController camera = CameraController.get;
+			Near(new Vector3(5, 15, -15), camera.position);
+			Assert.Equal(47 - 7 / 3f, camera.fieldOfView, 3);
+			Assert.Contains("(object) Player  at 512", Screen);
+
+			GameObject.Find("Player").transform.position = new Vector3(25, 0.5f, 5);
+			Do("frames 15");
+			Assert.InRange(camera.position.x, 10, 20);
+			Do("frames 20");
+			Near(new Vector3(25, 15, -15), camera.position);
+			Assert.Equal("East", CameraArea.lastAreaEntered.name);
+
+			System.Collections.Hashtable stored = camera.storageData;
+			camera.SetPrimaryBehaviour(new ShowAngle(Vector3.zero, Quaternion.identity, 60));
+			Do("frames 1");
+			Near(Vector3.zero, camera.position);
+			camera.storageData = stored;
+			Do("frames 1");
+			Near(new Vector3(25, 15, -15), camera.position);
+
+			stored["primaryBehaviour.type"] = "ShowAngle";
+			camera.storageData = stored;
+			Assert.Contains("Could not instantiate camera behaviour ShowAngle", Log);
+		}
+
+		[Fact]
+		public void CameraKeepsItsAspectFadesAndAppliesEffectsOnlyToTheRenderedFrame() {
+			Start("NavMeshTestbed");
+			Do("frames 2");
+			CameraController camera = CameraController.get;
+			camera.aspectMode = AspectMode.WIDE;
+			camera.SetResolution(UnityEngine.Screen.currentResolution);
+			Assert.Equal(new Rect(0, 96, 1024, 576), camera.screenRect);
+			camera.aspectMode = (AspectMode)9;
+			camera.SetResolution(UnityEngine.Screen.currentResolution);
+			Assert.Contains("Aspect mode not supported (9)", Log);
+
+			camera.FadeOut(0.5f);
+			Do("frames 16");
+			Assert.Equal(1, camera.fadeColor.a);
+			Assert.True(camera.drawFade);
+			camera.FadeIn(0.5f);
+			Do("frames 16");
+			Assert.False(camera.drawFade);
+
+			Rendered rendered = camera.blackCamera.gameObject.AddComponent<Rendered>();
+			camera.ClearPrimaryBehaviour();
+			camera.AddEffect(new SmoothCamera(0.5f), 10);
+			camera.AddEffect(new DrawPerspectiveInFront(), 0.5f);
+			Do("frames 1");
+			camera.CutTo(new Vector3(5, 15, -5), camera.rotation, 47);
+			Do("frames 1");
+			Near(new Vector3(5, 15, -10), rendered.position);
+			Near(new Vector3(5, 15, -5), camera.position);
+			Assert.Equal(2, camera.perspectiveCameras[0].depth);
+			Do("frames 15");
+			Assert.Equal(0, camera.perspectiveCameras[0].depth);
+		}
+
+		// Where the main camera is when the frame is rendered (the black camera renders first)
+		class Rendered : MonoBehaviour {
+			public Vector3 position;
+			void OnPostRender() { position = CameraController.get.position; }
+		}
+
+		[Fact]
 		public void PathsGoStraightOrAroundCostlyGroundAndHeightsFollowTheSlope() {
 			Start("NavMeshTestbed");
 			Do("frames 1");
