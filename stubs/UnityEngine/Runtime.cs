@@ -25,6 +25,10 @@ namespace UnityEngine.Internal {
 		public static int LoadedLevel = -1;
 		public static string LoadedLevelName = string.Empty;
 		static object pendingLoad;
+		static readonly List<Action> deferred = new List<Action>();
+
+		/// <summary>Runs an action at the start of the next frame (messages the engine sends after a call returns).</summary>
+		public static void Defer(Action action) { deferred.Add(action); }
 
 		public class Invocation { public string method; public float time; }
 
@@ -36,7 +40,7 @@ namespace UnityEngine.Internal {
 		public static void Reset() {
 			foreach (GameObject go in objects.ToList()) if (!go.destroyed) Kill(go);
 			objects.Clear(); pendingAwake.Clear(); doomed.Clear(); Log.Clear();
-			pendingLoad = null; QuitRequested = false; LoadedLevel = -1; LoadedLevelName = string.Empty;
+			pendingLoad = null; QuitRequested = false; deferred.Clear(); Network.Reset(); LoadedLevel = -1; LoadedLevelName = string.Empty;
 			Time.Reset(); Input.Reset(); GUI.Reset(); Resources.Reset(); Physics.Reset(); PlayerPrefs.Reset();
 			AudioListener.volume = 1; Random.seed = 0;
 		}
@@ -146,6 +150,7 @@ namespace UnityEngine.Internal {
 		/// <summary>Runs one frame of the game.</summary>
 		public static void Frame() {
 			Time.Advance();
+			foreach (Action a in deferred.ToList()) { deferred.Remove(a); try { a(); } catch (Exception e) { LogException(e); } }
 			Input.BeginFrame();
 			Physics.SendMouseMessages();
 			Physics.SendTriggerMessages();
@@ -285,6 +290,7 @@ namespace UnityEngine.Internal {
 			doomed.RemoveAll(d => d.Key.destroyed);
 			LoadedLevel = index;
 			LoadedLevelName = Scenes[index].Key;
+			Network.SceneLoaded();
 			Build(Scenes[index].Value);
 			SendToAll("OnLevelWasLoaded", index);
 		}
