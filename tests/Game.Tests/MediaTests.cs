@@ -137,6 +137,9 @@ namespace Game.Tests {
 			camera.storageData = stored;
 			Do("frames 1");
 			Near(new Vector3(25, 15, -15), camera.position);
+			camera.SetSecondaryBehaviour(new ShowSphere(() => new Sphere(new Vector3(15, 0, 10), 5)));
+			Do("frames 1");
+			Near(new Vector3(15, 5 / Mathf.Sin(camera.fieldOfView * Mathf.Deg2Rad / 2), 10), camera.position);
 
 			stored["primaryBehaviour.type"] = "ShowAngle";
 			camera.storageData = stored;
