@@ -61,6 +61,7 @@ namespace UnityEngine {
 		public bool enabled = true, isTrigger;
 		internal bool Live { get { return enabled && !destroyed && gameObject.live && gameObject.activeInHierarchy; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		public Vector3 ClosestPointOnBounds(Vector3 p) { Bounds b = bounds; return Vector3.Max(b.min, Vector3.Min(b.max, p)); }
 		/// <summary>The first point where the ray meets this collider within maxDistance.</summary>
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) {
 			hit = new RaycastHit();

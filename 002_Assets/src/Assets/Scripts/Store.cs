@@ -192,7 +192,7 @@ public class Store {
       } else if (o is Enum) {
         return Add((Enum)o);
       } else if (o is IStorable) {
-        return Add((IStorable)o);
+        return Add(((IStorable)o).storageData);
       } else if (o is Component) {
         return Add((Component)o);
       } else if (o is GameObject) {

@@ -46,7 +46,12 @@ public class MissionController : MonoBehaviour {
 	}
 	
 	public void SpawnMission(string missionName) {	
-	
+		Mission template = GetMissionTemplate(missionName);
+		if(MissionExist(missionName)) {
+			_currentMission = Instantiate(template) as Mission;
+			DontDestroyOnLoad(_currentMission);
+			_currentMission.Init();
+		}
 	}
 	
 	public List<Mission> GetMissionList() {

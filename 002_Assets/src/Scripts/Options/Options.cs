@@ -150,7 +150,7 @@ public class Options : MonoBehaviour, IStorable
 	public static bool softwareCursor
 	{
 		get { return current.softwareCursor; }
-		set { current.softwareCursor = true; }
+		set { current.softwareCursor = value; }
 	}
 
 
@@ -244,7 +244,7 @@ public class Options : MonoBehaviour, IStorable
 			shadow.softwareCursor = (bool) value["softwareCursor"];
 
 			// key bindings
-			current.keyBindings.storageData = (Hashtable) value["keyBindings"];
+			shadow.keyBindings.storageData = (Hashtable) value["keyBindings"];
 
 			Apply(shadow);
 		}

@@ -24,7 +24,9 @@ public class InventorySceneItem : SceneItem {
 	public bool inRange {
 		get {
 			bool inRange = false;
-
+			if(player != null) {
+				inRange = Vector3.Distance(player.position, accessPoint) <= range;
+			}
 			return inRange;
 		}
 	}
@@ -32,7 +34,18 @@ public class InventorySceneItem : SceneItem {
 	protected Vector3 accessPoint {
 		get {
 			Vector3 point = Vector3.zero;
+			if(player != null) {
+				point = collider.ClosestPointOnBounds(player.position);
+			}
 			return point;
+		}
+	}
+
+	// The player, who picks the item up when in range of it
+	protected Transform player {
+		get {
+			GameObject go = GameObject.FindWithTag("Player");
+			return go != null ? go.transform : null;
 		}
 	}
 	#endregion

@@ -25,7 +25,7 @@ public abstract class SceneItem : MonoBehaviour, IItem, IClickable {
 		if(Time.frameCount != lastFrame) {
 			// Reset
 			lastFrame = Time.frameCount;
-			sceneItemsInScene.Clear();
+			sceneItemsInScene.RemoveAll(delegate(SceneItem current) {return current == null;});
 		}
 	}
 	#endregion

@@ -350,6 +350,7 @@ public class GameController : MonoBehaviour, IStorable {
 		}
 
 		// Set values
+		InfoController.get.storageData = (Hashtable)value["infoController"];
 		CameraController.get.storageData = (Hashtable)value["cameraController"];
 
 		// Wait for next frame (needed for scene objects to be killed)
