@@ -109,5 +109,113 @@ namespace Game.Tests {
 				Options.Apply(original);
 			}
 		}
+
+		[Fact]
+		public void MouseRoutesSingleDoubleAndHeldClicksToItemsInReachBehindNoBlockingGlass() {
+			Start("GameRoom");
+			// A single click waits 0.15 s for a second one; the double and the hold timings are the wall clock's
+			Do("frames 3", "clickat 364 236", "frames 2");
+			Assert.NotNull(GameObject.Find("Key"));
+			Do("frames 4");
+			Assert.Null(GameObject.Find("Key"));
+			Assert.True(InfoController.get.IsVariableSet("Inventory_Key"));
+
+			Do("clickat 512 411", "frames 8", "clickat 734 329", "frames 8");
+			Assert.NotNull(GameObject.Find("Vase"));
+			Assert.NotNull(GameObject.Find("Lamp"));
+
+			Transform player = GameObject.Find("Player").transform;
+			player.position = new Vector3(4, -1, 11);
+			Thread.Sleep(300);
+			Do("clickat 734 329", "clickat 734 329");
+			Assert.Null(GameObject.Find("Lamp"));
+
+			player.position = new Vector3(0, -1, 4);
+			GameObject.Find("Window").SetActive(false);
+			Thread.Sleep(300);
+			Do("mouse 512 411", "down");
+			Thread.Sleep(80);
+			Do("frames 2");
+			Assert.Null(GameObject.Find("Vase"));
+			Do("up");
+
+			InventoryController.get.selectedItem = InventoryController.get["Key"];
+			Input.Press(1);
+			Do("frames 1");
+			Input.Release(1);
+			Assert.Null(InventoryController.get.selectedItem);
+		}
+
+		[Fact]
+		public void SelectedItemUsedOnASceneItemRunsTheInteractionsEffects() {
+			Start("GameRoom");
+			string heard = string.Empty;
+			Do("frames 3", "clickat 364 236", "frames 8");
+			GameController.get.signalEvent += s => heard += s;
+			InventoryItem key = InventoryController.get["Key"];
+			Assert.True(key.unlocked);
+
+			InventoryController.get.selectedItem = key;
+			Do("clickat 734 329", "frames 8");
+			Assert.Same(key, InventoryController.get.selectedItem);
+			Assert.Equal(string.Empty, heard);
+
+			Do("clickat 689 236", "frames 8");
+			Assert.Null(InventoryController.get.selectedItem);
+			Assert.Equal("ChestOpened", heard);
+			Assert.True(InfoController.get.IsVariableSet("Inventory_Coin"));
+			Assert.False(key.unlocked);
+			Assert.NotNull(GameObject.Find("Chest"));
+		}
+
+		[Fact]
+		public void ChestLightsUpAndShowsItsTooltipUnderTheMouseUnlessTheGuiWaitsForTheUser() {
+			Start("GameRoom");
+			Material material = GameObject.Find("Chest").GetComponent<Renderer>().material;
+			material.color = Color.red;
+			Do("frames 2", "mouse 689 236", "frames 1");
+			Assert.Equal(new Color(2, 2, 2, 1), material.color);
+			Assert.Contains(GUI.Controls, c => c.text == "An old chest with a lock" && c.style == "tooltip");
+			Do("mouse 100 100", "frames 1");
+			Assert.Equal(Color.red, material.color);
+			Assert.DoesNotContain("An old chest", Screen);
+
+			GUIController.get.ShowNotification("Paused");
+			Do("mouse 689 236", "frames 2");
+			Assert.Contains("\"Paused\"", Screen);
+			Assert.DoesNotContain("An old chest", Screen);
+		}
+
+		class Door : Timeline {
+			protected override void ChangeState(string state) { currentState = state; }
+		}
+
+		[Fact]
+		public void TimelineKeepsItsStatesAndSignalsMoveItToKnownOnes() {
+			Start("GameRoom");
+			Door door = new GameObject("Door").AddComponent<Door>();
+			door.transform.position = new Vector3(1, 0, 5);
+			door.AddState("Open");
+			door.AddState("Closed");
+			door.AddState("Open");
+			Assert.Contains("Door already contains a state named Open", Log);
+			Assert.Equal(2, door.states.Length);
+			TimelineInitComponent start = (TimelineInitComponent)door.GetState("Open").actions[0];
+			Assert.Equal(new Vector3(1, 0, 5), start.position);
+
+			door.Signal("Open");
+			door.Signal("Ajar");
+			Assert.Equal("Open", door.currentState);
+			door.Signal("Closed");
+
+			door.DeleteState("Open");
+			Assert.False(door.HasState("Open"));
+			Assert.Equal(new[] { "Closed" }, System.Array.ConvertAll(door.states, st => st.name));
+			Assert.False(start);
+			door.Signal("Open");
+			Assert.Equal("Closed", door.currentState);
+			door.DeleteState("Open");
+			Assert.Contains("Door doesn't contain a state named Open", Log);
+		}
 	}
 }
