@@ -10,7 +10,9 @@ namespace Game.Tests {
 		[Fact]
 		public void SavedGameThawsBackAndLoadingItRestoresLevelVariablesAndPickedItems() {
 			Start("GameRoom");
-			Do("frames 3", "clickat 364 236", "frames 8");
+			GameController.get.spawnMissionName = "FindTheKey";
+			LevelLoader.get.Load("GameRoom");
+			Do("frames 60", "clickat 364 236", "frames 8");
 			InfoController.get.SetVariable("Score", 7);
 			string saved = Store.Freeze(GameController.get);
 			Assert.Contains("-//Apple Computer//DTD PLIST 1.0//EN", saved);
@@ -25,6 +27,8 @@ namespace Game.Tests {
 			Do("frames 60");
 			Assert.Equal("GameRoom", Application.loadedLevelName);
 			Assert.False(GameController.get.isLoading);
+			Assert.Equal("FindTheKey", GameController.get.currentMissionName);
+			Assert.Single(Object.FindObjectsOfType<Light>());
 			Assert.Equal(7f, InfoController.get.GetVariable<float>("Score"));
 			Assert.True(InfoController.get.IsVariableSet("Inventory_Key"));
 			Assert.Null(GameObject.Find("Key"));
