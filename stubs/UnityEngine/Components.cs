@@ -61,6 +61,7 @@ namespace UnityEngine {
 		public bool enabled = true, isTrigger;
 		internal bool Live { get { return enabled && !destroyed && gameObject.live && gameObject.activeInHierarchy; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		public Vector3 ClosestPointOnBounds(Vector3 p) { Bounds b = bounds; return Vector3.Max(b.min, Vector3.Min(b.max, p)); }
 		/// <summary>The first point where the ray meets this collider within maxDistance.</summary>
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) {
 			hit = new RaycastHit();
@@ -347,7 +348,8 @@ namespace UnityEngine {
 			get { float t = startedAt < 0 ? 0 : (pausedAt >= 0 ? pausedAt : Time.time) - startedAt; return clip == null ? 0 : loop ? Mathf.Repeat(t, clip.length) : t; }
 			set { startedAt = Time.time - value; }
 		}
-		public void Play() { startedAt = Time.time; pausedAt = -1; }
+		/// <summary>Plays from the start, or on from where it was paused.</summary>
+		public void Play() { if (pausedAt >= 0) UnPause(); else startedAt = Time.time; }
 		public void Play(ulong delay) { Play(); }
 		public void Stop() { startedAt = pausedAt = -1; }
 		public void Pause() { if (startedAt >= 0 && pausedAt < 0) pausedAt = Time.time; }
