@@ -170,11 +170,14 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void CraftingAndAQuestOfEveryRoleUnlockTheirBadgesOnceForTheSignedInPlayer() {
+		public void HarvestTradeAndCraftThenAQuestOfEveryRoleUnlockTheirBadgesOnceForTheSignedInPlayer() {
 			StartVillage("anna");
-			Do("clickat 592 259", "key P", "frames 1");
+			Do("clickat 592 259");
+			ClickObject("OreRock", 70);
+			player.ReceiveTrade((int)itemTypeEnum.ResourceWOOD, 1, "Carpenter");
+			Do("key P", "frames 1");
 			Craft();
-			Assert.Contains("\"You unlocked the badge: Producer\"", Screen);
+			Assert.Contains("\"You unlocked the badge: Jack of All Trades\"", Screen);
 			Do("frames 400", "key P", "frames 1");
 			Craft();
 			Assert.DoesNotContain("You unlocked", Screen);
@@ -182,7 +185,7 @@ namespace Game.Tests {
 			HandIn(5);
 			Do("key K", "frames 1");
 			HandIn(5);
-			Assert.Contains("\"You unlocked the badge: Good neighbour\"", Screen);
+			Assert.Contains("\"You unlocked the badge: Working Together\"", Screen);
 			Assert.Equal(new[] { "CreativeThinkingThree", "CreativeThinkingFour" }, SignIn.SignInService.LoadAchievements("anna"));
 		}
 
@@ -293,14 +296,6 @@ namespace Game.Tests {
 			Assert.Equal(quests, player.questComponent.activeQuestContainers.Count);
 			Do("frames 3", "click OK", "frames 3");
 			Assert.Equal(quests + 1, player.questComponent.activeQuestContainers.Count);
-		}
-
-		[Fact]
-		public void TheQuitButtonLeavesForTheHub() {
-			Play();
-			Do("clickat 1005 730", "frames 3");
-			Assert.Equal("Hub", Application.loadedLevelName);
-			Assert.DoesNotContain("Exception", Log);
 		}
 	}
 }

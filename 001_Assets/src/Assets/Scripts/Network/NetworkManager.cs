@@ -294,7 +294,7 @@ public class NetworkManager : MonoBehaviour
 	}
 
 	// Leaving the game (the HUD's quit button disconnects): back to the Hub, with a new GUI, as the Hub's doors leave
-	private void OnDisconnectedFromServer()
+	private void OnDisconnectedFromServer(NetworkDisconnection info)
 	{
 		if (disconnectEvent != null)
 		{

@@ -1,16 +1,18 @@
+using System;
 using System.Collections.Generic;
 
 public delegate void UnlockedAchivement(playerAchivement achivement);
 
 /// <summary>
-/// The badges a player earns in the village, each once: CreativeThinkingThree for creating a produce,
-/// CreativeThinkingFour for a quest that needed the items of every other role. A signed-in player keeps them.
+/// The badges a player earns in the village, each once: CreativeThinkingThree once the player has harvested, produced
+/// and traded, CreativeThinkingFour for a quest that needed the items of every other role. A signed-in player keeps them.
 /// </summary>
 public class VillageBadgesHandler
 {
 	public event UnlockedAchivement unlockedAchivement;
 
 	private List<playerAchivement> unlocked;
+	private List<playerActionEnum> actionsDone = new List<playerActionEnum>();
 
 	public VillageBadgesHandler() : this(new List<playerAchivement>()) { }
 
@@ -21,7 +23,11 @@ public class VillageBadgesHandler
 
 	public void CheckCreativeThinkingThree(playerActionEnum action)
 	{
-		if (action == playerActionEnum.Produce)
+		if (!actionsDone.Contains(action))
+		{
+			actionsDone.Add(action);
+		}
+		if (actionsDone.Count == Enum.GetValues(typeof(playerActionEnum)).Length)
 		{
 			Unlock(playerAchivement.CreativeThinkingThree);
 		}
