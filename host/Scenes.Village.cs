@@ -7,7 +7,8 @@ namespace Host {
 	/// <summary>
 	/// The village's test scene: one player alone, without the network (Player.Start runs TestingSetup there). The
 	/// player is the blacksmith (player 0) at its house; the four houses stand around it with their produce objects,
-	/// and each role's resources lie by its house (an ore rock and a tree within the blacksmith's reach, one ore rock out of it).
+	/// each role's resources lie by its house (an ore rock and a tree within the blacksmith's reach, one ore rock out of
+	/// it), and two energy fruits lie about, one just in front of the player.
 	/// </summary>
 	public static partial class Scenes {
 		static partial void VillageScenes(List<KeyValuePair<string, Action>> scenes) {
@@ -41,6 +42,9 @@ namespace Host {
 			VillageResource("Forest", RoleEnum.Carpenter, itemTypeEnum.ResourceWOOD, new Vector3(-12, 0, 10));
 			VillageResource("Field", RoleEnum.Innkeeper, itemTypeEnum.ResourceGRAIN, new Vector3(12, 0, 10));
 			VillageResource("Herbs", RoleEnum.Alchemist, itemTypeEnum.ResourceHERB, new Vector3(4, 0, 24));
+
+			VillageFruit(1, new Vector3(0, 0.5f, 4.7f));
+			VillageFruit(2, new Vector3(-10, 0.5f, 2));
 
 			VillagePlayer(new Vector3(0, 0, 6), cam.GetComponent<Camera>());
 			cam.transform.position = new Vector3(0, 8, -4);
@@ -93,6 +97,16 @@ namespace Host {
 			resource.stackable = true;
 		}
 
+		/// <summary>A fruit that gives energy to the player who walks into it.</summary>
+		static void VillageFruit(int id, Vector3 position) {
+			GameObject go = new GameObject("EnergyFruit" + id);
+			go.transform.position = position;
+			go.AddComponent<SphereCollider>().isTrigger = true;
+			EnergyObject fruit = go.AddComponent<EnergyObject>();
+			fruit.fruitId = id;
+			fruit.isActive = true;
+		}
+
 		/// <summary>An object the player clicks: on layer 8, with its tag and a box of that size standing on the ground.</summary>
 		static GameObject VillageObject(string name, string tag, Vector3 position, Vector3 size) {
 			GameObject go = new GameObject(name);
@@ -108,6 +122,9 @@ namespace Host {
 		static void VillagePlayer(Vector3 position, Camera camera) {
 			GameObject go = new GameObject("Player");
 			go.transform.position = position;
+			go.layer = 2;
+			CapsuleCollider body = go.AddComponent<CapsuleCollider>();
+			body.center = new Vector3(0, 1, 0);
 			Player player = go.AddComponent<Player>();
 			go.AddComponent<Mail>();
 			go.AddComponent<PlayerMovement>().playerCamera = camera;

@@ -256,6 +256,18 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void AFruitGivesEnergyOnlyToAPlayerWhoNeedsIt() {
+			Play();
+			Do("key S", "key S", "key S", "key S", "frames 1");
+			Assert.NotNull(GameObject.Find("EnergyFruit1"));
+			Do("key W", "key W", "key W", "key W", "key V", "frames 1");
+			Do("key S", "key S", "key S", "key S", "frames 1");
+			Assert.Null(GameObject.Find("EnergyFruit1"));
+			Assert.Equal(0.2f, player.lengthOfEnergyBar, 3);
+			Assert.Equal(1, NetworkManager.get.playerSaveFile.playerEnergyLevel);
+		}
+
+		[Fact]
 		public void TheConflictChangeBetweenTwoAnswersPicksTheNextQuest() {
 			Play();
 			Do("key P", "frames 1");
@@ -296,6 +308,21 @@ namespace Game.Tests {
 			Assert.Equal(quests, player.questComponent.activeQuestContainers.Count);
 			Do("frames 3", "click OK", "frames 3");
 			Assert.Equal(quests + 1, player.questComponent.activeQuestContainers.Count);
+		}
+
+		[Fact]
+		public void TheLobbyWindowOpensClosesAndTellsWhenTheMouseIsOverIt() {
+			Play();
+			NetworkManager network = NetworkManager.get;
+			network.ShowNetworkManagerGui();
+			Do("mouse 512 384", "frames 2");
+			Assert.Contains("[Box] \"Village games\"", Screen);
+			Assert.True(network.isMouseOverRect);
+			Do("mouse 100 100");
+			Assert.False(network.isMouseOverRect);
+			Do("click Cancel", "frames 2");
+			Assert.Null(network.networkManagerGuiBlock);
+			Assert.DoesNotContain("Village games", Screen);
 		}
 	}
 }

@@ -68,7 +68,7 @@ public class NetworkManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The player this program plays; the session's timer starts when it joins.
+	/// The player this program plays; the session's timer starts when it joins, and it eats the village's energy fruit.
 	/// </summary>
 	public Player thisPlayer
 	{
@@ -77,7 +77,25 @@ public class NetworkManager : MonoBehaviour
 		{
 			_thisPlayer = value;
 			gameTimer = 0;
+			foreach (EnergyObject fruit in FindObjectsOfType(typeof(EnergyObject)))
+			{
+				fruit.collision += EatEnergyObject;
+			}
 		}
+	}
+
+	// The player walked into a fruit while it needed energy: it gains the energy and the fruit is gone for every player
+	private void EatEnergyObject(int fruitId)
+	{
+		foreach (EnergyObject fruit in FindObjectsOfType(typeof(EnergyObject)))
+		{
+			if (fruit.fruitId == fruitId)
+			{
+				fruit.SetEnergyObjectStatus(false);
+			}
+		}
+		thisPlayer.AddEnergy(1);
+		SendToServer("EnergyObject", thisPlayer.playerID, fruitId);
 	}
 
 	#region lobby window
