@@ -128,7 +128,7 @@ namespace Host {
 			Player player = go.AddComponent<Player>();
 			go.AddComponent<Mail>();
 			go.AddComponent<PlayerMovement>().playerCamera = camera;
-			player.maxDistToInteractableOBJ = 25;
+			player.maxDistToInteractableOBJ = 50;
 			player.timeToChannelSteal = 3;
 			player.cameraPrefab = VillagePrefab("Village/PlayerCamera");
 			player.itemPrefabs = Enum.GetValues(typeof(itemTypeEnum)).Cast<itemTypeEnum>().Where(t => t != itemTypeEnum.None).Select(Prefabs.VillageItemPrefab).ToList();

@@ -14,6 +14,7 @@ public class XMLLogger
 
 	private XmlDocument document = new XmlDocument();
 	private XmlElement root;
+	private string filePath;
 
 	public XMLLogger(string playerName)
 	{
@@ -30,8 +31,6 @@ public class XMLLogger
 		document.AppendChild(root);
 		document.Save(filePath);
 	}
-
-	public string filePath { get; private set; }
 
 	public void BeganQuestEvent(float time, string player, string questTitle)
 	{
