@@ -43,10 +43,6 @@ namespace Host {
 			new GameObject("Initialize", typeof(Initialize));
 		}
 
-		static void Hub() {
-			CameraRig();
-		}
-
 		/// <summary>The main camera with its CameraController and the black camera under it, as every scene has.</summary>
 		public static GameObject CameraRig() {
 			GameObject go = new GameObject("Main Camera");

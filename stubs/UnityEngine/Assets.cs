@@ -123,17 +123,9 @@ namespace UnityEngine {
 				asset = FromFile(path);
 				if (asset == null && Prefabs.ContainsKey(path)) asset = Prefab(path, null);
 				if (asset == null && typeof(Component).IsAssignableFrom(type)) asset = Prefab(path, type);
-				if (asset == null) {
-					Type blank = type == typeof(Texture) ? typeof(Texture2D) : type;
-					if (typeof(Texture).IsAssignableFrom(blank) || blank == typeof(AudioClip) || blank == typeof(Material) || blank == typeof(Mesh)
-						|| blank == typeof(Font) || blank == typeof(AnimationClip) || blank == typeof(GUISkin)) {
-						asset = blank == typeof(Material) ? new Material((Shader)null) : (Object)Activator.CreateInstance(blank, true);
-						asset.name = path;
-					}
-					else return null;
-				}
-				cache[path] = asset;
+				if (asset != null) cache[path] = asset;
 			}
+			if (asset == null) return Blank(path, type == typeof(Texture) ? typeof(Texture2D) : type);
 			GameObject go = asset as GameObject;
 			if (go != null && typeof(Component).IsAssignableFrom(type)) {
 				Component c = go.GetComponent(type);
@@ -145,6 +137,20 @@ namespace UnityEngine {
 				return c;
 			}
 			return type.IsInstanceOfType(asset) ? asset : null;
+		}
+
+		// Art and sound that are not there: a blank one named after its path, one of each type a path.
+		static Object Blank(string path, Type type) {
+			if (!(typeof(Texture).IsAssignableFrom(type) || type == typeof(AudioClip) || type == typeof(Material) || type == typeof(Mesh)
+				|| type == typeof(Font) || type == typeof(AnimationClip) || type == typeof(GUISkin))) return null;
+			Object blank;
+			string key = path + "|" + type.Name;
+			if (!cache.TryGetValue(key, out blank) || blank.destroyed) {
+				blank = type == typeof(Material) ? new Material((Shader)null) : (Object)Activator.CreateInstance(type, true);
+				blank.name = path;
+				cache[key] = blank;
+			}
+			return blank;
 		}
 
 		static GameObject Prefab(string path, Type type) {
