@@ -170,6 +170,7 @@ namespace UnityEngine {
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Max(params float[] v) { float m = v[0]; foreach (float f in v) m = Max(m, f); return m; }
+		public static int Max(params int[] v) { int m = v[0]; foreach (int i in v) m = Max(m, i); return m; }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Exp(float f) { return (float)Math.Exp(f); }
 		public static float Log(float f) { return (float)Math.Log(f); }

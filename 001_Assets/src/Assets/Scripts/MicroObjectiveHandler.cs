@@ -347,7 +347,7 @@ public class MicroObjectiveHandler
 
     public void CheckRoleObjective(RoleContainer[] roleContainers)
     {
-        if (this.chosenRoleObjective != null && this.chosenRoleObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.chosenRoleObjective != null && this.chosenRoleObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             this.chosenRoleObjective.CheckRoleObjective(roleContainers);
         }
@@ -355,7 +355,7 @@ public class MicroObjectiveHandler
 
     public void CheckMediationObjective(PlayerAction action, Actor[] affectedActors)
     {
-        if (action != null && this.chosenMediationObjective != null && this.chosenMediationObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (action != null && this.chosenMediationObjective != null && this.chosenMediationObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             this.chosenMediationObjective.CheckMediationObjective(action, affectedActors);
         }
@@ -363,7 +363,7 @@ public class MicroObjectiveHandler
 
     public void CheckMediationObjective(Dictionary<Actor, int> affectedActors)
     {
-        if (this.chosenMediationObjective != null && this.chosenMediationObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.chosenMediationObjective != null && this.chosenMediationObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             this.chosenMediationObjective.CheckMediationObjective(affectedActors);
         }
@@ -371,12 +371,12 @@ public class MicroObjectiveHandler
 
     public void CheckMediationObjective(PlayerAction action, Dictionary<Actor, int> conflictResolved)
     {
-        if (this.chosenMediationObjective != null && this.chosenMediationObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.chosenMediationObjective != null && this.chosenMediationObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             this.chosenMediationObjective.CheckMediationObjective(action, conflictResolved);
         }
 
-        if (this.chosenRoleObjective != null && this.chosenRoleObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved && this.chosenRoleObjective.objectiveType == MICROOBJECTIVETYPE.Mediation)
+        if (this.chosenRoleObjective != null && this.chosenRoleObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending && this.chosenRoleObjective.objectiveType == MICROOBJECTIVETYPE.Mediation)
         {
             this.chosenRoleObjective.CheckMediationObjective(action, conflictResolved);
         }
@@ -384,7 +384,7 @@ public class MicroObjectiveHandler
 
     public void CheckFinalObjective(Dictionary<Actor, int> shieldsAssigned)
     {
-        if (this.chosenFinalObjective != null && this.chosenFinalObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.chosenFinalObjective != null && this.chosenFinalObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             this.chosenFinalObjective.CheckFinalObjective(shieldsAssigned);
         }
@@ -392,7 +392,7 @@ public class MicroObjectiveHandler
 
     public void CheckFinalObjective(Actor actor)
     {
-        if (this.chosenFinalObjective != null && this.chosenFinalObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.chosenFinalObjective != null && this.chosenFinalObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             this.chosenFinalObjective.CheckFinalObjective(actor);
         }
@@ -400,7 +400,7 @@ public class MicroObjectiveHandler
 
     public void CheckFinalObjective(int finalScore)
     {
-        if (this.chosenFinalObjective != null && this.chosenFinalObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.chosenFinalObjective != null && this.chosenFinalObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             this.chosenFinalObjective.CheckFinalObjective(finalScore);
         }
@@ -410,7 +410,7 @@ public class MicroObjectiveHandler
     {
         decimal outcome;
 
-        if (this.chosenRoleObjective != null && this.chosenRoleObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.chosenRoleObjective != null && this.chosenRoleObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             outcome = this.chosenRoleObjective.EvaluateRoleSolution(solutionList);
             outcome = System.Math.Round(outcome, this.precision);
@@ -436,7 +436,7 @@ public class MicroObjectiveHandler
     {
         decimal outcome;
 
-        if (this.chosenMediationObjective != null && this.chosenMediationObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.chosenMediationObjective != null && this.chosenMediationObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             outcome = this.chosenMediationObjective.EvaluateMediationSolution(solutionList);
         }
@@ -452,7 +452,7 @@ public class MicroObjectiveHandler
     {
         decimal outcome;
 
-        if (this.chosenFinalObjective != null && this.chosenFinalObjective.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.chosenFinalObjective != null && this.chosenFinalObjective.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             outcome = this.chosenFinalObjective.EvaluateFinalSolution(ActorList, ActingSkillGain, ResolutionSkillGain);
         }

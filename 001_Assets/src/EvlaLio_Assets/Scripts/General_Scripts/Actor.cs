@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using TheatreAssignmentConstants;
 
 public class Actor : MonoBehaviour
 {
@@ -676,7 +675,7 @@ public class Actor : MonoBehaviour
 		mat1.mainTexture = skinContainer.skinTexture;
 		mat2.mainTexture = clothesContainer.clothesTexture;
 
-		if(Gender == GENDER.female)
+		if(Gender == GENDER.Female)
 		{
 			_actorModel.renderer.materials = new Material[] { mat1, mat2 };
 		}
@@ -901,7 +900,7 @@ public class Actor : MonoBehaviour
 		}
 	}
 
-	public virtual TheatreAssignmentConstants.RoleContainer AssignedRole{		
+	public virtual RoleContainer AssignedRole{		
 		get{
 			return _assignedRole;
 		}
@@ -910,7 +909,7 @@ public class Actor : MonoBehaviour
 		}
 	}
 
-	public virtual TheatreAssignmentConstants.RoleContainer TemporaryAssignedRole{		
+	public virtual RoleContainer TemporaryAssignedRole{		
 		get{
 			return _temporaryAssignedRole;
 		}
@@ -958,7 +957,7 @@ public class Actor : MonoBehaviour
 	}
 
 	
-	public virtual List<TheatreAssignmentConstants.RoleContainer> DesiredRoles { 
+	public virtual List<RoleContainer> DesiredRoles { 
 		get{
 			return _desiredRoles;
 		}

@@ -37,7 +37,7 @@ public class FinalObj_NoFlipout : MicroObjective
     {
         this.performanceNumber++;
 
-        if (this.performanceNumber == 3 && this.objectiveAchieved == MICROOBJECTIVEACHIEVEMENT.NotAchieved)
+        if (this.performanceNumber == 3 && this.objectiveAchieved == MICROOBJECTIVESTATE.Pending)
         {
             Achieved();
         }

@@ -1,0 +1,3 @@
+public enum MICROOBJECTIVETYPE { Role, Mediation, Final }
+
+public enum MICROOBJECTIVESTATE { Pending, Done, Lost }
