@@ -300,5 +300,212 @@ namespace Game.Tests {
 			Do("key M", "frames 1");
 			Assert.All(sounds, s => Assert.False(s.mute));
 		}
+
+		// ------------------------------------------------------------------ the rules the jobs rest on
+
+		Actor Make(string name, NPCPERSONALITYTHEATRE personality, int conflict, int shield, params ROLETYPETHEATRE[] wants) {
+			if (TGM == null) { Start("Theater"); Do("frames 1"); }
+			Actor actor = TGM.GetComponent<TheatreActorHandler>().CreateActor(new ActorSetup { name = name, personality = personality, conflictLevel = conflict, maxConflictLevel = 4,
+				shieldPoints = shield, actorRoles = wants.ToList(), happyWithRole = true });
+			Do("frames 1");
+			return actor;
+		}
+
+		static RoleContainer Give(Actor actor, ROLETYPETHEATRE role) {
+			RoleContainer rc = new RoleContainer(role) { hasBeenAssigned = true, selectedActor = actor };
+			actor.TemporaryAssignRole(rc);
+			actor.FinalizeAssignRole();
+			return rc;
+		}
+
+		[Fact]
+		public void TheXMLHandlerReadsWhatTheWriterWritesAndHandsOutTheScriptInTurn() {
+			Start("Theater");
+			string file = Path.Combine(temp, "actors.xml");
+			ActorSetup actor = new ActorSetup { id = "a7", position = 3, name = "Ida", maxConflictLevel = 5, conflictLevel = 2, actingSkill = 4, shieldPoints = 1,
+				personality = NPCPERSONALITYTHEATRE.Avoiding, gender = GENDER.Female, skin = SKINCOLORS.Dark, clothes = CLOTHESCOLORS.Blue, happyWithRole = false,
+				actorRoles = new List<ROLETYPETHEATRE> { ROLETYPETHEATRE.Villain, ROLETYPETHEATRE.Music } };
+			TheatreXMLWriter writer = new TheatreXMLWriter(file);
+			writer.StartWriter();
+			writer.WriteActors(new List<ActorSetup> { actor });
+			writer.CloseWriter();
+			ActorSetup read = XML().LoadActorsPool(file).Single();
+			foreach (FieldInfo f in typeof(ActorSetup).GetFields().Where(f => f.FieldType != typeof(List<ROLETYPETHEATRE>)))
+				Assert.Equal(f.GetValue(actor), f.GetValue(read));
+			Assert.Equal(actor.actorRoles, read.actorRoles);
+
+			TheatreXMLHandler script = XML();
+			script.LoadFullXML("data/theatre/theatre-script1.xml");
+			List<List<ROLETYPETHEATRE>> sets = Enumerable.Range(0, 10).Select(i => Take(script.PreLoadRoles(null), script.GetGeneratedRoles)).ToList();
+			Assert.False(script.AreRolesPreloaded());
+			Assert.Equal(new[] { ROLETYPETHEATRE.Figurant, ROLETYPETHEATRE.Hero, ROLETYPETHEATRE.Hero, ROLETYPETHEATRE.Villain }, sets[1]);
+			Assert.Equal(sets[0], sets[9]);
+		}
+
+		[Fact]
+		public void TheXMLHandlerRefusesFilesItCannotReadAndKeepsTheScriptItHas() {
+			Start("Theater");
+			TheatreXMLHandler script = XML();
+			script.LoadFullXML("data/theatre/theatre-script2.xml");
+			string bad = Path.Combine(temp, "bad.xml");
+			Action<string> refused = text => {
+				File.WriteAllText(bad, text);
+				Assert.Throws<TheatreXMLHandlerException>(() => script.LoadFullXML(bad));
+			};
+			Assert.Throws<TheatreXMLHandlerException>(() => script.LoadActorsPool(Path.Combine(temp, "none.xml")));
+			refused("<Config><Actors>");
+			refused(File.ReadAllText("data/theatre/theatre-script1.xml").Replace("Avoiding", "Shy"));
+			refused(File.ReadAllText("data/theatre/theatre-script1.xml").Replace("actorPosition=\"3\"", "actorPosition=\"7\""));
+			refused("<Config><Actors /></Config>");
+			Assert.Equal("Lena", script.Actors[0].name);
+		}
+
+		[Fact]
+		public void APairIsEqualToAnotherWithEqualValuesAndFindsItsDictionaryEntry() {
+			List<ROLETYPETHEATRE> roles = new List<ROLETYPETHEATRE>();
+			Dictionary<Tuple<List<ROLETYPETHEATRE>, string>, int> d = new Dictionary<Tuple<List<ROLETYPETHEATRE>, string>, int>();
+			d[new Tuple<List<ROLETYPETHEATRE>, string>(roles, "a")] = 1;
+			Assert.Equal(1, d[new Tuple<List<ROLETYPETHEATRE>, string>(roles, "a")]);
+			Assert.False(d.ContainsKey(new Tuple<List<ROLETYPETHEATRE>, string>(roles, "b")));
+			Assert.False(d.ContainsKey(new Tuple<List<ROLETYPETHEATRE>, string>(new List<ROLETYPETHEATRE>(), "a")));
+		}
+
+		[Fact]
+		public void TheAdaptationMakesThePlaysObjectivesTheChosenOnesAndPending() {
+			MicroObjectiveHandler objectives = MicroObjectiveHandler.instance;
+			new AdaptationHandler(4, string.Empty, MediationObj_DontInterveneAll.NAME, FinalObj_ShieldAll.NAME);
+			MicroObjective dontIntervene = objectives.ChosenMediationObjective;
+			Dictionary<Actor, int> twoSolved = new Dictionary<Actor, int> { { Make("A", NPCPERSONALITYTHEATRE.Avoiding, 0, 0), 1 }, { Make("B", NPCPERSONALITYTHEATRE.Avoiding, 0, 0), 1 } };
+			objectives.CheckMediationObjective(twoSolved);
+			Assert.Equal(MICROOBJECTIVESTATE.Done, dontIntervene.objectiveAchieved);
+			objectives.CheckMediationObjective(twoSolved);
+			Assert.Equal(1, dontIntervene.timesAchieved);
+
+			new AdaptationHandler(4, MediationObj_Help3Actors.NAME, MediationObj_HelpFurious.NAME, string.Empty);
+			Assert.Equal(MediationObj_Help3Actors.NAME, objectives.ChosenRoleObjective.objectiveName);
+			Assert.Equal(MediationObj_HelpFurious.NAME, objectives.ChosenMediationObjective.objectiveName);
+			Assert.Null(objectives.ChosenFinalObjective);
+			new AdaptationHandler(4, string.Empty, MediationObj_DontInterveneAll.NAME, FinalObj_ShieldAll.NAME);
+			Assert.Same(dontIntervene, objectives.ChosenMediationObjective);
+			Assert.Equal(MICROOBJECTIVESTATE.Pending, dontIntervene.objectiveAchieved);
+			Assert.Equal(0, dontIntervene.timesAchieved);
+			Assert.Null(objectives.ChosenRoleObjective);
+		}
+
+		[Fact]
+		public void AnUnwantedRoleUpsetsByOneThenByTwoAndANonCooperativeActorSpreadsToWhoeverGotItsRole() {
+			Actor peter = Make("Peter", NPCPERSONALITYTHEATRE.Competitive, 0, 0, ROLETYPETHEATRE.Villain);
+			Actor maria = Make("Maria", NPCPERSONALITYTHEATRE.Acommodation, 0, 0, ROLETYPETHEATRE.Victim);
+			List<RoleContainer> round = new List<RoleContainer> { Give(peter, ROLETYPETHEATRE.Hero), Give(maria, ROLETYPETHEATRE.Villain) };
+			Dictionary<Actor, int> spread = peter.PerformAssignment(round);
+			Assert.Equal(1, peter.ConflictLevel);
+			Assert.Equal(new[] { maria }, spread.Keys);
+			Assert.Equal(1, spread[maria]);
+			Assert.Empty(maria.PerformAssignment(round));
+			Assert.Equal(1, maria.ConflictLevel);
+			peter.PerformAssignment(round);
+			Assert.Equal(3, peter.ConflictLevel);
+			Give(peter, ROLETYPETHEATRE.Villain);
+			Assert.Empty(peter.PerformAssignment(round));
+			Assert.Equal(3, peter.ConflictLevel);
+			Assert.True(peter.HappyWithRole);
+		}
+
+		[Fact]
+		public void PastItsLimitAnActorFlipsOutAndComesBackATurnLaterCalmerByOne() {
+			Actor anna = Make("Anna", NPCPERSONALITYTHEATRE.Collaborative, 3, 0, ROLETYPETHEATRE.Hero);
+			anna.UpdateConflictLevel(1);
+			Assert.False(anna.CheckWillFlipOut());
+			Assert.Equal(NPCEMOTIONALSTATE.Furious, anna.EmotionalState);
+			anna.UpdateConflictLevel(2);
+			Assert.Equal(4, anna.ConflictLevel);
+			Assert.True(anna.FlipOut());
+			Assert.False(anna.ReturnFromFlipOut());
+			Assert.True(anna.FlippedOut);
+			Assert.True(anna.ReturnFromFlipOut());
+			Assert.False(anna.FlippedOut);
+			Assert.Equal(3, anna.ConflictLevel);
+		}
+
+		[Fact]
+		public void TalksLowerConflictByPersonalityAndAShieldComesOnlyWhenTheConflictFallsToIt() {
+			Actor peter = Make("Peter", NPCPERSONALITYTHEATRE.Competitive, 3, 0, ROLETYPETHEATRE.Villain);
+			Actor jonas = Make("Jonas", NPCPERSONALITYTHEATRE.Avoiding, 3, 0, ROLETYPETHEATRE.Hero);
+			Actor maria = Make("Maria", NPCPERSONALITYTHEATRE.Acommodation, 1, 1, ROLETYPETHEATRE.Victim);
+			Actor anna = Make("Anna", NPCPERSONALITYTHEATRE.Collaborative, 2, 0, ROLETYPETHEATRE.Hero);
+			PlayerAction one = new TalkToAnActor(TGM, 2);
+			one.SelectTargets(peter);
+			Assert.Equal(3, peter.ApplyPlayerAction(one));
+			Assert.Equal(1, peter.GainShieldPoints());
+			one.ResetActorSelection(false);
+			one.SelectTargets(jonas);
+			Assert.Equal(2, jonas.ApplyPlayerAction(one));
+			Assert.Equal(0, jonas.GainShieldPoints());
+			one.ResetActorSelection(false);
+			one.SelectTargets(maria);
+			Assert.Equal(1, maria.ApplyPlayerAction(one));
+			Assert.Equal(0, maria.GainShieldPoints());
+
+			PlayerAction two = new TalkToTwoActors(TGM, 1);
+			two.SelectTargets(anna);
+			two.SelectTargets(jonas);
+			Assert.True(two.showAccept);
+			Assert.Equal(1, anna.ApplyPlayerAction(two));
+			Assert.Equal(1, jonas.ApplyPlayerAction(two));
+
+			PlayerAction group = new TalkToAGroup(TGM, 1);
+			jonas.UpdateConflictLevel(2);
+			maria.UpdateConflictLevel(3);
+			foreach (Actor a in new[] { anna, jonas, maria }) group.SelectTargets(a);
+			Assert.Equal(new[] { 1, 1, 1 }, new[] { anna, jonas, maria }.Select(a => a.ApplyPlayerAction(group)));
+		}
+
+		[Fact]
+		public void WithoutATalkOnlyConflictWithinTheShieldIsSolvedAlone() {
+			Actor maria = Make("Maria", NPCPERSONALITYTHEATRE.Acommodation, 2, 2, ROLETYPETHEATRE.Victim);
+			Actor peter = Make("Peter", NPCPERSONALITYTHEATRE.Competitive, 2, 1, ROLETYPETHEATRE.Villain);
+			Actor anna = Make("Anna", NPCPERSONALITYTHEATRE.Collaborative, 0, 1, ROLETYPETHEATRE.Hero);
+			Assert.Equal(new[] { 2, 0, 0 }, new[] { maria, peter, anna }.Select(a => a.ConflictSelfResolution()));
+			Assert.Equal(new[] { 0, 2, 0 }, new[] { maria, peter, anna }.Select(a => a.ConflictLevel));
+		}
+
+		[Fact]
+		public void MediationAndFinalObjectivesAreAchievedByTheirOwnRules() {
+			Actor furious = Make("Peter", NPCPERSONALITYTHEATRE.Competitive, 1, 1, ROLETYPETHEATRE.Villain);
+			Actor[] others = { Make("A", NPCPERSONALITYTHEATRE.Avoiding, 0, 0), Make("B", NPCPERSONALITYTHEATRE.Avoiding, 0, 0), Make("C", NPCPERSONALITYTHEATRE.Avoiding, 0, 0) };
+			MicroObjective helpFurious = new MediationObj_HelpFurious();
+			helpFurious.CheckMediationObjective(null, new Dictionary<Actor, int> { { furious, 2 } });
+			Assert.Equal(MICROOBJECTIVESTATE.Pending, helpFurious.objectiveAchieved);
+			helpFurious.CheckMediationObjective(null, new Dictionary<Actor, int> { { furious, 3 } });
+			Assert.Equal(MICROOBJECTIVESTATE.Done, helpFurious.objectiveAchieved);
+
+			MicroObjective help3 = new MediationObj_Help3Actors();
+			help3.CheckMediationObjective(null, new Dictionary<Actor, int> { { furious, 1 }, { others[0], 1 }, { others[1], 0 } });
+			Assert.Equal(MICROOBJECTIVESTATE.Pending, help3.objectiveAchieved);
+			help3.CheckMediationObjective(null, new Dictionary<Actor, int> { { furious, 1 }, { others[0], 1 }, { others[1], 2 } });
+			Assert.Equal(MICROOBJECTIVESTATE.Done, help3.objectiveAchieved);
+
+			MicroObjective shieldAll = new FinalObj_ShieldAll();
+			shieldAll.CheckFinalObjective(new Dictionary<Actor, int> { { furious, 1 }, { others[0], 1 }, { others[1], 0 } });
+			shieldAll.CheckFinalObjective(new Dictionary<Actor, int> { { others[2], 1 } });
+			Assert.Equal(MICROOBJECTIVESTATE.Pending, shieldAll.objectiveAchieved);
+			shieldAll.CheckFinalObjective(new Dictionary<Actor, int> { { others[1], 1 } });
+			Assert.Equal(MICROOBJECTIVESTATE.Done, shieldAll.objectiveAchieved);
+		}
+
+		[Fact]
+		public void TheFavouriteIsTheMostExperiencedActorWhoCanStillWantANewRole() {
+			Actor star = Make("Star", NPCPERSONALITYTHEATRE.Competitive, 0, 0, ROLETYPETHEATRE.Villain, ROLETYPETHEATRE.Hero, ROLETYPETHEATRE.Victim);
+			Actor good = Make("Good", NPCPERSONALITYTHEATRE.Avoiding, 0, 0, ROLETYPETHEATRE.Hero);
+			Actor new1 = Make("New", NPCPERSONALITYTHEATRE.Avoiding, 0, 0, ROLETYPETHEATRE.Hero);
+			star.UpdateExperience(4);
+			good.UpdateExperience(2);
+			Assert.Same(good, TGM.GetComponent<TheatrePerformanceHandler>().GetMostValuableActor(new List<Actor> { star, good, new1 }));
+			Assert.Equal(ROLETYPETHEATRE.Figurant, star.ReceiveFavouriteActor());
+			Assert.Equal(3, star.DesiredRoles.Count);
+			ROLETYPETHEATRE wanted = good.ReceiveFavouriteActor();
+			Assert.Contains(wanted, new[] { ROLETYPETHEATRE.Victim, ROLETYPETHEATRE.Villain });
+			Assert.Equal(2, good.DesiredRoles.Count);
+		}
 	}
 }
