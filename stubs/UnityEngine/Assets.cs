@@ -82,7 +82,14 @@ namespace UnityEngine {
 	}
 	public class AudioClip : Object {
 		public float length = 1;
-		public bool isReadyToPlay { get { return true; } }
+		internal WWW download;
+		public bool isReadyToPlay {
+			get {
+				if (download == null || !download.isDone) return download == null;
+				if (download.error != null) destroyed = true;
+				return !destroyed;
+			}
+		}
 		public int samples { get { return (int)(length * frequency); } }
 		public int frequency = 44100, channels = 1;
 	}
@@ -97,7 +104,15 @@ namespace UnityEngine {
 		static readonly string[] imageExt = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".gif", ".bmp", ".tif", ".tiff", ".exr" };
 		static readonly string[] audioExt = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
 
-		internal static void Reset() { cache.Clear(); }
+		// A new run: the loaded assets are gone, so the game's singletons that hold them load them anew.
+		internal static void Reset() {
+			foreach (Object asset in cache.Values) {
+				GameObject go = asset as GameObject;
+				if (go != null) foreach (Transform t in go.transform.AllChildren()) { t.gameObject.destroyed = true; foreach (Component c in t.gameObject.components) c.destroyed = true; }
+				asset.destroyed = true;
+			}
+			cache.Clear();
+		}
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
