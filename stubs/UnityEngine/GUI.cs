@@ -51,12 +51,14 @@ namespace UnityEngine {
 		public GUIContent(GUIContent src) { text = src.text; tooltip = src.tooltip; image = src.image; }
 	}
 
-	[Serializable] public class GUIStyleState {
+	[Serializable]
+	public class GUIStyleState {
 		public Texture2D background;
 		public Color textColor = Color.black;
 	}
 
-	[Serializable] public class GUIStyle {
+	[Serializable]
+	public class GUIStyle {
 		public string name = string.Empty;
 		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
 		public GUIStyleState onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState(), onFocused = new GUIStyleState();

@@ -124,7 +124,8 @@ namespace UnityEngine {
 		public Transform transform { get { return hitCollider == null ? null : hitCollider.transform; } }
 	}
 
-	[Serializable] public sealed class RectOffset {
+	[Serializable]
+	public sealed class RectOffset {
 		public int left, right, top, bottom;
 		public RectOffset() { }
 		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
