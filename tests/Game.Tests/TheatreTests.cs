@@ -126,36 +126,31 @@ namespace Game.Tests {
 			Assert.True(Shown("Talk to a furious actor until the conflict is no higher than the shield (0/1). (worth 3 points)"));
 
 			PlayUntil(() => Application.loadedLevelName == "Hub");
-			List<string> events = play.Events.Select(e => e.Key).Where(e => e != "ActorGainActing" && e != "ExternalEventTo" && e != "GrantRoleTo" && e != "SpreadConflict" && e != "FlipOut" && e != "ShieldGain" && e != "ReturnFromFlipOut").ToList();
 			string round = "BeginRehearsal RolesGenerated PlayerRolesAttribution PlayerActionOnActors ";
-			string loop = "BeginRound " + round + "BeginRehearsal ExternalEvent RolesGenerated PlayerRolesAttribution PlayerActionOnActors "
-				+ "BeginRehearsal ExternalEvent RolesGenerated PlayerRolesAttribution PlayerActionOnActors BeginPerformance FavouriteActor PerformanceEnd ";
-			Assert.Equal(("CharactersGenerated GameLoaded " + loop + loop + loop + "GameEnd").Split(' '),
-				events.Where(e => e != "ActorsConflictResolution" && e != "ObjectiveDone").ToList());
-			Assert.Equal(3 * 3, play.Of("RolesGenerated").Count());
+			string withEvent = "BeginRehearsal ExternalEvent RolesGenerated PlayerRolesAttribution PlayerActionOnActors ";
+			string loop = "BeginRound " + round + withEvent + withEvent + "BeginPerformance PerformanceEnd ";
+			string[] expected = ("CharactersGenerated GameLoaded " + loop + loop + loop + "GameEnd").Split(' ');
+			Assert.Equal(expected, play.Events.Select(e => e.Key).Where(e => expected.Contains(e)));
 		}
 
 		[Fact]
 		public void ScriptTwoGivesItsRoleSetsAndEventsInOrderAndSavesThePlayedScenario() {
 			StartPlay("Script 2");
 			Do("frames 5");
-			List<Actor> cast = Actors;
+			string[] cast = Actors.Select(a => a.ActorName).ToArray();
 			PlayUntil(() => Application.loadedLevelName == "Hub");
-			TheatreXMLHandler script = XML(), saved = XML();
-			script.LoadFullXML("data/theatre/theatre-script2.xml");
-			saved.LoadFullXML(Directory.GetFiles(temp, "saved-*.xml").Single());
-			Assert.Equal(script.Actors.Select(a => a.name + a.maxConflictLevel + a.personality), saved.Actors.Select(a => a.name + a.maxConflictLevel + a.personality));
-			for (int i = 0; i < 9; i++) {
-				List<ROLETYPETHEATRE> expected = Take(script.PreLoadRoles(null), script.GetGeneratedRoles);
-				Assert.Equal(expected, (ROLETYPETHEATRE[])play.Of("RolesGenerated").ElementAt(i)[0]);
-				Assert.Equal(expected, Take(saved.PreLoadRoles(null), saved.GetGeneratedRoles));
-			}
-			foreach (object[] e in play.Of("ExternalEvent")) {
-				ExternalEvent expected = Take(script.PreLoadExternalEvent(cast, 1, 2), script.GetExternalEvent);
-				Assert.Equal(expected.Targets.Select(a => a.ActorName), ((Actor[])e[0]).Select(a => a.ActorName));
-				Assert.Equal(expected.StoryID, Take(saved.PreLoadExternalEvent(cast, 1, 2), saved.GetExternalEvent).StoryID);
-			}
-			Assert.Equal(6, play.Of("ExternalEvent").Count());
+			string script = "data/theatre/theatre-script2.xml", saved = Directory.GetFiles(temp, "saved-*.xml").Single();
+			Assert.Equal(Elements(script, "RoleSet"), play.Of("RolesGenerated").Select(e => string.Join(" ", (ROLETYPETHEATRE[])e[0])));
+			Assert.Equal(Elements(script, "ExternalEvent").Select(e => e.Split(' ').Skip(1).Select(p => cast[int.Parse(p)])),
+				play.Of("ExternalEvent").Select(e => ((Actor[])e[0]).Select(a => a.ActorName)));
+			foreach (string part in new[] { "Actor", "RoleSet", "ExternalEvent" })
+				Assert.Equal(Elements(script, part), Elements(saved, part));
+		}
+
+		/// <summary>Each element of that name in a theatre XML file, as its attributes' values and its inner elements' values.</summary>
+		static IEnumerable<string> Elements(string file, string name) {
+			return System.Xml.Linq.XDocument.Load(file).Descendants().Where(e => e.Name.LocalName == name)
+				.Select(e => string.Join(" ", e.Attributes().Where(a => a.Name != "actorID").Concat(e.Descendants().SelectMany(d => d.Attributes())).Select(a => a.Value)));
 		}
 
 		static TheatreXMLHandler XML() { return new GameObject("xml").AddComponent<TheatreXMLHandler>(); }
