@@ -237,7 +237,7 @@ namespace UnityEngine {
 
 		internal static bool Clicked(Rect r, GUIContent c, GUIStyle style, bool hasRect) {
 			Event e = Event.current;
-			if (!enabled || e.button != 0) return false;
+			if (!enabled) return false;
 			if (e.type == EventType.MouseDown && Hit(r, c, style, hasRect)) { e.Use(); return false; }
 			if (e.type == EventType.MouseUp && Hit(r, c, style, hasRect)) {
 				e.Use();
@@ -511,6 +511,7 @@ namespace UnityEngine {
 		public static void BeginArea(Rect r) { BeginArea(r, GUIContent.none, GUIStyle.none); }
 		public static void BeginArea(Rect r, GUIStyle style) { BeginArea(r, GUIContent.none, style); }
 		public static void BeginArea(Rect r, string text) { BeginArea(r, new GUIContent(text), GUIStyle.none); }
+		public static void BeginArea(Rect r, string text, GUIStyle style) { BeginArea(r, new GUIContent(text), style); }
 		public static void BeginArea(Rect r, Texture image) { BeginArea(r, new GUIContent(image), GUIStyle.none); }
 		public static void BeginArea(Rect r, GUIContent c, GUIStyle style) { GUI.BeginGroup(r, c, style); }
 		public static void EndArea() { GUI.EndGroup(); }
