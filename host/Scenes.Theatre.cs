@@ -76,6 +76,7 @@ namespace Host {
 			TheatreSetupHandler setup = go.GetComponent<TheatreSetupHandler>();
 			setup.xmlFileScript1 = "data/theatre/theatre-script1.xml";
 			setup.xmlFileScript2 = "data/theatre/theatre-script2.xml";
+			setup.editableObjectives = true;
 			setup.guiTitleStyle = Prefabs.TheatreStyle("title", null);
 			setup.guiSetupTitleStyle = Prefabs.TheatreStyle("title", null);
 			setup.guiModeButtonBackground = TheatreArt("Theatre/GUI/modeBackground", 300, 80);

@@ -69,6 +69,7 @@ namespace Game.Tests {
 		void Until(Func<bool> condition, int frames = 6000) {
 			for (int i = 0; i < frames && !condition(); i += 10) {
 				if (Control(c => c.kind == "Button" && c.style == "gamestate" && c.enabled) != null) Do("click gamestate");
+				else if (Control(c => c.kind == "Button" && c.style == "achievementTop" && c.enabled) != null) Do("click achievementTop");
 				else if (Control(c => c.kind == "Button" && c.text == "OK" && c.enabled) != null) Do("click OK");
 				else Do("frames 10");
 			}

@@ -143,7 +143,7 @@ public class SuggestionSystemWatcher : MonoBehaviour, ITheatreWatcher
                 my_actor = new ActorFromMyModel(a);
                 _playerManager.PlayerModel.allActors.Add(my_actor);
             }
-            my_actor.shieldsGained = shieldGain[a];
+            my_actor.shieldsGained += shieldGain[a];
         }
 
         writer.WriteShieldGain(shieldGain);
@@ -184,6 +184,7 @@ public class SuggestionSystemWatcher : MonoBehaviour, ITheatreWatcher
     public void GameEnd(int finalScore)
     {
         _playerManager.CheckForAllCompletedBadges();
+        _playerManager.SavePlayerData();
         writer.WriteGameEnd(finalScore);
         writer.CloseWriter();
     }

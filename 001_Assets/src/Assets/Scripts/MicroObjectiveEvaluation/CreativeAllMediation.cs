@@ -70,7 +70,8 @@ public class CreativeAllMediation : SugestionSystemEventEvaluator
     {
         int targetValue = 0;
 
-        return PlayerPrefs.GetInt(playerId + _talkOneAssertId, targetValue) != targetValue &&
+        return PlayerPrefs.GetInt(playerId + _playerAchievement, targetValue) != targetValue ||
+           PlayerPrefs.GetInt(playerId + _talkOneAssertId, targetValue) != targetValue &&
            PlayerPrefs.GetInt(playerId + _talkTwoCollabId, targetValue) != targetValue &&
            PlayerPrefs.GetInt(playerId + _talkGroupCoopId, targetValue) != targetValue &&
            PlayerPrefs.GetInt(playerId + _dontInterveneId, targetValue) != targetValue;

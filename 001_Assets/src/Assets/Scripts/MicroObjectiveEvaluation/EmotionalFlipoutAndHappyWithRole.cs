@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class EmotionalFlipoutAndHappyWithRole : SugestionSystemEventEvaluator
 {
-    private string _microObjectiveIdentifier = "EmotionalFlipoutAndHappyWithRole";
+    private string _microObjectiveIdentifier = "RoleObj_NoFigurantTwice";
 
     private playerAchivement _playerAchievement = playerAchivement.EmotionalOne;
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class EmotionalFlipoutFromEvent : SugestionSystemEventEvaluator
 {
-    private string _microObjectiveIdentifier = "EmotionalFlipoutFromEvent";
+    private string _microObjectiveIdentifier = "RoleObj_AvoidingUndesired";
 
     private playerAchivement _playerAchievement = playerAchivement.EmotionalTwo;
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class EmotionalNoExp : SugestionSystemEventEvaluator
 {
-    private string _microObjectiveIdentifier = "EmotionalNoExp";
+    private string _microObjectiveIdentifier = "FinalObj_NoFlipout";
 
     private playerAchivement _playerAchievement = playerAchivement.EmotionalThree;
 
@@ -47,11 +47,11 @@ public class EmotionalNoExp : SugestionSystemEventEvaluator
 
     public override MicroObjective GetSuggestion(SuggestionSystemPlayerModel playerModel, string playerId)
     {
-        foreach (string key in MicroObjectiveHandler.instance.RoleObjectives.Keys)
+        foreach (string key in MicroObjectiveHandler.instance.FinalObjectives.Keys)
         {
             if (key.Equals(_microObjectiveIdentifier))
             {
-                return MicroObjectiveHandler.instance.RoleObjectives[key];
+                return MicroObjectiveHandler.instance.FinalObjectives[key];
             }
         }
 

@@ -8,7 +8,7 @@ public class PerceptualAllUndesired : SugestionSystemEventEvaluator
 
     private string _collabUndesiredId = "RoleObj_CollaborativeUndesired";
     private string _compUndesiredId = "RoleObj_CompetitiveUndesired";
-    private string _accomUndesiredId = "RoleObj_AccomodationUndesired";
+    private string _accomUndesiredId = "RoleObj_AccommodationUndesired";
     private string _avoidUndesiredId = "RoleObj_AvoidingUndesired";
 
     private playerAchivement _playerAchievement = playerAchivement.PerceptualOne;

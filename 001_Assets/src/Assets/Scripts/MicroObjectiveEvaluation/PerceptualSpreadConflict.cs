@@ -6,7 +6,7 @@ public class PerceptualSpreadConflict : SugestionSystemEventEvaluator
 {
     private int _targetValue = 1;
 
-    private string _microObjectiveIdentifier = "RoleObj_SpreadConflict";
+    private string _microObjectiveIdentifier = "RoleObj_CompetitiveUndesired";
 
     private playerAchivement _playerAchievement = playerAchivement.PerceptualTwo;
 
@@ -56,9 +56,7 @@ public class PerceptualSpreadConflict : SugestionSystemEventEvaluator
 
     public override bool AlreadyCompleted(string playerId)
     {
-        int count = PlayerPrefs.GetInt(playerId + _microObjectiveIdentifier, _targetValue - 1);
-
-        return count >= _targetValue;
+        return PlayerPrefs.GetInt(playerId + _playerAchievement, 0) != 0;
     }
 
     public override MicroObjective GetSuggestion(SuggestionSystemPlayerModel playerModel, string playerId)

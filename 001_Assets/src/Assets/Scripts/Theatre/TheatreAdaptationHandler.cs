@@ -95,7 +95,7 @@ public class TheatreAdaptationHandler : MonoBehaviour, ExternalEventsGenerator, 
     _microObjectivesPending.AddRange(_microObjectives);
     
     int i = 0, c = _microObjectives.Count;
-    int pointsPer = (totalPoints + _microObjectives.Count - 1) / _microObjectives.Count;
+    int pointsPer = c > 0 ? (totalPoints + c - 1) / c : 0;
     int total = totalPoints;
     for (; i < c; i++) {
       int val = (i < (c - 1)) ? pointsPer : total;

@@ -11,6 +11,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 	public int number;
 	public DateTime lastLoginTime;
 	public PlayerLevel currentLevel;
+	private int levelNumber;
 	private SuggestionSystemPlayerModel _playerModel;
 
 
@@ -71,7 +72,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 
 			SugestionSystemEventEvaluator eval = (SugestionSystemEventEvaluator)ScriptableObject.CreateInstance(theBadge.scriptPath);
 			bool alreadyCompleted = eval.AlreadyCompleted (playerName + number);
-			bool completed = eval.Check (generatedObjectives, _playerModel, playerName + number);
+			bool completed = eval.TypeOfSuggestion() != "FinalObj" && eval.Check (generatedObjectives, _playerModel, playerName + number);
 			if (eval.TypeOfSuggestion() != "FinalObj") {
 				if (!completed) {
 					allCompleted = false;
@@ -162,27 +163,29 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 				mostImportantSuggestion = roleObjPriority[i].Key;
 			}
 		}
-		Debug.Log("Adding suggestion: "+mostImportantSuggestion.objectiveName);
+		Debug.Log("Adding suggestion: "+(mostImportantSuggestion != null ? mostImportantSuggestion.objectiveName : "none"));
 		suggestions.Add (mostImportantSuggestion);
 
 		mostImportantSuggestionValue = int.MinValue;
+		mostImportantSuggestion = null;
 		for (int i = 0; i < mediationObjPriority.Count; i++) {
 			if (mediationObjPriority[i].Value >= mostImportantSuggestionValue) {
 				mostImportantSuggestionValue = mediationObjPriority[i].Value;
 				mostImportantSuggestion = mediationObjPriority[i].Key;
 			}
 		}
-		Debug.Log("Adding suggestion: "+mostImportantSuggestion.objectiveName);
+		Debug.Log("Adding suggestion: "+(mostImportantSuggestion != null ? mostImportantSuggestion.objectiveName : "none"));
 		suggestions.Add (mostImportantSuggestion);
 
 		mostImportantSuggestionValue = int.MinValue;
+		mostImportantSuggestion = null;
 		for (int i = 0; i < finalObjPriority.Count; i++) {
 			if (finalObjPriority[i].Value >= mostImportantSuggestionValue) {
 				mostImportantSuggestionValue = finalObjPriority[i].Value;
 				mostImportantSuggestion = finalObjPriority[i].Key;
 			}
 		}
-		Debug.Log("Adding suggestion: "+mostImportantSuggestion.objectiveName);
+		Debug.Log("Adding suggestion: "+(mostImportantSuggestion != null ? mostImportantSuggestion.objectiveName : "none"));
 		suggestions.Add (mostImportantSuggestion);
 
 
@@ -200,6 +203,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 			Debug.LogWarning("Player level not found for player: "+playerName + "" + number+" . Setting default level.");
 			playerLevel = 1;
 		}
+		levelNumber = playerLevel;
 		
 		TextAsset playerLevelData = Resources.Load("Suggestion System/Levels/level" + playerLevel) as TextAsset;
 		if (playerLevelData != null) {
@@ -244,8 +248,17 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 		currentLevel.events.Add(aEvent);
 	}
 
+	/// <summary>Keeps the player's level, the next one once every badge of this level that counts for progression is completed.</summary>
 	public void SavePlayerData() {
-
+		bool levelCompleted = true;
+		foreach (SuggestionSystemBadge theBadge in currentLevel.badges) {
+			SugestionSystemEventEvaluator eval = (SugestionSystemEventEvaluator)ScriptableObject.CreateInstance(theBadge.scriptPath);
+			if (eval.CountsForProgression() && !eval.AlreadyCompleted(playerName + number)) {
+				levelCompleted = false;
+			}
+		}
+		bool nextLevel = levelCompleted && Resources.Load("Suggestion System/Levels/level" + (levelNumber + 1)) != null;
+		PlayerPrefs.SetInt(playerName + "" + number + "Level", nextLevel ? levelNumber + 1 : levelNumber);
 	}
 
 	public int GetSkillWeight(SugestionSystemEventEvaluator eval) {

@@ -32,7 +32,7 @@ public class MediationActionOnActors
             case "GroupTalk":
                 mediationAction = E_MEDIATION_ACTIONS.GROUP_TALK;
                 break;
-            case "TalkThree":
+            case "TalkGroup":
                 mediationAction = E_MEDIATION_ACTIONS.TALK_TO_THREE_ACTORS;
                 break;
             case "TalkTwo":

@@ -53,14 +53,16 @@ public class SuggestionSystemXMLWriter
 
     public void WriteExternalEvent(Actor[] affectedActors)
     {
-        xmlWriter.WriteStartElement("Actors suffered event");
+        xmlWriter.WriteStartElement("ActorsSufferedEvent");
 
         foreach (Actor actor in affectedActors)
         {
+            xmlWriter.WriteStartElement("Actor");
             xmlWriter.WriteAttributeString("name", actor.ActorName);
             xmlWriter.WriteAttributeString("personality", actor.ActorsPersonality.thisPersonalityType[0] + "");
-            xmlWriter.WriteAttributeString("conflict level", actor.ConflictLevel + "");
-            xmlWriter.WriteAttributeString("max conflict level", actor.MaxConflictLevel + "");
+            xmlWriter.WriteAttributeString("conflictLevel", actor.ConflictLevel + "");
+            xmlWriter.WriteAttributeString("maxConflictLevel", actor.MaxConflictLevel + "");
+            xmlWriter.WriteEndElement();
         }
         xmlWriter.WriteEndElement();
     }
@@ -69,31 +71,35 @@ public class SuggestionSystemXMLWriter
 
     public void WriteActorsConflictResolution(Dictionary<Actor, int> affectedActors)
     {
-        xmlWriter.WriteStartElement("Actors updated conflict resolution");
+        xmlWriter.WriteStartElement("ActorsUpdatedConflictResolution");
 
         foreach (Actor actor in affectedActors.Keys)
         {
+            xmlWriter.WriteStartElement("Actor");
             xmlWriter.WriteAttributeString("name", actor.ActorName);
             xmlWriter.WriteAttributeString("personality", actor.ActorsPersonality.thisPersonalityType[0] + "");
-            xmlWriter.WriteAttributeString("conflict level", actor.ConflictLevel + "");
-            xmlWriter.WriteAttributeString("max conflict level", actor.MaxConflictLevel + "");
+            xmlWriter.WriteAttributeString("conflictLevel", actor.ConflictLevel + "");
+            xmlWriter.WriteAttributeString("maxConflictLevel", actor.MaxConflictLevel + "");
+            xmlWriter.WriteEndElement();
         }
         xmlWriter.WriteEndElement();
     }
 
     public void WritePlayerRolesAttribution(RoleContainer[] roleContainers)
     {
-        xmlWriter.WriteStartElement("Attributing roles");
+        xmlWriter.WriteStartElement("AttributingRoles");
 
         foreach (RoleContainer role in roleContainers)
         {
             if (role.selectedActor != null)
             {
+                xmlWriter.WriteStartElement("Role");
                 xmlWriter.WriteAttributeString("type", role.roleType + "");
-                xmlWriter.WriteAttributeString("actor name", role.selectedActor.ActorName);
+                xmlWriter.WriteAttributeString("actorName", role.selectedActor.ActorName);
                 xmlWriter.WriteAttributeString("personality", role.selectedActor.ActorsPersonality.thisPersonalityType[0] + "");
-                xmlWriter.WriteAttributeString("conflict level", role.selectedActor.ConflictLevel + "");
-                xmlWriter.WriteAttributeString("max conflict level", role.selectedActor.MaxConflictLevel + "");
+                xmlWriter.WriteAttributeString("conflictLevel", role.selectedActor.ConflictLevel + "");
+                xmlWriter.WriteAttributeString("maxConflictLevel", role.selectedActor.MaxConflictLevel + "");
+                xmlWriter.WriteEndElement();
             }
         }
         xmlWriter.WriteEndElement();
@@ -101,17 +107,19 @@ public class SuggestionSystemXMLWriter
 
     public void WriterPlayerActionOnActors(PlayerAction action, Actor[] affectedActors)
     {
-        xmlWriter.WriteStartElement("Player Action on actors");
+        xmlWriter.WriteStartElement("PlayerActionOnActors");
 
         xmlWriter.WriteAttributeString("action", (action == null ? ACTIONTYPEENUM.DontIntervene : action.actionTypeEnum) + "");
         if (affectedActors != null)
         {
             foreach (Actor actor in affectedActors)
             {
+                xmlWriter.WriteStartElement("Actor");
                 xmlWriter.WriteAttributeString("name", actor.ActorName);
                 xmlWriter.WriteAttributeString("personality", actor.ActorsPersonality.thisPersonalityType[0] + "");
-                xmlWriter.WriteAttributeString("conflict level", actor.ConflictLevel + "");
-                xmlWriter.WriteAttributeString("max conflict level", actor.MaxConflictLevel + "");
+                xmlWriter.WriteAttributeString("conflictLevel", actor.ConflictLevel + "");
+                xmlWriter.WriteAttributeString("maxConflictLevel", actor.MaxConflictLevel + "");
+                xmlWriter.WriteEndElement();
             }
         }
 
@@ -123,14 +131,16 @@ public class SuggestionSystemXMLWriter
     // Conflict Shield Gain
     public void WriteShieldGain(Dictionary<Actor, int> shieldGain)
     {
-        xmlWriter.WriteStartElement("Actors gained shield");
+        xmlWriter.WriteStartElement("ActorsGainedShield");
 
         foreach (Actor actor in shieldGain.Keys)
         {
+            xmlWriter.WriteStartElement("Actor");
             xmlWriter.WriteAttributeString("name", actor.ActorName);
             xmlWriter.WriteAttributeString("personality", actor.ActorsPersonality.thisPersonalityType[0] + "");
-            xmlWriter.WriteAttributeString("conflict level", actor.ConflictLevel + "");
-            xmlWriter.WriteAttributeString("max conflict level", actor.MaxConflictLevel + "");
+            xmlWriter.WriteAttributeString("conflictLevel", actor.ConflictLevel + "");
+            xmlWriter.WriteAttributeString("maxConflictLevel", actor.MaxConflictLevel + "");
+            xmlWriter.WriteEndElement();
         }
         xmlWriter.WriteEndElement();
     }
@@ -139,11 +149,11 @@ public class SuggestionSystemXMLWriter
 
     public void WriteFlipOut(Actor actor)
     {
-        xmlWriter.WriteStartElement("Actor flipped out");
+        xmlWriter.WriteStartElement("ActorFlippedOut");
         xmlWriter.WriteAttributeString("name", actor.ActorName);
         xmlWriter.WriteAttributeString("personality", actor.ActorsPersonality.thisPersonalityType[0] + "");
-        xmlWriter.WriteAttributeString("conflict level", actor.ConflictLevel+"");
-        xmlWriter.WriteAttributeString("max conflict level", actor.MaxConflictLevel + "");
+        xmlWriter.WriteAttributeString("conflictLevel", actor.ConflictLevel+"");
+        xmlWriter.WriteAttributeString("maxConflictLevel", actor.MaxConflictLevel + "");
         xmlWriter.WriteEndElement();
     }
 
@@ -151,11 +161,11 @@ public class SuggestionSystemXMLWriter
 
     public void WriteActorGainedActing(Actor actor)
     {
-        xmlWriter.WriteStartElement("Actor gained acting");
+        xmlWriter.WriteStartElement("ActorGainedActing");
         xmlWriter.WriteAttributeString("name", actor.ActorName);
         xmlWriter.WriteAttributeString("personality", actor.ActorsPersonality.thisPersonalityType[0] + "");
-        xmlWriter.WriteAttributeString("conflict level", actor.ConflictLevel + "");
-        xmlWriter.WriteAttributeString("max conflict level", actor.MaxConflictLevel + "");
+        xmlWriter.WriteAttributeString("conflictLevel", actor.ConflictLevel + "");
+        xmlWriter.WriteAttributeString("maxConflictLevel", actor.MaxConflictLevel + "");
         xmlWriter.WriteEndElement();
     }
 
@@ -163,7 +173,7 @@ public class SuggestionSystemXMLWriter
 
     public void WritePerformanceEnd(int score)
     {
-        xmlWriter.WriteStartElement("Performance end");
+        xmlWriter.WriteStartElement("PerformanceEnd");
 
         xmlWriter.WriteAttributeString("score", score+"");
 
@@ -172,14 +182,14 @@ public class SuggestionSystemXMLWriter
 
     public void WriteGameEnd(int finalScore)
     {
-        xmlWriter.WriteStartElement("Performance end");
+        xmlWriter.WriteStartElement("GameEnd");
         xmlWriter.WriteAttributeString("score", finalScore+"");
         xmlWriter.WriteEndElement();
     }
 
     public void WriteBadgeWon(string badgeName)
     {
-        xmlWriter.WriteStartElement("Gained a badge");
+        xmlWriter.WriteStartElement("GainedABadge");
         xmlWriter.WriteAttributeString("badge", badgeName);
         xmlWriter.WriteEndElement();
     }

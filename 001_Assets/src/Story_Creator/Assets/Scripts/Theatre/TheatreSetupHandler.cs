@@ -199,9 +199,9 @@ public class TheatreSetupHandler : MonoBehaviour
 		{
 			theatreGameManager.scoreGoals = theatreAdaptationHandler._starsGoals;
 			// Setups adaptation
-			theatreAdaptationHandler.SetupAdaptation( roleObjectiveSelected.objectiveName,
-													 mediationObjectiveSelected.objectiveName,
-													 finalObjectiveSelected.objectiveName );
+			theatreAdaptationHandler.SetupAdaptation( roleObjectiveSelected != null ? roleObjectiveSelected.objectiveName : string.Empty,
+													 mediationObjectiveSelected != null ? mediationObjectiveSelected.objectiveName : string.Empty,
+													 finalObjectiveSelected != null ? finalObjectiveSelected.objectiveName : string.Empty );
 			GenerateActorsFromAdaptation();
 			theatreRoleHandler.RoleGen = theatreAdaptationHandler;
 			theatreExternalEventHandler.ExternalEventGen = theatreAdaptationHandler;

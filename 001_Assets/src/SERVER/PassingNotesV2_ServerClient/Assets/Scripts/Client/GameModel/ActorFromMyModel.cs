@@ -35,18 +35,18 @@ public class ActorFromMyModel
 	
 	public void SetConflictResolutionStyle(NPCPersonality actorsPersonality)
 	{
-		switch (actorsPersonality.thisPersonalityType[0])
+		switch (actorsPersonality.npcPers)
 		{
-			case PERSONALITYTYPE.Assertive:
+			case NPCPERSONALITYTHEATRE.Competitive:
 				this.conflictResolutionStyle = E_CONFLICT_RESOLUTION_STYLE.DOMINATE;
 				break;
-			case PERSONALITYTYPE.Cooperative:
+			case NPCPERSONALITYTHEATRE.Collaborative:
 				this.conflictResolutionStyle = E_CONFLICT_RESOLUTION_STYLE.COLLABORATE;
 				break;
-			case PERSONALITYTYPE.NonAssertive:
+			case NPCPERSONALITYTHEATRE.Acommodation:
 				this.conflictResolutionStyle = E_CONFLICT_RESOLUTION_STYLE.APPEASE;
 				break;
-			case PERSONALITYTYPE.NonCooperative:
+			case NPCPERSONALITYTHEATRE.Avoiding:
 				this.conflictResolutionStyle = E_CONFLICT_RESOLUTION_STYLE.NEGGLECT;
 				break;
 		}
@@ -72,7 +72,7 @@ public class ActorFromMyModel
 		case "noAction":
 			mediationActionsUsedOnThisActor.Add(E_MEDIATION_ACTIONS.DO_NOT_INTERVENE);
 			break;
-		case "TalkThree":
+		case "TalkGroup":
 			mediationActionsUsedOnThisActor.Add(E_MEDIATION_ACTIONS.TALK_TO_THREE_ACTORS);
 			break;
 		case "TalkTwo":
