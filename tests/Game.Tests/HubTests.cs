@@ -40,7 +40,7 @@ namespace Game.Tests {
 			Assert.True((Camera.main.transform.position - new Vector3(0, 9, 5.05f)).magnitude < 0.01f);
 			Do("mouse " + At("BadgeCriticalThinkingOne"), "frames 2");
 			Assert.Contains("\"Talk to One Master - Locked\"", Screen);
-			Assert.Contains("Calm actors down again and again by talking to one of them.", Screen);
+			Assert.Contains("Talk to a competitive actor on their own.", Screen);
 			Do("click Back", "frames 80");
 			Assert.True((Camera.main.transform.position - start).magnitude < 0.01f);
 			Assert.DoesNotContain("Talk to One Master", Screen);

@@ -578,7 +578,7 @@ public class MicroObjectiveHandler
                 tw.Flush();
             }
 
-            if (Role != 1 && Role != 0)
+            if (this.minRoleValidity != this.maxRoleValidity)
             {
                 ValidityList.Add(RoleTrue);
             }
@@ -600,7 +600,7 @@ public class MicroObjectiveHandler
                 tw.Flush();
             }
 
-            if (Mediation != 1 && Mediation != 0)
+            if (this.minMediationValidity != this.maxMediationValidity)
             {
                 ValidityList.Add(MediationTrue);
             }

@@ -31,7 +31,7 @@ public abstract class MicroObjective
         this.objectiveAchieved = MICROOBJECTIVESTATE.Pending;
     }
 
-    public void resetObjective()
+    public virtual void resetObjective()
     {
         this.timesAchieved = 0;
         this.objectiveAchieved = MICROOBJECTIVESTATE.Pending;

@@ -12,6 +12,12 @@ public class FinalObj_NoFlipout : MicroObjective
         
     }
 
+    public override void resetObjective()
+    {
+        base.resetObjective();
+        this.performanceNumber = 0;
+    }
+
     public override decimal EvaluateFinalSolution(List<AdaptationActor> actorList, List<int> ActingSkillGain, List<int> ResolutionSkillGain)
     {
         decimal eval = 0;

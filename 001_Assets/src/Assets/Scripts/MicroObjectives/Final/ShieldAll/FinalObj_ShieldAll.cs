@@ -14,6 +14,13 @@ public class FinalObj_ShieldAll : MicroObjective
         
     }
 
+    public override void resetObjective()
+    {
+        base.resetObjective();
+        this.actors.Clear();
+        this.shields.Clear();
+    }
+
     public override decimal EvaluateFinalSolution(List<AdaptationActor> actorList, List<int> ActingSkillGain, List<int> ResolutionSkillGain)
     {
         decimal max = 4*this.totalResolution;
