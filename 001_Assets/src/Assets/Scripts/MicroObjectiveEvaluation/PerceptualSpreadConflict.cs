@@ -56,7 +56,9 @@ public class PerceptualSpreadConflict : SugestionSystemEventEvaluator
 
     public override bool AlreadyCompleted(string playerId)
     {
-        return PlayerPrefs.GetInt(playerId + _playerAchievement, 0) != 0;
+        int count = PlayerPrefs.GetInt(playerId + _microObjectiveIdentifier, _targetValue - 1);
+
+        return PlayerPrefs.GetInt(playerId + _playerAchievement, 0) != 0 || count >= _targetValue;
     }
 
     public override MicroObjective GetSuggestion(SuggestionSystemPlayerModel playerModel, string playerId)
