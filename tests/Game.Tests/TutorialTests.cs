@@ -33,8 +33,8 @@ namespace Game.Tests {
 		static string Text(string key, params object[] args) { return string.Format(Local.STR[key], args); }
 
 		/// <summary>Drags a role card of the round (mouse down on it, up over the actor).</summary>
-		void Drag(ROLETYPETHEATRE role, Actor actor) {
-			GuiControl card = Control(c => c.kind == "Button" && c.image == "Theatre/RoleTextures/Roles/" + role.ToString().ToLower() + "_default" && c.rect.y < 250);
+		void Drag(ROLETYPETHEATRE role, Actor actor, bool free = true) {
+			GuiControl card = Control(c => c.kind == "Button" && c.image == "Theatre/RoleTextures/Roles/" + role.ToString().ToLower() + "_default" && c.rect.y < 250 == free);
 			Vector3 to = Camera.main.WorldToScreenPoint(actor.GetComponent<Collider>().bounds.center);
 			Do(string.Format("mouse {0} {1}", card.rect.center.x, 768 - card.rect.center.y), "down", string.Format("mouse {0} {1}", to.x, to.y), "up");
 		}
@@ -76,13 +76,81 @@ namespace Game.Tests {
 		[Fact]
 		public void TheTutorialPlaysFromItsIntroductionThroughTheRehearsalsAndPerformancesToItsEndAndTheHub() {
 			StartTutorial();
-			Assert.True(Tutorial.IsTutorial);
 			Until(() => Message != null);
 			string introduction = Message;
 			Do("frames 300");
 			Assert.Equal(introduction, Message);
 			Until(() => Application.loadedLevelName == "Hub");
-			File.WriteAllLines("/tmp/tutorial-messages.txt", messages);
+
+			string[] expected = {
+				Text(TheatreStrings.tutorialIntroduction), Text(TheatreStrings.tutorialActorsIntroduction),
+				Text(TheatreStrings.GetTutorialActorIntroduction(NPCPERSONALITYTHEATRE.Collaborative), "Anna"),
+				Text(TheatreStrings.GetTutorialActorAssignmentReaction(NPCPERSONALITYTHEATRE.Acommodation), "Maria"),
+				Text(TheatreStrings.GetTutorialActorExperience(NPCPERSONALITYTHEATRE.Collaborative), "Anna"),
+				Text(TheatreStrings.GetTutorialExternalEvent(1), "Maria and Peter"),
+				Text(TheatreStrings.GetTutorialActorIntroduction(NPCPERSONALITYTHEATRE.Acommodation), "Maria"),
+				Text(TheatreStrings.tutorialFlipOut),
+				Text(TheatreStrings.GetTutorialPerformanceIntroduction(1)),
+				Text(TheatreStrings.GetTutorialPerformanceResult(1), "Anna", "Victim"),
+				Text(TheatreStrings.tutorialNoExternalEvent),
+				Text(TheatreStrings.GetTutorialActorIntroduction(NPCPERSONALITYTHEATRE.Competitive), "Peter"),
+				Text(TheatreStrings.GetTutorialExternalEvent(2), "Anna and Jonas"),
+				Text(TheatreStrings.GetTutorialActorIntroduction(NPCPERSONALITYTHEATRE.Avoiding), "Jonas"),
+				Text(TheatreStrings.GetTutorialPerformanceResult(2), "Maria", "Hero"),
+				Text(TheatreStrings.tutorialEnd) };
+			int next = 0;
+			foreach (string message in messages)
+				if (next < expected.Length && message.StartsWith(expected[next])) next++;
+			Assert.True(next == expected.Length, "not shown in turn: " + (next < expected.Length ? expected[next] : ""));
+			Assert.DoesNotContain(messages, m => m.Contains("_MISSING"));
+		}
+
+		[Fact]
+		public void AWrongCastingOrActionIsRefusedWithTheTutorialsMessageAndTheRightOneIsAccepted() {
+			StartTutorial();
+			Until(() => Next != null);
+			string casting = "Anna: Hero, Maria: Extra, Peter: Villain, Jonas: Victim";
+			Drag(ROLETYPETHEATRE.Figurant, Cast("Anna"));
+			Drag(ROLETYPETHEATRE.Hero, Cast("Maria"));
+			Drag(ROLETYPETHEATRE.Villain, Cast("Peter"));
+			Drag(ROLETYPETHEATRE.Victim, Cast("Jonas"));
+			Do("frames 30");
+			Assert.True(Actors.All(a => a.TemporaryAssignedRole != null));
+			Assert.False(Next.enabled);
+			Assert.Contains(casting, Message);
+			Drag(ROLETYPETHEATRE.Hero, Cast("Anna"), false);
+			Drag(ROLETYPETHEATRE.Figurant, Cast("Maria"));
+			Do("frames 30");
+			Assert.True(Next.enabled);
+			cast++;
+			Do("click next");
+
+			Until(() => Mediating);
+			Choose("Don't intervene");
+			Assert.False(Use.enabled);
+			Do("click Cancel");
+			Choose("Talk to one actor", Cast("Maria"));
+			Assert.False(Use.enabled);
+			Assert.Equal(Text(TheatreStrings.tutorialActionTargetObjective) + "\n\n" + Text(TheatreStrings.GetTutorialActorAction(NPCPERSONALITYTHEATRE.Collaborative), "Anna"), Message);
+			Do("click Cancel");
+			Choose("Talk to one actor", Cast("Anna"));
+			Assert.True(Use.enabled);
+			Do("click Use");
+			Until(() => Message != null && Message.StartsWith(Text(TheatreStrings.GetTutorialActorActionReaction(NPCPERSONALITYTHEATRE.Collaborative), "Anna")));
+			Assert.Equal(0, Cast("Anna").ConflictLevel);
+			Assert.Equal(1, Cast("Anna").ConflictResSkillPoints);
+			Assert.Equal(1, Cast("Maria").ConflictLevel);
+		}
+
+		[Fact]
+		public void NoResultFileIsSavedAtTheEndOfATutorial() {
+			StartTutorial();
+			TGM.noOfRoundBeforePerformance = 1;
+			TGM.noOfGameLoopsBeforeDone = 1;
+			Until(() => Message == Text(TheatreStrings.tutorialEnd));
+			Assert.True(Tutorial.IsTutorial);
+			Until(() => Application.loadedLevelName == "Hub");
+			Assert.Empty(Directory.GetFiles(temp, "saved-*"));
 		}
 	}
 }
