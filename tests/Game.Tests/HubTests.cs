@@ -21,7 +21,7 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void TheHubOpensWithTheLobbyAndTheBackButtonGoesToTheTitleScreenWhichReturns() {
+		public void TheHubOpensWithTheLobbyTheBackButtonGoesToTheTitleScreenAndTheDoorToTheTheatre() {
 			Start("TitleScreen");
 			Do("frames 70");
 			Assert.Equal("Hub", Application.loadedLevelName);
@@ -30,6 +30,11 @@ namespace Game.Tests {
 			Assert.Equal("TitleScreen", Application.loadedLevelName);
 			Do("frames 70");
 			Assert.Equal("Hub", Application.loadedLevelName);
+
+			Do("clickat " + At("TheatreDoor"), "frames 3");
+			Assert.Equal("Theater", Application.loadedLevelName);
+			Assert.DoesNotContain("Village games", Screen);
+			Assert.Contains("\"Script 1\"", Screen);
 		}
 
 		[Fact]
