@@ -48,8 +48,10 @@ namespace Game.Tests {
 			}
 		}
 
-		/// <summary>The round's roles, in the order the tutorial asks to cast them: the first to the first actor on the stage, ...</summary>
-		List<ROLETYPETHEATRE> RoundRoles { get { return TGM.GetComponent<TheatreRoleHandler>().RolesHistory.Last(); } }
+		/// <summary>The rounds' roles; the last, in the order the tutorial asks to cast them: the first to the first actor on the stage, ...</summary>
+		List<List<ROLETYPETHEATRE>> RolesHistory { get { return TGM.GetComponent<TheatreRoleHandler>().RolesHistory; } }
+		List<ROLETYPETHEATRE> RoundRoles { get { return RolesHistory.Last(); } }
+		int cast;	// the rounds cast so far
 
 		/// <summary>Goes on as the tutorial asks (ok, the guide's bar, its casting, its action) until the condition, noting each of its messages.</summary>
 		void Until(Func<bool> condition) {
@@ -68,8 +70,6 @@ namespace Game.Tests {
 			}
 			Assert.True(condition(), "the tutorial did not get there");
 		}
-		int cast;
-		List<List<ROLETYPETHEATRE>> RolesHistory { get { return TGM.GetComponent<TheatreRoleHandler>().RolesHistory; } }
 
 		// ------------------------------------------------------------------ the jobs
 
