@@ -58,6 +58,7 @@ namespace Game.Tests {
 			for (int i = 0; i < 3000 && !condition(); i++) {
 				if (Message != null && (messages.Count == 0 || messages.Last() != Message)) messages.Add(Message);
 				if (Control(c => c.kind == "Button" && c.style == "gamestate" && c.enabled) != null) Do("click gamestate");
+				else if (Control(c => c.kind == "Button" && c.style == "achievementTop" && c.enabled) != null) Do("click achievementTop");
 				else if (Control(c => c.kind == "Button" && c.text == "OK" && c.enabled) != null) Do("click OK");
 				else if (Next != null && RolesHistory.Count > cast) {
 					cast++;
