@@ -153,7 +153,6 @@ namespace Game.Tests {
 
 		[Fact]
 		public void TheSuggestionLogIsWrittenDuringTheGameClosedAtItsEndAndParsesAsXML() {
-			SignIn.SignInService.SaveAchievements("bo", new string[0]);
 			StartAdaptation("bo");
 			Do("click Use", "frames 5");
 			string[] cast = Actors.Select(a => a.ActorName).ToArray();
