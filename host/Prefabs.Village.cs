@@ -10,11 +10,20 @@ namespace Host {
 		static readonly itemTypeEnum[] villageProduce = { itemTypeEnum.ProduceORE, itemTypeEnum.ProduceWOOD, itemTypeEnum.ProduceGRAIN, itemTypeEnum.ProduceHERB };
 		static readonly RoleEnum[] villageRoles = { RoleEnum.Blacksmith, RoleEnum.Carpenter, RoleEnum.Innkeeper, RoleEnum.Alchemist };
 
+		/// <summary>The port of the village server (and its master server) on 127.0.0.1: VILLAGE_SERVER_PORT sets it;
+		/// tests set it to their own server's.</summary>
+		public static int VillageServerPort = int.Parse(Environment.GetEnvironmentVariable("VILLAGE_SERVER_PORT") ?? "23466");
+
 		static partial void Village() {
+			MasterServer.ipAddress = "127.0.0.1";
+			MasterServer.port = VillageServerPort;
 			Resources.Prefabs["Standard/InScene/InGameGUI"] = go => VillageGUI(go.AddComponent<GameGUI>());
 			Resources.Prefabs["Village/HouseManager"] = go => go.AddComponent<HouseManager>();
+			Resources.Prefabs["Village/Player"] = Scenes.VillagePlayer;
 			Resources.Prefabs["Village/PlayerCamera"] = go => {
+				go.tag = "MainCamera";
 				go.AddComponent<Camera>();
+				go.AddComponent<AudioListener>();
 				go.AddComponent<VillageCameraBehaviour>();
 			};
 			for (int i = 0; i < 4; i++) {

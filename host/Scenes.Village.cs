@@ -5,14 +5,19 @@ using UnityEngine;
 
 namespace Host {
 	/// <summary>
-	/// The village's test scene: one player alone, without the network (Player.Start runs TestingSetup there). The
-	/// player is the blacksmith (player 0) at its house; the four houses stand around it with their produce objects,
+	/// The village's scenes. VillageTest: one player alone, without the network (Player.Start runs TestingSetup there).
+	/// The player is the blacksmith (player 0) at its house; the four houses stand around it with their produce objects,
 	/// each role's resources lie by its house (an ore rock and a tree within the blacksmith's reach, one ore rock out of
-	/// it), and two energy fruits lie about, one just in front of the player.
+	/// it), the rumour board stands by the blacksmith's house, and two energy fruits lie about, one just in front of
+	/// the player. Village: the same village for a game joined through the lobby, where the players come from the
+	/// network (NetworkManager makes them from the prefab Village/Player, each with its own camera). VillageLobby: the
+	/// lobby of the village games, which the Hub's village door opens.
 	/// </summary>
 	public static partial class Scenes {
 		static partial void VillageScenes(List<KeyValuePair<string, Action>> scenes) {
 			scenes.Add(new KeyValuePair<string, Action>("VillageTest", VillageTest));
+			scenes.Add(new KeyValuePair<string, Action>("Village", Village));
+			scenes.Add(new KeyValuePair<string, Action>("VillageLobby", VillageLobby));
 		}
 
 		/// <summary>Each role's quests, in order: the items each quest asks for. Their title and description keys are
@@ -27,6 +32,28 @@ namespace Host {
 		static void VillageTest() {
 			GameObject cam = CameraRig();
 			cam.AddComponent<VillageCameraBehaviour>();
+			VillageGrounds();
+			GameObject player = new GameObject("Player");
+			VillagePlayer(player);
+			player.transform.position = new Vector3(0, 0, 6);
+			player.GetComponent<PlayerMovement>().playerCamera = cam.GetComponent<Camera>();
+			cam.transform.position = new Vector3(0, 8, -4);
+			cam.transform.LookAt(new Vector3(0, 0, 6));
+		}
+
+		/// <summary>The main camera is the player's, which comes with the player.</summary>
+		static void Village() {
+			CameraRig().tag = "Untagged";
+			VillageGrounds();
+		}
+
+		/// <summary>Until the Hub's village door opens it (the Hub's Start does), the lobby stands alone.</summary>
+		static void VillageLobby() {
+			CameraRig();
+			NetworkManager.get.ShowNetworkManagerGui();
+		}
+
+		static void VillageGrounds() {
 			BoxCollider ground = new GameObject("Ground").AddComponent<BoxCollider>();
 			ground.size = new Vector3(100, 1, 100);
 			ground.center = new Vector3(0, -0.5f, 0);
@@ -43,12 +70,10 @@ namespace Host {
 			VillageResource("Field", RoleEnum.Innkeeper, itemTypeEnum.ResourceGRAIN, new Vector3(12, 0, 10));
 			VillageResource("Herbs", RoleEnum.Alchemist, itemTypeEnum.ResourceHERB, new Vector3(4, 0, 24));
 
+			VillageObject("RumourBoard", "VillageRumourObject", new Vector3(5, 0, 8), new Vector3(1.5f, 2, 0.5f));
+
 			VillageFruit(1, new Vector3(0, 0.5f, 4.7f));
 			VillageFruit(2, new Vector3(-10, 0.5f, 2));
-
-			VillagePlayer(new Vector3(0, 0, 6), cam.GetComponent<Camera>());
-			cam.transform.position = new Vector3(0, 8, -4);
-			cam.transform.LookAt(new Vector3(0, 0, 6));
 		}
 
 		/// <summary>A house with its spawn point, and the produce object where its owner crafts.</summary>
@@ -119,15 +144,17 @@ namespace Host {
 			return go;
 		}
 
-		static void VillagePlayer(Vector3 position, Camera camera) {
-			GameObject go = new GameObject("Player");
-			go.transform.position = position;
+		/// <summary>The player (the prefab Village/Player): its avatar, name and mood, and its role's quests. Its
+		/// network view sends its moves.</summary>
+		internal static void VillagePlayer(GameObject go) {
 			go.layer = 2;
 			CapsuleCollider body = go.AddComponent<CapsuleCollider>();
 			body.center = new Vector3(0, 1, 0);
 			Player player = go.AddComponent<Player>();
 			go.AddComponent<Mail>();
-			go.AddComponent<PlayerMovement>().playerCamera = camera;
+			go.AddComponent<PlayerMovement>();
+			go.GetComponent<NetworkView>().observed = go.transform;
+			go.GetComponent<NetworkView>().stateSynchronization = NetworkStateSynchronization.ReliableDeltaCompressed;
 			player.maxDistToInteractableOBJ = 50;
 			player.timeToChannelSteal = 3;
 			player.cameraPrefab = VillagePrefab("Village/PlayerCamera");

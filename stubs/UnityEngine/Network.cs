@@ -1,7 +1,9 @@
 // Stand-in for Unity's legacy networking (Network, NetworkView, RPC, MasterServer), over TCP on 127.0.0.1: the game
 // connects as a client to a server program (stubs/VillageServer). Each message is one line of JSON. An RPC reaches the
 // [RPC] methods of the view with the same view ID in every process it is addressed to (All includes the sender,
-// Server goes to the server). Until a connection is made the game runs as a single peer, which is its own server.
+// Server goes to the server). A view of this player that observes a Transform sends its moves ({"type":"state"}) and
+// the other processes' view of that ID follows them. Until a connection is made the game runs as a single peer, which
+// is its own server.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -67,6 +69,8 @@ namespace UnityEngine {
 		public NetworkViewID viewID { get { return view; } set { view = value; } }
 		public bool isMine { get { return view.isMine; } }
 		public NetworkPlayer owner { get { return new NetworkPlayer { index = view.owner }; } }
+		internal Vector3 sentPosition;
+		internal Quaternion sentRotation;
 
 		public void RPC(string name, RPCMode mode, params object[] args) {
 			if (!Network.connected) {
@@ -189,12 +193,26 @@ namespace UnityEngine {
 		internal static void Pump() {
 			JsonObject m;
 			while (isMessageQueueRunning && inbox.TryDequeue(out m)) {
+				if ((string)m["type"] == "state") {
+					object[] state = Decode(m["args"].AsArray());
+					foreach (NetworkView v in Object.FindObjectsOfType<NetworkView>()) {
+						Transform t = v.observed as Transform;
+						if (v.view.id == (int)m["view"] && t != null) { t.position = (Vector3)state[0]; t.rotation = (Quaternion)state[1]; }
+					}
+				}
 				if ((string)m["type"] != "rpc") continue;
 				int view = (int)m["view"];
 				NetworkPlayer sender = new NetworkPlayer { index = m["sender"] == null ? 0 : (int)m["sender"] };
 				object[] args = Decode(m["args"].AsArray());
 				foreach (NetworkView v in Object.FindObjectsOfType<NetworkView>())
 					if (v.view.id == view) v.Deliver((string)m["name"], args, sender);
+			}
+			foreach (NetworkView v in connected ? Object.FindObjectsOfType<NetworkView>() : new NetworkView[0]) {
+				Transform t = v.observed as Transform;
+				if (t == null || !v.isMine || v.stateSynchronization == NetworkStateSynchronization.Off || t.position == v.sentPosition && t.rotation == v.sentRotation) continue;
+				v.sentPosition = t.position;
+				v.sentRotation = t.rotation;
+				Send(new JsonObject { ["type"] = "state", ["view"] = v.view.id, ["args"] = Encode(new object[] { t.position, t.rotation }) });
 			}
 			if (lost && client != null) {
 				Close();
