@@ -1721,6 +1721,7 @@ public class GameGUI: InGameGUI
 	{
 		showPopUp = false;
 		popUpResourceTexture = null;
+		player.SetPauseMode(false);
 	}
 	#endregion
 	
