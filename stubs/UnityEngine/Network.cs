@@ -164,7 +164,7 @@ namespace UnityEngine {
 		static void Read(StreamReader reader, TcpClient mine) {
 			try {
 				string line;
-				while ((line = reader.ReadLine()) != null) inbox.Enqueue(JsonNode.Parse(line).AsObject());
+				while ((line = reader.ReadLine()) != null && client == mine) inbox.Enqueue(JsonNode.Parse(line).AsObject());
 			} catch (Exception) { }
 			if (client == mine) lost = true;
 		}

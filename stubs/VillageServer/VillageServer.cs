@@ -45,7 +45,7 @@ namespace VillageServer {
 			public Connection connection;
 			public readonly Dictionary<int, int> values = new Dictionary<int, int>();
 			public readonly List<int> conflicts = new List<int>();
-			public bool conflictRequested;
+			public bool conflictRequested, houseWorks, avatarShown;
 		}
 
 		readonly TcpListener listener;
@@ -113,9 +113,10 @@ namespace VillageServer {
 				}
 			} catch (Exception e) {
 				if (!(e is IOException || e is SocketException || e is ObjectDisposedException)) Console.WriteLine(e);
-			} finally {
-				if (me != null) lock (gate) Leave(me);
 			}
+			try {
+				if (me != null) lock (gate) Leave(me);
+			} catch (IOException) { }
 		}
 
 		string Hosts(string gameType) {
@@ -155,9 +156,11 @@ namespace VillageServer {
 			switch (name) {
 			// the player is set up: the others see its house working and its avatar, everybody gets the new list of players
 			case "RoleSpecificStuff":
+				me.houseWorks = true;
 				ToOthers(me, "ActivateOtherHouse", Int(me.id));
 				break;
 			case "PlayerId":
+				me.avatarShown = true;
 				ToOthers(me, "SetupOtherPlayer", Int(me.id), a[0]);
 				break;
 			case "NewlySpawnedPlayer":
@@ -299,7 +302,8 @@ namespace VillageServer {
 			}
 		}
 
-		// A player enters the village: it gets its id once it knows the village as it is
+		// A player enters the village: it gets its id once it knows the village as it is (the others as far as they have
+		// shown themselves; what they show later comes as it comes)
 		void Spawn(Connection from, JsonNode avatar, int wanted) {
 			if (from.villager != null) return;
 			int id = wanted >= 0 && wanted < PlayerLimit && Find(wanted) == null ? wanted : Enumerable.Range(0, PlayerLimit).First(i => Find(i) == null);
@@ -310,10 +314,12 @@ namespace VillageServer {
 			v.avatar = avatar.DeepClone();
 			v.sex = 0;
 			v.mood = -1;
+			v.houseWorks = v.avatarShown = false;
 			from.villager = v;
 			Keep("join", new JsonObject { ["playerId"] = id, ["player"] = from.index, ["back"] = id == wanted });
 			foreach (Villager o in Present(v)) {
-				Rpc(from, "ActivateOtherHouse", Int(o.id));
+				if (o.houseWorks) Rpc(from, "ActivateOtherHouse", Int(o.id));
+				if (!o.avatarShown) continue;
 				Rpc(from, "SetupOtherPlayer", Int(o.id), o.avatar);
 				if (o.sex != 0) Rpc(from, "ReceiveSex", Int(o.id), Int(o.sex));
 				if (o.mood >= 0) Rpc(from, "ReceiveMood", Int(o.id), Int(o.mood));

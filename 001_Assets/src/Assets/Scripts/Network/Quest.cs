@@ -115,8 +115,10 @@ public class Quest : MonoBehaviour {
 	{
 		questCounter = questSaveElement.questCounter;
 		_activeQuestContainers = new List<QuestContainer>(questSaveElement.quests);
+		// the first saved quest is set up again as the active one
+		_activeQuestContainers.RemoveAt(0);
 
-		CommonQuestSetup(activeQuestContainers[0].questConditions, activeQuestContainers[0].questTitle, activeQuestContainers[0].questDescription);
+		CommonQuestSetup(questSaveElement.quests[0].questConditions, questSaveElement.quests[0].questTitle, questSaveElement.quests[0].questDescription);
 	}
 
 	private void CommonQuestSetup(List<QuestRequirement> requirements, string questTitle, string questDescription)
@@ -576,8 +578,8 @@ public class QuestContainer
 	{
 		get; set;
 	}
-	public string questTitle;
-	public string questDescription;
+	public string questTitle = string.Empty;
+	public string questDescription = string.Empty;
 	
 	public List<QuestRequirement> questConditions;
 	public bool questComplete
