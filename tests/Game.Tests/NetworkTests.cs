@@ -106,7 +106,7 @@ namespace Game.Tests {
 			// B sees A: its house works, its avatar has A's view, both are in the list of players
 			Assert.Equal(1, bo.Expect("ActivateOtherHouse").Int(0));
 			JsonArray setup = bo.Expect("SetupOtherPlayer");
-			Assert.Equal(anna.networkView.viewID.ToString(), "NetworkViewID " + (int)setup[1]["view"]);
+			Assert.Equal("NetworkViewID " + (int)setup[1]["view"], anna.networkView.viewID.ToString());
 			Assert.Contains("\"nonLocalizedName\":\"Carpenter\"", bo.Expect("ReceivePlayers").Str(0));
 			// B walks: A sees its avatar move
 			bo.Move(new Vector3(2, 0, 8));
