@@ -9,15 +9,13 @@ namespace Host {
 	/// The player is the blacksmith (player 0) at its house; the four houses stand around it with their produce objects,
 	/// each role's resources lie by its house (an ore rock and a tree within the blacksmith's reach, one ore rock out of
 	/// it), the rumour board stands by the blacksmith's house, and two energy fruits lie about, one just in front of
-	/// the player. Village: the same village for a game joined through the lobby, where the players come from the
-	/// network (NetworkManager makes them from the prefab Village/Player, each with its own camera). VillageLobby: the
-	/// lobby of the village games, which the Hub's village door opens.
+	/// the player. Village: the same village for a game joined through the lobby (the Hub's village door), where the
+	/// players come from the network (NetworkManager makes them from the prefab Village/Player, each with its camera).
 	/// </summary>
 	public static partial class Scenes {
 		static partial void VillageScenes(List<KeyValuePair<string, Action>> scenes) {
 			scenes.Add(new KeyValuePair<string, Action>("VillageTest", VillageTest));
 			scenes.Add(new KeyValuePair<string, Action>("Village", Village));
-			scenes.Add(new KeyValuePair<string, Action>("VillageLobby", VillageLobby));
 		}
 
 		/// <summary>Each role's quests, in order: the items each quest asks for. Their title and description keys are
@@ -45,12 +43,6 @@ namespace Host {
 		static void Village() {
 			CameraRig().tag = "Untagged";
 			VillageGrounds();
-		}
-
-		/// <summary>Until the Hub's village door opens it (the Hub's Start does), the lobby stands alone.</summary>
-		static void VillageLobby() {
-			CameraRig();
-			NetworkManager.get.ShowNetworkManagerGui();
 		}
 
 		static void VillageGrounds() {

@@ -164,6 +164,7 @@ namespace UnityEngine.Internal {
 			DestroyDue();
 			foreach (Camera cam in Camera.allCameras) foreach (Behaviour b in cam.gameObject.Behaviours(false)) if (b.isActiveAndEnabled) Send(b, "OnPostRender");
 			GUI.RunPasses(Running().Where(b => FindMethod(b.GetType(), "OnGUI", 0) != null).ToList());
+			DestroyDue(); // what OnGUI destroyed is gone at the end of the frame too, before a level loads
 			if (pendingLoad != null) DoLoad();
 			Input.EndFrame();
 		}

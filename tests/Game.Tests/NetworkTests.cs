@@ -13,7 +13,7 @@ using Xunit;
 namespace Game.Tests {
 	/// <summary>
 	/// The village over the network: the village server stand-in runs in the test; this process's game joins through
-	/// the lobby (player A), and a scripted program speaking the server's protocol is the other player (B). One test a
+	/// the Hub's lobby (player A), and a scripted program speaking the server's protocol is the other player (B). One test a
 	/// job, then the rules the server keeps.
 	/// </summary>
 	public class NetworkTests : GameTest {
@@ -50,7 +50,7 @@ namespace Game.Tests {
 		}
 
 		void Join() {
-			Start("VillageLobby", "anna");
+			Start("Hub", "anna");
 			Assert.Equal("", Do("frames 2", "click Test village"));
 			Until(() => anna != null && anna.doneSettingUpPlayer);
 		}
@@ -90,7 +90,7 @@ namespace Game.Tests {
 		public void JoiningFromTheLobbyGivesEachPlayerAHouseAndShowsTheOthersAvatars() {
 			bo = new OtherPlayer(server.Port, "Blacksmith");
 			Assert.Equal(0, bo.id);
-			Start("VillageLobby", "anna");
+			Start("Hub", "anna");
 			Do("frames 2");
 			Assert.Contains("[Button] \"Test village\"", Screen);
 			Assert.Contains("[Label] \"1/4\"", Screen);
@@ -307,7 +307,6 @@ namespace Game.Tests {
 			Do("clickat 1005 730", "frames 2");
 			Assert.Equal("Hub", Application.loadedLevelName);
 			// the lowest id is free, but A comes back to its own house with its things
-			NetworkManager.get.ShowNetworkManagerGui();
 			Assert.Equal("", Do("frames 2", "click Test village"));
 
 			Until(() => anna != null && anna.doneSettingUpPlayer);
@@ -327,7 +326,7 @@ namespace Game.Tests {
 		[Fact]
 		public void AFullGameCanNotBeJoined() {
 			OtherPlayer[] others = Enumerable.Range(0, 4).Select(i => new OtherPlayer(server.Port, null)).ToArray();
-			Start("VillageLobby", "anna");
+			Start("Hub", "anna");
 			Do("frames 2");
 			Assert.Contains("[Button] \"Test village\" style=button  at 472 529  (disabled)", Screen);
 			Assert.Equal(NetworkConnectionError.ConnectionFailed, Network.Connect("127.0.0.1", server.Port));

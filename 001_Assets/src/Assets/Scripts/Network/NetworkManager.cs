@@ -107,8 +107,10 @@ public class NetworkManager : MonoBehaviour
 	}
 
 	#region lobby window
+	// The Hub's doors to other games turn the network off; its village door opens the lobby and turns it on
 	public void ShowNetworkManagerGui()
 	{
+		enabled = true;
 		if (networkManagerGuiBlock == null)
 		{
 			networkManagerGuiBlock = GUIController.get.ShowBlock(DrawNetworkManagerGui);
