@@ -45,8 +45,9 @@ namespace UnityEngine.Internal {
 			AudioListener.volume = 1; Random.seed = 0;
 		}
 
+		// The game's worker threads log too
 		internal static void Write(string line) {
-			Log.Add(line);
+			lock (Log) Log.Add(line);
 			if (Echo) Console.WriteLine(line);
 		}
 

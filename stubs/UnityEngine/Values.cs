@@ -202,11 +202,12 @@ namespace UnityEngine {
 	// Seedable: runs repeat. The host sets the seed at start.
 	public static class Random {
 		static System.Random rng = new System.Random(0);
+		static readonly object gate = new object();
 		static int seedValue;
-		public static int seed { get { return seedValue; } set { seedValue = value; rng = new System.Random(value); } }
-		public static float value { get { return (float)rng.NextDouble(); } }
-		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
+		public static int seed { get { return seedValue; } set { lock (gate) { seedValue = value; rng = new System.Random(value); } } }
+		public static float value { get { lock (gate) return (float)rng.NextDouble(); } }
+		public static float Range(float min, float max) { lock (gate) return min + (float)rng.NextDouble() * (max - min); }
+		public static int Range(int min, int max) { lock (gate) return max <= min ? min : rng.Next(min, max); }
 		public static Vector3 insideUnitSphere {
 			get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; }
 		}
