@@ -10,16 +10,10 @@ using UnityEngine.Internal;
 namespace UnityEngine {
 	public class Texture : Object {
 		public int width = 64, height = 64;
-		public FilterMode filterMode;
-		public TextureWrapMode wrapMode;
 	}
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 	public class Texture2D : Texture {
 		public Texture2D() { }
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public void SetPixel(int x, int y, Color c) { }
-		public Color GetPixel(int x, int y) { return Color.clear; }
 		public void Apply() { }
 	}
 	public class RenderTexture : Texture {
@@ -47,17 +41,12 @@ namespace UnityEngine {
 		public bool HasProperty(string property) { return property == "_Color" || property == "_MainTex" || properties.ContainsKey(property); }
 		public Color GetColor(string property) { object v; return property == "_Color" ? color : properties.TryGetValue(property, out v) ? (Color)v : Color.clear; }
 		public void SetColor(string property, Color c) { if (property == "_Color") color = c; else properties[property] = c; }
-		public Texture GetTexture(string property) { object v; return property == "_MainTex" ? mainTexture : properties.TryGetValue(property, out v) ? (Texture)v : null; }
-		public void SetTexture(string property, Texture t) { if (property == "_MainTex") mainTexture = t; else properties[property] = t; }
 		public void SetTextureOffset(string property, Vector2 offset) { if (property == "_MainTex") mainTextureOffset = offset; else properties[property + "_ST_offset"] = offset; }
 		public void SetTextureScale(string property, Vector2 scale) { if (property == "_MainTex") mainTextureScale = scale; else properties[property + "_ST_scale"] = scale; }
-		public void SetFloat(string property, float f) { properties[property] = f; }
 		public bool SetPass(int pass) { return true; }
 	}
 	public class Mesh : Object {
 		public Vector3[] vertices = new Vector3[0];
-		public Vector3[] normals = new Vector3[0];
-		public Vector2[] uv = new Vector2[0];
 		int[][] subMeshes = { new int[0] };
 		public int subMeshCount { get { return subMeshes.Length; } set { Array.Resize(ref subMeshes, value); for (int i = 0; i < value; i++) if (subMeshes[i] == null) subMeshes[i] = new int[0]; } }
 		public int[] triangles { get { return subMeshes.SelectMany(s => s).ToArray(); } set { subMeshes = new[] { value ?? new int[0] }; } }
@@ -71,8 +60,6 @@ namespace UnityEngine {
 				return b;
 			}
 		}
-		public void RecalculateBounds() { }
-		public void RecalculateNormals() { }
 		public void Clear() { vertices = new Vector3[0]; subMeshes = new[] { new int[0] }; }
 	}
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
@@ -90,8 +77,6 @@ namespace UnityEngine {
 				return !destroyed;
 			}
 		}
-		public int samples { get { return (int)(length * frequency); } }
-		public int frequency = 44100, channels = 1;
 	}
 
 	public static class Resources {
@@ -180,6 +165,5 @@ namespace UnityEngine {
 		}
 
 		public static void UnloadUnusedAssets() { }
-		public static void UnloadAsset(Object asset) { }
 	}
 }

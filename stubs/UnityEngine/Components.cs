@@ -8,31 +8,25 @@ using UnityEngine.Internal;
 
 namespace UnityEngine {
 	public class Renderer : Component {
-		public bool enabled = true, castShadows = true, receiveShadows = true;
+		public bool enabled = true;
 		public Material[] sharedMaterials = { new Material((Shader)null) };
 		public Material sharedMaterial { get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; } set { sharedMaterials = new[] { value }; } }
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
 	public class LineRenderer : Renderer {
 		public Vector3[] positions = new Vector3[0];
-		public bool useWorldSpace = true;
 		public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public void SetWidth(float start, float end) { }
-		public void SetColors(Color start, Color end) { }
 	}
 	public class ParticleSystem : Component {
 		public Color startColor = Color.white;
 		public bool isPlaying, loop = true;
-		public float startSize = 1, startSpeed = 1, duration = 5;
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Emit(int count) { }
 	}
 	public class MeshFilter : Component {
 		public Mesh sharedMesh;
@@ -42,17 +36,11 @@ namespace UnityEngine {
 		public string text = string.Empty;
 		public Color color = Color.white;
 		public int fontSize;
-		public float characterSize = 1;
 		public Font font;
-		public TextAnchor anchor;
 	}
 	public class Light : Behaviour {
 		public Color color = Color.white;
 		public float intensity = 1, range = 10, spotAngle = 30;
-	}
-	public class Rigidbody : Component {
-		public bool isKinematic, useGravity = true;
-		public Vector3 velocity;
 	}
 
 	// --------------------------------------------------------------- colliders
@@ -132,7 +120,6 @@ namespace UnityEngine {
 	}
 	public class MeshCollider : Collider {
 		public Mesh sharedMesh;
-		public bool convex;
 		public override Bounds bounds { get { return sharedMesh == null ? base.bounds : WorldBounds(sharedMesh.bounds); } }
 		// The nearest triangle the ray crosses, from either side.
 		internal override bool LocalHit(Ray ray, out Vector3 point, out Vector3 normal, out int triangle) {
@@ -159,11 +146,6 @@ namespace UnityEngine {
 			point = ray.GetPoint(best);
 			return true;
 		}
-	}
-	public class CharacterController : Collider {
-		public float radius = 0.5f, height = 2;
-		public Vector3 center;
-		public override Bounds bounds { get { return WorldBounds(new Bounds(center, new Vector3(radius * 2, height, radius * 2))); } }
 	}
 
 	public static class Physics {
@@ -247,15 +229,11 @@ namespace UnityEngine {
 
 	// --------------------------------------------------------------- camera
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 	public class Camera : Behaviour {
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, orthographicSize = 5, depth;
+		public float fieldOfView = 60, farClipPlane = 1000, orthographicSize = 5, depth;
 		public bool orthographic;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public int cullingMask = -1;
-		public RenderTexture targetTexture;
 		float aspectValue = -1;
 
 		public static Camera main { get { return allCameras.FirstOrDefault(c => c.tag == "MainCamera"); } }
@@ -277,11 +255,6 @@ namespace UnityEngine {
 			if (Mathf.Abs(halfH) < 1e-6f) halfH = halfW = 1e-6f;
 			return new Vector3(px.x + (local.x / halfW + 1) / 2 * px.width, px.y + (local.y / halfH + 1) / 2 * px.height, local.z);
 		}
-		public Vector3 WorldToViewportPoint(Vector3 p) {
-			Vector3 s = WorldToScreenPoint(p);
-			Rect px = pixelRect;
-			return new Vector3((s.x - px.x) / px.width, (s.y - px.y) / px.height, s.z);
-		}
 		public Ray ScreenPointToRay(Vector3 screen) {
 			Rect px = pixelRect;
 			float nx = (screen.x - px.x) / px.width * 2 - 1, ny = (screen.y - px.y) / px.height * 2 - 1;
@@ -292,8 +265,6 @@ namespace UnityEngine {
 			float t = Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);
 			return new Ray(transform.position, transform.rotation * new Vector3(nx * t * aspect, ny * t, 1));
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 screen) { return ScreenPointToRay(screen).GetPoint(screen.z); }
-		public Ray ViewportPointToRay(Vector3 v) { Rect px = pixelRect; return ScreenPointToRay(new Vector3(px.x + v.x * px.width, px.y + v.y * px.height, 0)); }
 	}
 
 	public static class Gizmos {
@@ -301,23 +272,17 @@ namespace UnityEngine {
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static void DrawLine(Vector3 a, Vector3 b) { }
 		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawIcon(Vector3 center, string name) { }
 	}
 
 	public static class GL {
-		public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1;
+		public const int QUADS = 7;
 		public static void Begin(int mode) { }
 		public static void End() { }
 		public static void Color(Color c) { }
 		public static void Vertex3(float x, float y, float z) { }
-		public static void Vertex(Vector3 v) { }
 		public static void PushMatrix() { }
 		public static void PopMatrix() { }
 		public static void LoadIdentity() { }
-		public static void LoadOrtho() { }
 		public static void LoadPixelMatrix() { }
 		public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
 	}
@@ -328,13 +293,10 @@ namespace UnityEngine {
 		public static float volume = 1;
 		public static bool pause;
 	}
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
-		public float volume = 1, pitch = 1, panLevel = 1, pan, minDistance = 1, maxDistance = 500;
-		public bool loop, mute, playOnAwake = true, ignoreListenerVolume, bypassEffects;
-		public int priority = 128;
-		public AudioRolloffMode rolloffMode;
+		public float volume = 1, panLevel = 1;
+		public bool loop, mute, playOnAwake = true;
 		float startedAt = -1, pausedAt = -1;
 		/// <summary>Playing from the time it started until its clip's length has passed (or for ever when looping).</summary>
 		public bool isPlaying {
@@ -356,7 +318,6 @@ namespace UnityEngine {
 		public void UnPause() { if (pausedAt >= 0) { startedAt += Time.time - pausedAt; pausedAt = -1; } }
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Debug.Log("[audio] " + name + " plays " + c.name); }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
 	}
 
 	public class AnimationState {
@@ -369,7 +330,6 @@ namespace UnityEngine {
 	public enum PlayMode { StopSameLayer, StopAll }
 	public class Animation : Behaviour, IEnumerable<AnimationState> {
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 		public List<AnimationClip> clips = new List<AnimationClip>();
 		string playing;

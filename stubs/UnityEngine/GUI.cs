@@ -24,7 +24,6 @@ namespace UnityEngine {
 		public KeyCode keyCode;
 		public char character;
 		public bool shift, control, alt, command;
-		public int clickCount = 1;
 		public Vector2 delta;
 		internal Vector2 screenMouse;	// GUI space of the screen (y down)
 		internal string clickName;		// set when the host clicked a control by its name
@@ -32,8 +31,6 @@ namespace UnityEngine {
 		public Event() { }
 		public Event(Event other) { type = other.type; button = other.button; keyCode = other.keyCode; screenMouse = other.screenMouse; clickName = other.clickName; }
 		public Vector2 mousePosition { get { return GUI.ToLocal(screenMouse); } set { screenMouse = GUI.ToScreen(value); } }
-		public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
-		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
 		public void Use() { type = EventType.Used; }
 	}
 
@@ -88,7 +85,6 @@ namespace UnityEngine {
 		public static implicit operator GUIStyle(string name) { return GUI.skin.GetStyle(name); }
 		float CharWidth { get { return (fontSize > 0 ? fontSize : 13) * 0.6f; } }
 		float LineHeight { get { return (fontSize > 0 ? fontSize : 13) + 3; } }
-		public float lineHeight { get { return LineHeight; } }
 		public Vector2 CalcSize(GUIContent content) {
 			string[] lines = (content.text ?? string.Empty).Split('\n');
 			float w = lines.Max(l => l.Length) * CharWidth, h = lines.Length * LineHeight;
@@ -108,9 +104,7 @@ namespace UnityEngine {
 	}
 
 	public sealed class GUISettings {
-		public Color cursorColor = Color.white, selectionColor = Color.cyan;
-		public bool doubleClickSelectsWord = true, tripleClickSelectsLine = true;
-		public float cursorFlashSpeed = -1;
+		public Color cursorColor = Color.white;
 	}
 
 	public class GUISkin : ScriptableObject {
@@ -128,7 +122,6 @@ namespace UnityEngine {
 				if (s != null && string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase)) return s;
 			return new GUIStyle { name = styleName };
 		}
-		public GUIStyle FindStyle(string styleName) { return GetStyle(styleName); }
 	}
 
 	public sealed class GUILayoutOption {
@@ -137,7 +130,6 @@ namespace UnityEngine {
 	}
 
 	public static class GUIUtility {
-		public static int hotControl, keyboardControl;
 		public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot) {
 			GUI.matrix = Matrix4x4.TRS(pivot, Quaternion.identity, Vector3.one) * Matrix4x4.Scale(new Vector3(scale.x, scale.y, 1))
 				* Matrix4x4.TRS(-pivot, Quaternion.identity, Vector3.one) * GUI.matrix;
@@ -146,8 +138,6 @@ namespace UnityEngine {
 			GUI.matrix = Matrix4x4.TRS(pivot, Quaternion.identity, Vector3.one) * Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0, 0, angle), Vector3.one)
 				* Matrix4x4.TRS(-pivot, Quaternion.identity, Vector3.one) * GUI.matrix;
 		}
-		public static Vector2 GUIToScreenPoint(Vector2 p) { return GUI.ToScreen(p); }
-		public static Vector2 ScreenToGUIPoint(Vector2 p) { return GUI.ToLocal(p); }
 	}
 
 	/// <summary>One control drawn on the last frame: what the host prints as the screen and clicks by name.</summary>
@@ -330,7 +320,6 @@ namespace UnityEngine {
 			Record("Button", r, c, style);
 			return Clicked(r, c, style, true);
 		}
-		public static bool RepeatButton(Rect r, string text, GUIStyle style) { return Button(r, text, style); }
 
 		public static bool Toggle(Rect r, bool value, string text) { return Toggle(r, value, C(text), skin.toggle); }
 		public static bool Toggle(Rect r, bool value, string text, GUIStyle style) { return Toggle(r, value, C(text), style); }
@@ -407,10 +396,6 @@ namespace UnityEngine {
 		public static Rect Window(int id, Rect r, WindowFunction func, string title) { return GUILayout.Window(id, r, func, title); }
 		public static void FocusWindow(int id) { }
 		public static void BringWindowToFront(int id) { }
-		public static void DragWindow() { }
-		public static void DragWindow(Rect r) { }
-		public static void FocusControl(string name) { }
-		public static void SetNextControlName(string name) { }
 	}
 
 	// A plain layout: controls stack in rows or columns at their natural size, which is all the game's layouts need.
@@ -445,12 +430,6 @@ namespace UnityEngine {
 
 		public static GUILayoutOption Width(float w) { return new GUILayoutOption { kind = "width", value = w }; }
 		public static GUILayoutOption Height(float h) { return new GUILayoutOption { kind = "height", value = h }; }
-		public static GUILayoutOption MinWidth(float w) { return new GUILayoutOption { kind = "minwidth", value = w }; }
-		public static GUILayoutOption MinHeight(float h) { return new GUILayoutOption { kind = "minheight", value = h }; }
-		public static GUILayoutOption MaxWidth(float w) { return new GUILayoutOption { kind = "maxwidth", value = w }; }
-		public static GUILayoutOption MaxHeight(float h) { return new GUILayoutOption { kind = "maxheight", value = h }; }
-		public static GUILayoutOption ExpandWidth(bool e) { return new GUILayoutOption { kind = "expandwidth", value = e ? 1 : 0 }; }
-		public static GUILayoutOption ExpandHeight(bool e) { return new GUILayoutOption { kind = "expandheight", value = e ? 1 : 0 }; }
 
 		public static void Label(string text, params GUILayoutOption[] o) { Label(new GUIContent(text), GUI.skin.label, o); }
 		public static void Label(Texture image, params GUILayoutOption[] o) { Label(new GUIContent(image), GUI.skin.label, o); }

@@ -26,7 +26,6 @@ namespace UnityEngine {
 
 	public struct NetworkViewID {
 		internal int id, owner;
-		public static NetworkViewID unassigned { get { return new NetworkViewID(); } }
 		public bool isMine { get { return owner == Network.player.index; } }
 		public static bool operator ==(NetworkViewID a, NetworkViewID b) { return a.id == b.id; }
 		public static bool operator !=(NetworkViewID a, NetworkViewID b) { return a.id != b.id; }
@@ -52,14 +51,13 @@ namespace UnityEngine {
 	}
 
 	public class BitStream {
-		public bool isWriting, isReading;
+		public bool isWriting;
 	}
 
 	public sealed class HostData {
-		public string gameType = string.Empty, gameName = string.Empty, comment = string.Empty, guid = string.Empty;
+		public string gameType = string.Empty, gameName = string.Empty, comment = string.Empty;
 		public string[] ip = new string[0];
 		public int port, connectedPlayers, playerLimit;
-		public bool useNat, passwordProtected;
 	}
 
 	public class NetworkView : Behaviour {
@@ -117,7 +115,6 @@ namespace UnityEngine {
 		public static NetworkPeerType peerType { get { return connected ? NetworkPeerType.Client : NetworkPeerType.Disconnected; } }
 		public static NetworkPlayer player { get { return self; } }
 		public static NetworkPlayer[] connections { get { return connected ? new[] { new NetworkPlayer() } : new NetworkPlayer[0]; } }
-		public static float sendRate = 15;
 		public static bool isMessageQueueRunning = true;
 
 		// Views made with a scene or a prefab share their ID in every process; views allocated at run time are numbered by player.
@@ -287,6 +284,5 @@ namespace UnityEngine {
 			else Engine.Defer(() => Engine.SendToAll("OnFailedToConnectToMasterServer", NetworkConnectionError.ConnectionFailed));
 		}
 		public static HostData[] PollHostList() { return hosts; }
-		public static void ClearHostList() { hosts = new HostData[0]; }
 	}
 }

@@ -256,7 +256,6 @@ namespace UnityEngine {
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class Coroutine : YieldInstruction {
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;

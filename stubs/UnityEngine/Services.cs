@@ -16,28 +16,22 @@ namespace UnityEngine {
 		/// <summary>The one platform the stand-in reports (see the README): the web player, where the game's stats logging posts.</summary>
 		public static RuntimePlatform platform = RuntimePlatform.WindowsWebPlayer;
 		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor; } }
-		public static bool isWebPlayer { get { return platform == RuntimePlatform.WindowsWebPlayer || platform == RuntimePlatform.OSXWebPlayer; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool runInBackground;
-		public static int targetFrameRate = -1;
 		public static string dataPath { get { return Directory.GetCurrentDirectory(); } }
-		public static string persistentDataPath { get { return Directory.GetCurrentDirectory(); } }
 		public static int loadedLevel { get { return Engine.LoadedLevel; } }
 		public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
 		public static int levelCount { get { return Engine.Scenes.Count; } }
-		public static bool isLoadingLevel { get { return false; } }
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 		public static void LoadLevel(int index) { Engine.RequestLoad(index); }
 		public static void Quit() { Engine.Quit(); }
 		// The web page around the web player: what the game asks of it is written to the log.
 		public static void ExternalEval(string script) { Debug.Log("[page] eval: " + script); }
 		public static void ExternalCall(string function, params object[] args) { Debug.Log("[page] call: " + function + "(" + string.Join(", ", args) + ")"); }
-		public static void OpenURL(string url) { Debug.Log("[page] open: " + url); }
 	}
 
 	public static class Screen {
 		public static int width = 1024, height = 768;
-		public static bool showCursor = true, fullScreen, lockCursor;
+		public static bool showCursor = true, fullScreen;
 		public static Resolution[] resolutions = {
 			new Resolution { width = 800, height = 600, refreshRate = 60 }, new Resolution { width = 1024, height = 768, refreshRate = 60 },
 			new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1280, height = 1024, refreshRate = 60 },
@@ -50,7 +44,7 @@ namespace UnityEngine {
 
 	public static class Time {
 		public static float time, deltaTime, realtimeSinceStartup, unscaledDeltaTime, timeSinceLevelLoad;
-		public static float timeScale = 1, fixedDeltaTime = 0.02f, maximumDeltaTime = 0.333f;
+		public static float timeScale = 1;
 		public static int frameCount;
 		internal static void Advance() {
 			frameCount++;
@@ -86,8 +80,6 @@ namespace UnityEngine {
 
 		public static Vector3 mousePosition { get { return mousePositionValue; } }
 		internal static Vector2 GuiMouse { get { return new Vector2(mousePositionValue.x, Screen.height - mousePositionValue.y); } }
-		public static bool anyKey { get { return keys.Count > 0 || buttons.Any(b => b); } }
-		public static bool anyKeyDown { get { return keysDown.Count > 0 || down.Any(b => b); } }
 
 		public static bool GetMouseButton(int b) { return buttons[b]; }
 		public static bool GetMouseButtonDown(int b) { return down[b]; }
@@ -98,8 +90,6 @@ namespace UnityEngine {
 		public static bool GetKey(string name) { return keys.Contains(KeyFromName(name)); }
 		public static bool GetKeyDown(string name) { return keysDown.Contains(KeyFromName(name)); }
 		public static bool GetKeyUp(string name) { return keysUp.Contains(KeyFromName(name)); }
-		public static bool GetButton(string name) { return false; }
-		public static bool GetButtonDown(string name) { return false; }
 		public static float GetAxis(string name) {
 			switch (name) {
 				case "Mouse X": return (mousePositionValue.x - lastMouse.x) * 0.1f;
@@ -163,7 +153,6 @@ namespace UnityEngine {
 	}
 
 	public static class Debug {
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Engine.Write(Text(message)); }
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Engine.Write("Warning: " + Text(message)); }
@@ -175,9 +164,6 @@ namespace UnityEngine {
 		public static void DrawLine(Vector3 a, Vector3 b) { }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }
-		public static void DrawRay(Vector3 a, Vector3 b) { }
-		public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawRay(Vector3 a, Vector3 b, Color c, float d) { }
 		public static void Break() { }
 		static string Text(object m) { return m == null ? "Null" : m.ToString(); }
 	}
@@ -220,12 +206,9 @@ namespace UnityEngine {
 			string v; float f;
 			return Values.TryGetValue(key, out v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : defaultValue;
 		}
-		public static void SetFloat(string key, float value) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 		public static string GetString(string key) { return GetString(key, string.Empty); }
 		public static string GetString(string key, string defaultValue) { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 

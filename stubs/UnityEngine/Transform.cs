@@ -24,8 +24,6 @@ namespace UnityEngine {
 			}
 		}
 		public Transform root { get { Transform t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 		internal IEnumerable<Transform> AllChildren() {
 			yield return this;
@@ -41,7 +39,6 @@ namespace UnityEngine {
 		}
 		public Transform FindChild(string name) { return Find(name); }
 		public bool IsChildOf(Transform other) { for (Transform t = this; t != null; t = t.parentValue) if (t == other) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in children.ToList()) c.parent = null; }
 
 		public Vector3 position {
 			get { return parentValue == null ? localPosition : parentValue.TransformPoint(localPosition); }
@@ -53,7 +50,6 @@ namespace UnityEngine {
 		}
 		public Vector3 lossyScale { get { return parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
@@ -66,7 +62,6 @@ namespace UnityEngine {
 		}
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate(Vector3 v) { Translate(v, Space.Self); }
 		public void Translate(Vector3 v, Space space) { position += space == Space.Self ? TransformDirection(v) : v; }
@@ -81,11 +76,6 @@ namespace UnityEngine {
 		public void Rotate(Vector3 axis, float angle, Space space) {
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }

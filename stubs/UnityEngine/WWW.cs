@@ -58,8 +58,6 @@ namespace UnityEngine {
 		/// <summary>The answer as a clip named after the URL, ready once the answer is in and destroyed when the request
 		/// failed (its sound is not decoded: nothing is played).</summary>
 		public AudioClip audioClip { get { return clip ?? (clip = new AudioClip { name = url, download = this }); } }
-		public AudioClip GetAudioClip(bool threeD) { return audioClip; }
 		public void Dispose() { }
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
 	}
 }
