@@ -55,6 +55,18 @@ namespace Game.Tests {
 
 		void Next() { Do("frames 30", "click next"); }
 
+		/// <summary>Script 1 up to its first mediation: Anna the hero, Maria the villain, Jonas the victim, Peter the extra.</summary>
+		void CastTheFirstRoundOfScriptOne() {
+			StartPlay("Script 1");
+			Until(() => Casting);
+			Drag(ROLETYPETHEATRE.Hero, Cast("Anna"));
+			Drag(ROLETYPETHEATRE.Villain, Cast("Maria"));
+			Drag(ROLETYPETHEATRE.Victim, Cast("Jonas"));
+			Drag(ROLETYPETHEATRE.Figurant, Cast("Peter"));
+			Next();
+			Until(() => Mediating);
+		}
+
 		/// <summary>Picks an action card, clicks its actors on the stage and uses it.</summary>
 		void Mediate(string action, params Actor[] targets) {
 			Do("click " + action, "frames 30");
@@ -179,14 +191,7 @@ namespace Game.Tests {
 
 		[Fact]
 		public void AnActorPastTheLimitFlipsOutLeavesAndComesBackAfterTheNextPerformance() {
-			StartPlay("Script 1");
-			Until(() => Casting);
-			Drag(ROLETYPETHEATRE.Hero, Cast("Anna"));
-			Drag(ROLETYPETHEATRE.Villain, Cast("Maria"));
-			Drag(ROLETYPETHEATRE.Victim, Cast("Jonas"));
-			Drag(ROLETYPETHEATRE.Figurant, Cast("Peter"));
-			Next();
-			Until(() => Mediating);
+			CastTheFirstRoundOfScriptOne();
 			Mediate("Don't intervene");
 			Until(() => Casting);
 			Assert.Equal(4, Cast("Peter").ConflictLevel);
@@ -202,14 +207,7 @@ namespace Game.Tests {
 
 		[Fact]
 		public void TalkingToAnActorLowersTheConflictByThePersonalityAndGivesAShield() {
-			StartPlay("Script 1");
-			Until(() => Casting);
-			Drag(ROLETYPETHEATRE.Hero, Cast("Anna"));
-			Drag(ROLETYPETHEATRE.Villain, Cast("Maria"));
-			Drag(ROLETYPETHEATRE.Victim, Cast("Jonas"));
-			Drag(ROLETYPETHEATRE.Figurant, Cast("Peter"));
-			Next();
-			Until(() => Mediating);
+			CastTheFirstRoundOfScriptOne();
 			foreach (string card in new[] { "Talk to one actor", "Talk to two actors", "Talk to a group" })
 				Assert.NotNull(Control(c => c.kind == "Button" && c.text == card));
 			Mediate("Talk to one actor", Cast("Peter"));
