@@ -35,6 +35,15 @@ namespace Game.Tests {
 			Assert.Equal("Theater", Application.loadedLevelName);
 			Assert.DoesNotContain("Village games", Screen);
 			Assert.Contains("\"Script 1\"", Screen);
+
+			// the theatre's quit comes back to the Hub, whose lobby opens again, and so does the village door
+			Do("frames 2", "click Theatre/GUI/cancel", "frames 70");
+			Assert.Equal("Hub", Application.loadedLevelName);
+			Assert.Contains("\"Village games\"", Screen);
+			Do("click Cancel", "frames 3");
+			Assert.DoesNotContain("Village games", Screen);
+			Do("clickat " + At("VillageDoor"), "frames 3");
+			Assert.Contains("\"Village games\"", Screen);
 		}
 
 		[Fact]
@@ -62,6 +71,8 @@ namespace Game.Tests {
 			Do("type teacherBadge", "click Accept", "frames 3");
 			Assert.Contains("\"You unlocked the badge: Working Together\"", Screen);
 			Assert.True(PlayerHandler.get.HasAchivementBeenUnlocked(playerAchivement.CreativeThinkingFour));
+			Do("click Back", "mouse " + At("BadgeCreativeThinkingFour"), "frames 2");
+			Assert.Contains("\"Working Together - Unlocked\"", Screen);
 
 			Start("Hub", "Anna");
 			Do("frames 3");

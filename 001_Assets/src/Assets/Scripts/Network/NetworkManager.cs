@@ -128,6 +128,12 @@ public class NetworkManager : MonoBehaviour
 		networkManagerGuiBlock = null;
 	}
 
+	// turned off by a door to another game: the lobby goes, and the village door opens a new one
+	private void OnDisable()
+	{
+		HideNetworkManagerGui();
+	}
+
 	public bool isMouseOverRect
 	{
 		get

@@ -67,10 +67,11 @@ public class PlayerHandler : MonoBehaviour
 		{
 			player.achivements.Add(achivement);
 			SignInService.SaveAchievements(player.playerName, player.achivements.ConvertAll(a => a.ToString()));
+			StartCoroutine("SetBadgesAfterLevelLoad");
 		}
 	}
 
-	// Started by the Hub: once its level has loaded, its badges show the player's achievements
+	// Started by the Hub, and by an unlock: a frame later, its badges show the player's achievements
 	private IEnumerator SetBadgesAfterLevelLoad()
 	{
 		yield return null;
