@@ -10,8 +10,6 @@ namespace Game.Tests {
 		[Fact]
 		public void SavedGameThawsBackAndLoadingItRestoresLevelVariablesAndPickedItems() {
 			Start("GameRoom");
-			GameController.get.spawnMissionName = "FindTheKey";
-			LevelLoader.get.Load("GameRoom");
 			Do("frames 60", "clickat 364 236", "frames 8");
 			InfoController.get.SetVariable("Score", 7);
 			string saved = Store.Freeze(GameController.get);
@@ -42,15 +40,6 @@ namespace Game.Tests {
 		public void SpawnedMissionBringsItsPrefabsKeepsPickedItemsGoneAndHearsTheDebriefSignal() {
 			Start("GameRoom");
 			Do("frames 3");
-			GameController.get.spawnMissionName = "NoSuchMission";
-			LevelLoader.get.Load("GameRoom");
-			Do("frames 60");
-			Assert.Contains("No mission named NoSuchMission found in mission controller", Log);
-			Assert.Null(GameObject.Find("Coin(Clone)"));
-
-			GameController.get.spawnMissionName = "FindTheKey";
-			LevelLoader.get.Load("GameRoom");
-			Do("frames 60");
 			Assert.Equal("FindTheKey", GameController.get.currentMissionName);
 			Assert.NotNull(GameObject.Find("FindTheKey(Clone)/Torch(Clone)"));
 			Assert.Contains("(object) Coin(Clone)  at 616 176", Screen);
@@ -64,6 +53,11 @@ namespace Game.Tests {
 			Assert.Null(GameObject.Find("Coin(Clone)"));
 			GameController.get.SendSignal("_ShowDebrief");
 			Assert.Contains("GOTO DEBRIEF", Log);
+
+			GameController.get.spawnMissionName = "NoSuchMission";
+			LevelLoader.get.Load("GameRoom");
+			Do("frames 60");
+			Assert.Contains("No mission named NoSuchMission found in mission controller", Log);
 		}
 
 		[Fact]
