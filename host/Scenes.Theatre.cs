@@ -102,7 +102,7 @@ namespace Host {
 			actors.maleActorPrefab = (GameObject)Resources.Load("Theatre/Prefabs/MaleActor");
 			actors.femaleActorPrefab = (GameObject)Resources.Load("Theatre/Prefabs/FemaleActor");
 			actors.initialPositions = new List<Vector3> { new Vector3(3, 1.7f, 0), new Vector3(1, 1.7f, 0), new Vector3(-1, 1.7f, 0), new Vector3(-3, 1.7f, 0) };
-			actors.outOfTheatrePos = new Vector3(0, -10, -10);
+			actors.outOfTheatrePos = new Vector3(0, -10, 20);
 			actors._maleActorSkins = new List<SkinContainer>();
 			actors._femaleActorSkins = new List<SkinContainer>();
 			actors._maleActorClothes = new List<ClothesContainer>();

@@ -297,24 +297,25 @@ namespace UnityEngine {
 		public AudioClip clip;
 		public float volume = 1, panLevel = 1;
 		public bool loop, mute, playOnAwake = true;
-		float startedAt = -1, pausedAt = -1;
+		float startedAt, pausedAt = -1;
+		bool playing;
 		/// <summary>Playing from the time it started until its clip's length has passed (or for ever when looping).</summary>
 		public bool isPlaying {
 			get {
-				if (startedAt < 0 || pausedAt >= 0 || clip == null) return false;
-				if (!loop && Time.time - startedAt >= clip.length) startedAt = -1;
-				return startedAt >= 0;
+				if (!playing || pausedAt >= 0 || clip == null) return false;
+				if (!loop && Time.time - startedAt >= clip.length) playing = false;
+				return playing;
 			}
 		}
 		public float time {
-			get { float t = startedAt < 0 ? 0 : (pausedAt >= 0 ? pausedAt : Time.time) - startedAt; return clip == null ? 0 : loop ? Mathf.Repeat(t, clip.length) : t; }
+			get { float t = !playing ? 0 : (pausedAt >= 0 ? pausedAt : Time.time) - startedAt; return clip == null ? 0 : loop ? Mathf.Repeat(t, clip.length) : t; }
 			set { startedAt = Time.time - value; }
 		}
 		/// <summary>Plays from the start, or on from where it was paused.</summary>
-		public void Play() { if (pausedAt >= 0) UnPause(); else startedAt = Time.time; }
+		public void Play() { if (pausedAt >= 0) UnPause(); else { startedAt = Time.time; playing = true; } }
 		public void Play(ulong delay) { Play(); }
-		public void Stop() { startedAt = pausedAt = -1; }
-		public void Pause() { if (startedAt >= 0 && pausedAt < 0) pausedAt = Time.time; }
+		public void Stop() { playing = false; pausedAt = -1; }
+		public void Pause() { if (playing && pausedAt < 0) pausedAt = Time.time; }
 		public void UnPause() { if (pausedAt >= 0) { startedAt += Time.time - pausedAt; pausedAt = -1; } }
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Debug.Log("[audio] " + name + " plays " + c.name); }

@@ -198,7 +198,7 @@ namespace Game.Tests {
 			Drag(ROLETYPETHEATRE.Figurant, Cast("Peter"));
 			PlayUntil(() => Cast("Peter").FlippedOut);
 			Until(() => Mediating);
-			Assert.Equal(new Vector3(0, -10, -10), Cast("Peter").transform.position);
+			Assert.Equal(new Vector3(0, -10, 20), Cast("Peter").transform.position);
 			Assert.Equal(Cast("Peter"), play.Of("FlipOut").Single()[0]);
 			PlayUntil(() => !Cast("Peter").FlippedOut);
 			Assert.Equal(3, Cast("Peter").ConflictLevel);

@@ -88,11 +88,11 @@ public class DataCollectorTheatreWatcher : MonoBehaviour, ITheatreWatcher {
         }
         if (MicroObjectiveHandler.instance.ChosenMediationObjective != null)
         {
-            Log("Role Objective: " + MicroObjectiveHandler.instance.ChosenMediationObjective.objectiveName);
+            Log("Mediation Objective: " + MicroObjectiveHandler.instance.ChosenMediationObjective.objectiveName);
         }
         if (MicroObjectiveHandler.instance.ChosenFinalObjective != null)
         {
-            Log("Role Objective: " + MicroObjectiveHandler.instance.ChosenFinalObjective.objectiveName);
+            Log("Final Objective: " + MicroObjectiveHandler.instance.ChosenFinalObjective.objectiveName);
         }
         Log(string.Empty);
         tw.Flush();

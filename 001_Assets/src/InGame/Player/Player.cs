@@ -991,6 +991,7 @@ public class Player : MonoBehaviour {
 		InGameGUI.get.Init();
 		GameGUI.get.SetupGameGUI(this);
 		GameGUI.get.SetupPopUp();
+		SetPauseMode(true);
 		NetworkManager.get.SendNewlySpawnedPlayerFromClient(playerID, playerName, playerNameNotLocalized, networkView.viewID);
 		
 		moodNameBehavior.SetCamera(Camera.mainCamera.transform);
