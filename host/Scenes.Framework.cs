@@ -12,7 +12,7 @@ namespace Host {
 
 		static void GameRoom() {
 			CameraRig();
-			new GameObject("GameController", typeof(GameController)).GetComponent<GameController>().spawnMissionName = "FindTheKey";
+			new GameObject("GameController").AddComponent<GameController>().spawnMissionName = "FindTheKey";
 			GameObject player = new GameObject("Player", typeof(CapsuleCollider));
 			player.tag = "Player";
 			player.layer = 10;
