@@ -40,7 +40,7 @@ public class Badge : MonoBehaviour
 
 	protected void SetMedalMesh(playerAchivement pa)
 	{
-		Mesh tempMedalMesh = Instantiate(badgeMesh) as Mesh;
+		Mesh tempMedalMesh = badgeMesh;
 		
 		int level = (int)pa;
 		switch((level-1) % 5)
@@ -72,7 +72,7 @@ public class Badge : MonoBehaviour
 		float level = (int)pa;
 		int levelIndex = Mathf.FloorToInt((level-1)/5); //to get the palette level
 		
-		Material tempMedalMaterial = Instantiate(renderer.materials[0]) as Material;
+		Material tempMedalMaterial = renderer.sharedMaterial;
 		switch(levelIndex)
 		{
 		case 0:
@@ -99,7 +99,7 @@ public class Badge : MonoBehaviour
 	
 	protected void SetMedalMaterialInactive()
 	{
-		Material tempMedalMaterial = Instantiate(renderer.materials[0]) as Material;
+		Material tempMedalMaterial = renderer.sharedMaterial;
 		tempMedalMaterial = inactiveMaterial;
 
 		meshRenderer.materials = new Material[]{tempMedalMaterial};
