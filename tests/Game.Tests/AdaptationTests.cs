@@ -182,6 +182,14 @@ namespace Game.Tests {
 			Assert.Equal(80, Evaluator("PerceptualAllUndesired").WeightOfSuggestion(manager, "Tester0"));
 			Assert.Equal(70, Evaluator("CriticalTalkThreeMaster").WeightOfSuggestion(manager, "Tester0"));
 			Assert.Equal(60, Evaluator("CreativeAllMediation").WeightOfSuggestion(manager, "Tester0"));
+			// each undesired role objective done once of the ten times: the badge still proposes the first
+			foreach (string p in new[] { "Collaborative", "Competitive", "Accommodation", "Avoiding" }) PlayerPrefs.SetInt("Tester0RoleObj_" + p + "Undesired", 1);
+			Assert.Equal(RoleObj_CollaborativeUndesired.NAME, Evaluator("PerceptualAllUndesired").GetSuggestion(manager.PlayerModel, "Tester0").objectiveName);
+			// signed out, the badges kept in the player's local file count as won
+			manager.playerDataPath = temp + "/";
+			File.WriteAllText(Path.Combine(temp, "Tester0.txt"), "PerceptualOne\n");
+			manager.LoadCompletedBadges();
+			Assert.Equal(-1, Evaluator("PerceptualAllUndesired").WeightOfSuggestion(manager, "Tester0"));
 
 			// ana has won both role badges of level 1 and the badge of not flipping out
 			SignIn.SignInService.SaveAchievements("ana", new[] { "PerceptualTwo", "EmotionalTwo", "CriticalThinkingFour" });
@@ -192,6 +200,8 @@ namespace Game.Tests {
 			Assert.Equal(new[] { null, "MediationObj_TalkOneAssertive", "FinalObj_ShieldAll" }, Chosen);
 			Until(() => Casting);
 			Assert.Equal(2, GUI.Controls.Count(c => c.image == "Theatre/GUI/objective"));
+			// played without a role objective, a badge still weighs its suggestion
+			Assert.Equal(60, Evaluator("CriticalTalkOneMaster").WeightOfSuggestion(TGM.GetComponent<SuggestionSystemPlayerManager>(), "ana0"));
 		}
 
 		[Fact]
@@ -247,6 +257,8 @@ namespace Game.Tests {
 			new AdaptationHandler(4, RoleObj_AvoidingUndesired.NAME, MediationObj_TalkGroupCooperative.NAME, FinalObj_ShieldAll.NAME);
 			cast = adaptation.GenerateActors(pool.Where(a => a.personality != NPCPERSONALITYTHEATRE.Avoiding).ToList(), Objectives.ChosenRoleObjective, Objectives.ChosenMediationObjective, Objectives.ChosenFinalObjective);
 			Assert.Equal(Objectives.ChosenMediationObjective.objectiveCondition.OrderBy(p => p), cast.Select(a => a.personality).OrderBy(p => p));
+			// talking to an assertive actor asks for a collaborative or a competitive one
+			Assert.Equal(2, Enumerable.Range(0, 20).Select(i => new MediationObj_TalkOneAssertive().objectiveCondition.Single()).Distinct().Count());
 		}
 	}
 }

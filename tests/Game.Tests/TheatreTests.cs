@@ -285,7 +285,7 @@ namespace Game.Tests {
 		}
 
 		[Fact]
-		public void TheMKeyMutesAndUnmutesTheTheatre() {
+		public void TheMKeyMutesAndUnmutesTheTheatreAndTheBKeyUnlocksNoBadge() {
 			StartPlay("Script 1");
 			AudioSource[] sounds = GameObject.Find("TheatreSoundEmitter").GetComponents<AudioSource>();
 			Assert.Equal(5, sounds.Length);
@@ -293,6 +293,8 @@ namespace Game.Tests {
 			Assert.All(sounds, s => Assert.True(s.mute));
 			Do("key M", "frames 1");
 			Assert.All(sounds, s => Assert.False(s.mute));
+			Do("key B", "frames 1");
+			Assert.Empty(TGM.GetComponent<TheatreBadgeHandler>().GetUnlockedAchievements());
 		}
 
 		// ------------------------------------------------------------------ the rules the jobs rest on

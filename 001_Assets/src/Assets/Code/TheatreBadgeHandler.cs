@@ -38,7 +38,7 @@ public class TheatreBadgeHandler : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.B))
+        if (Application.isEditor && Input.GetKeyDown(KeyCode.B))
         {
             playerAchivement newAch = playerAchivement.None;
 

@@ -87,7 +87,7 @@ public class PerceptualAllUndesired : SugestionSystemEventEvaluator
     public override MicroObjective GetSuggestion(SuggestionSystemPlayerModel playerModel, string playerId)
     {
         int targetValue = 0;
-        if (PlayerPrefs.GetInt(playerId + _collabUndesiredId, targetValue) == targetValue)
+        if (PlayerPrefs.GetInt(playerId + _collabUndesiredId, targetValue) < _targetValue)
         {
             foreach (string key in MicroObjectiveHandler.instance.RoleObjectives.Keys)
             {
@@ -97,7 +97,7 @@ public class PerceptualAllUndesired : SugestionSystemEventEvaluator
                 }
             }
         }
-        if (PlayerPrefs.GetInt(playerId + _compUndesiredId, targetValue) == targetValue)
+        if (PlayerPrefs.GetInt(playerId + _compUndesiredId, targetValue) < _targetValue)
         {
             foreach (string key in MicroObjectiveHandler.instance.RoleObjectives.Keys)
             {
@@ -107,7 +107,7 @@ public class PerceptualAllUndesired : SugestionSystemEventEvaluator
                 }
             }
         }
-        if (PlayerPrefs.GetInt(playerId + _accomUndesiredId, targetValue) == targetValue)
+        if (PlayerPrefs.GetInt(playerId + _accomUndesiredId, targetValue) < _targetValue)
         {
             foreach (string key in MicroObjectiveHandler.instance.RoleObjectives.Keys)
             {
@@ -117,7 +117,7 @@ public class PerceptualAllUndesired : SugestionSystemEventEvaluator
                 }
             }
         }
-        if (PlayerPrefs.GetInt(playerId + _avoidUndesiredId, targetValue) == targetValue)
+        if (PlayerPrefs.GetInt(playerId + _avoidUndesiredId, targetValue) < _targetValue)
         {
             foreach (string key in MicroObjectiveHandler.instance.RoleObjectives.Keys)
             {

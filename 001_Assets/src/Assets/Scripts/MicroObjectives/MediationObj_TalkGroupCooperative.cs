@@ -7,7 +7,7 @@ public class MediationObj_TalkGroupCooperative : MicroObjective
 
     public MediationObj_TalkGroupCooperative() : base(NAME, MICROOBJECTIVETYPE.Mediation, 2)
     {
-        int pick = Random.Range(0, 2);
+        int pick = Random.Range(0, 3);
 
         if (pick == 0)
         {

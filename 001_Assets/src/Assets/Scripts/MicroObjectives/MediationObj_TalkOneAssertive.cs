@@ -7,7 +7,7 @@ public class MediationObj_TalkOneAssertive : MicroObjective
 
     public MediationObj_TalkOneAssertive() : base(NAME, MICROOBJECTIVETYPE.Mediation, 2)
     {
-        int pick = Random.Range(0, 1);
+        int pick = Random.Range(0, 2);
 
         if (pick == 0)
         {

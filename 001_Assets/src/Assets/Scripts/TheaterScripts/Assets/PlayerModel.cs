@@ -267,6 +267,7 @@ class PlayerModelRegular : PlayerModel
                 {
                     List<ROLETYPETHEATRE> blankRoleList = new List<ROLETYPETHEATRE>();
                     assignRegularRecursive(actorList, remainingActorList, blankRoleList, remainingActors, numFigurants);
+                    break;
                 }
 
                 for (int a = 0; a < candidateActorList.Count(); a++)

@@ -41,7 +41,8 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 				PlayerPrefs.SetInt(playerName + "" + number + achivement, 1);
 			}
 		} else {
-			TextReader badgePlayerData = File.Exists(playerDataPath) ? File.OpenText(playerDataPath) : null;
+			string playerDataFile = playerDataPath + playerName + number + ".txt";
+			TextReader badgePlayerData = File.Exists(playerDataFile) ? File.OpenText(playerDataFile) : null;
 			
 			if (badgePlayerData != null) {
 				string completedBadgeName = null;
@@ -49,6 +50,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 					Debug.Log("Loading badge " + completedBadgeName + " from local data.");
 					PlayerPrefs.SetInt(playerName + "" + number + completedBadgeName, 1);
 				}
+				badgePlayerData.Close();
 			} 
 		}
 
@@ -302,13 +304,13 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 		if (!gameObject.GetComponent<TheatreAdaptationHandler>().IsUsingAdaptation) {
 			return 0;
 		}
-		if (MicroObjectiveHandler.instance.ChosenRoleObjective.timesAchieved > 0 && eval.TypeOfSuggestion().Equals("RoleObj")) {
+		if (MicroObjectiveHandler.instance.ChosenRoleObjective != null && MicroObjectiveHandler.instance.ChosenRoleObjective.timesAchieved > 0 && eval.TypeOfSuggestion().Equals("RoleObj")) {
 			return 10;
 		}
-		if (MicroObjectiveHandler.instance.ChosenMediationObjective.timesAchieved > 0 && eval.TypeOfSuggestion().Equals("MediationObj")) {
+		if (MicroObjectiveHandler.instance.ChosenMediationObjective != null && MicroObjectiveHandler.instance.ChosenMediationObjective.timesAchieved > 0 && eval.TypeOfSuggestion().Equals("MediationObj")) {
 			return 10;
 		}
-		if (MicroObjectiveHandler.instance.ChosenFinalObjective.timesAchieved > 0 && eval.TypeOfSuggestion().Equals("FinalObj")) {
+		if (MicroObjectiveHandler.instance.ChosenFinalObjective != null && MicroObjectiveHandler.instance.ChosenFinalObjective.timesAchieved > 0 && eval.TypeOfSuggestion().Equals("FinalObj")) {
 			return 10;
 		}
 		return 0;
