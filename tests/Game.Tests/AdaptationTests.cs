@@ -191,7 +191,7 @@ namespace Game.Tests {
 			Do("click Use", "frames 5");
 			Assert.Equal(new[] { null, "MediationObj_TalkOneAssertive", "FinalObj_ShieldAll" }, Chosen);
 			Until(() => Casting);
-			Assert.Equal(2, GUI.Controls.Count(c => c.image == "Theatre/GUI/objective"));
+			Assert.Equal(2, GUI.Controls.Count(c => c.image == "Theatre/GUI/objectiveMediation" || c.image == "Theatre/GUI/objectiveFinal"));
 		}
 
 		[Fact]

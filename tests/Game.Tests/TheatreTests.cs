@@ -190,6 +190,29 @@ namespace Game.Tests {
 		}
 
 		[Fact]
+		public void SwappingAHeldCastCardWithAnotherGivesEachActorTheOthersRoleAndAFreeCardTheActorAlone() {
+			StartPlay("Script 1");
+			Until(() => Casting);
+			Drag(ROLETYPETHEATRE.Hero, Cast("Anna"));
+			Drag(ROLETYPETHEATRE.Villain, Cast("Maria"));
+			TheatreRoleHandler roles = TGM.GetComponent<TheatreRoleHandler>();
+			Func<ROLETYPETHEATRE, RoleContainer> card = r => roles.roleObjects.First(c => c.roleType == r);
+			Action<ROLETYPETHEATRE> hold = r => Do(string.Format("mouse {0} {1}", card(r).roleAssignedPos.x + 5, 768 - card(r).roleAssignedPos.y - 5), "down");
+			hold(ROLETYPETHEATRE.Hero);
+			roles.SwapRoles(card(ROLETYPETHEATRE.Villain));
+			Assert.Same(Cast("Maria"), card(ROLETYPETHEATRE.Hero).selectedActor);
+			Assert.Same(card(ROLETYPETHEATRE.Hero), Cast("Maria").TemporaryAssignedRole);
+			Assert.Same(Cast("Anna"), card(ROLETYPETHEATRE.Villain).selectedActor);
+			Assert.Same(card(ROLETYPETHEATRE.Villain), Cast("Anna").TemporaryAssignedRole);
+			Do("up");
+			hold(ROLETYPETHEATRE.Villain);
+			roles.SwapRoles(card(ROLETYPETHEATRE.Victim));
+			Assert.False(card(ROLETYPETHEATRE.Villain).hasBeenAssigned);
+			Assert.Same(Cast("Anna"), card(ROLETYPETHEATRE.Victim).selectedActor);
+			Assert.Same(card(ROLETYPETHEATRE.Victim), Cast("Anna").TemporaryAssignedRole);
+		}
+
+		[Fact]
 		public void AnActorPastTheLimitFlipsOutLeavesAndComesBackAfterTheNextPerformance() {
 			CastTheFirstRoundOfScriptOne();
 			Mediate("Don't intervene");
@@ -351,6 +374,8 @@ namespace Game.Tests {
 			refused(File.ReadAllText("data/theatre/theatre-script1.xml").Replace("Avoiding", "Shy"));
 			refused(File.ReadAllText("data/theatre/theatre-script1.xml").Replace("actorPosition=\"3\"", "actorPosition=\"7\""));
 			refused("<Config><Actors /></Config>");
+			foreach (string part in new[] { "ExternalEvents", "RolesForAssignment" })
+				refused(System.Text.RegularExpressions.Regex.Replace(File.ReadAllText("data/theatre/theatre-script1.xml"), "<" + part + ">.*</" + part + ">", "", System.Text.RegularExpressions.RegexOptions.Singleline));
 			Assert.Equal("Lena", script.Actors[0].name);
 		}
 
@@ -384,6 +409,12 @@ namespace Game.Tests {
 			Assert.Equal(MICROOBJECTIVESTATE.Pending, dontIntervene.objectiveAchieved);
 			Assert.Equal(0, dontIntervene.timesAchieved);
 			Assert.Null(objectives.ChosenRoleObjective);
+
+			TheatreAdaptationHandler adaptation = TGM.GetComponent<TheatreAdaptationHandler>();
+			adaptation.SetupAdaptation(string.Empty, MediationObj_DontInterveneAll.NAME, FinalObj_ShieldAll.NAME);
+			adaptation.SetupAdaptation(string.Empty, MediationObj_DontInterveneAll.NAME, FinalObj_ShieldAll.NAME);
+			objectives.CheckMediationObjective(twoSolved);
+			Assert.Equal(3, adaptation.GetObjectivesAchievedPoints());
 		}
 
 		[Fact]
@@ -403,6 +434,16 @@ namespace Game.Tests {
 			Assert.Empty(peter.PerformAssignment(round));
 			Assert.Equal(3, peter.ConflictLevel);
 			Assert.True(peter.HappyWithRole);
+		}
+
+		[Fact]
+		public void AnActorSentAcrossTheStageWalksStraightThere() {
+			Actor anna = Make("Anna", NPCPERSONALITYTHEATRE.Collaborative, 0, 0, ROLETYPETHEATRE.Hero);
+			anna.ResetAnimations();
+			Vector3 to = anna.transform.position + new Vector3(2, 0, 0);
+			anna.GetComponent<TheatreAnimationManager>().WalkTo(to);
+			Do("frames 60");
+			Assert.Equal(to, anna.transform.position);
 		}
 
 		[Fact]

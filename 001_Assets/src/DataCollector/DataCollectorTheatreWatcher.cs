@@ -248,6 +248,7 @@ public class DataCollectorTheatreWatcher : MonoBehaviour, ITheatreWatcher {
         Log("Game ends.");
         tw.Flush();
         tw.Close();
+        tw = null;
     }
 
     public void ExternalEventTo(Actor actor)

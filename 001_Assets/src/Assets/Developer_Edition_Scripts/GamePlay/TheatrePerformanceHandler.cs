@@ -592,7 +592,7 @@ public class TheatrePerformanceHandler : MonoBehaviour {
 		
 		//window
 		guiGameDoneRect = new Rect((Screen.width-guiGameDoneRectOffset.width)/2, guiGameDoneRectOffset.y, guiGameDoneRectOffset.width,
-		                                             guiGameDoneOkRect.y + guiGameDoneRect.height + 100);
+		                                             guiGameDoneOkRect.y + guiGameDoneOkRect.height + 100);
 		
 		showGameDone = true;
 		

@@ -202,12 +202,16 @@ public class TheatreRoleHandler : MonoBehaviour {
 		Actor actB = otherRC.selectedActor;
 		if(actA != null) {
 			if(actB != null) {
+				actB.TemporaryAssignRole(selectedRC);
 				SetRoleContainer(selectedRC, actB);
+				actA.TemporaryAssignRole(otherRC);
 				SetRoleContainer(otherRC, actA);
 			} else {
+				actA.TemporaryAssignRole(otherRC);
 				SetRoleContainer(otherRC, actA);
 			}
 		} else if(actB != null) {
+			actB.TemporaryAssignRole(selectedRC);
 			SetRoleContainer(selectedRC, actB);
 		}
 	}

@@ -78,6 +78,7 @@ public class TheatreAdaptationHandler : MonoBehaviour, ExternalEventsGenerator, 
     int totalPoints = _starsGoals[_starsGoals.Count - 1] - _starsGoals[_starsGoals.Count - 2];
     _microObjectives.Clear();
     _microObjectivesPending.Clear();
+    _microObjectivesPoints.Clear();
 
     _adaptationHandler = new AdaptationHandler(this.GetComponent<TheatreActorHandler>().numberOfActorsRequiredForGame,
                                                roleObjective, 
@@ -283,7 +284,8 @@ public class TheatreAdaptationHandler : MonoBehaviour, ExternalEventsGenerator, 
     
     for (int i = 0, c = _microObjectives.Count; i < c; i++) {
       Vector2 mpos = new Vector2(mousePos.x - guiObjectivesRect.x, mousePos.y - guiObjectivesRect.y);
-      GUI.BeginGroup(guiObjectivesRects[i], guiRoleObjectiveTexture);
+      GUI.BeginGroup(guiObjectivesRects[i], _microObjectives[i].objectiveType == MICROOBJECTIVETYPE.Role ? guiRoleObjectiveTexture :
+                     _microObjectives[i].objectiveType == MICROOBJECTIVETYPE.Mediation ? guiMediationObjectiveTexture : guiFinalObjectiveTexture);
       GUI.DrawTexture(guiCheckRect, _microObjectives[i].objectiveAchieved == MICROOBJECTIVESTATE.Done ?
                                                                                 guiObjectiveDoneTextureSmall : guiObjectiveNotDoneTextureSmall);
       GUI.EndGroup();

@@ -71,6 +71,7 @@ using Random = UnityEngine.Random;
 
     public static ActorSetup Clone(ActorSetup a) {
         return new ActorSetup() {
+            id = a.id,
             position = a.position,
             name = a.name,
             gender = a.gender,

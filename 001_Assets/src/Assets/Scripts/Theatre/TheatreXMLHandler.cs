@@ -58,6 +58,10 @@ public class TheatreXMLHandler : MonoBehaviour, RoleGenerator, ExternalEventsGen
 			{
 				roleSets.Add(ReadRoles(set));
 			}
+			if (externalEvents.Count == 0 || roleSets.Count == 0)
+			{
+				throw new FormatException("a script needs external events and role sets");
+			}
 		}
 		catch (Exception ex)
 		{
@@ -182,7 +186,7 @@ public class TheatreXMLHandler : MonoBehaviour, RoleGenerator, ExternalEventsGen
 	#endregion
 }
 
-/// <summary>A theatre XML file that could not be read: missing, not XML, or with values the theatre does not know.</summary>
+/// <summary>A theatre XML file that could not be read: missing, not XML, incomplete, or with values the theatre does not know.</summary>
 public class TheatreXMLHandlerException : Exception
 {
 	public TheatreXMLHandlerException(string message) : base(message)

@@ -102,7 +102,7 @@ public class ConflictLine : MonoBehaviour
 		
 		if (p0.x > p2.x) {offset = new Vector3(-1*offset.x, offset.y, offset.z);}
 				
-		Vector3 p1 = p0-new Vector3((p0.x-p2.x)/2, (p0.y-p2.y)/2, p0.z) + offset;
+		Vector3 p1 = p0-new Vector3((p0.x-p2.x)/2, (p0.y-p2.y)/2, (p0.z-p2.z)/2) + offset;
 		
 		_lineRenderer.SetVertexCount(_linePoints);
 		

@@ -568,7 +568,7 @@ public class TheatreSetupHandler : MonoBehaviour
 
 		guiPlayerStatsWindowRect = new Rect( guiPlayerStatsWindowPos.x,
 											guiPlayerStatsWindowPos.y,
-											guiAdaptationPrototypeTexture.width,
+											guiPlayerStatsProtoTexture.width,
 											guiPlayerStatsProtoTexture.height );
 	}
 
@@ -682,10 +682,17 @@ public class TheatreSetupHandler : MonoBehaviour
 
 		if( GUI.Button( new Rect( guiXMLLoaderRect.width - 170, guiXMLLoaderRect.height - 90, 110, 40 ), Local.STR[TheatreStrings.scriptLoad], buttonStyle ) )
 		{
-			LoadFullXML( xmlFileToLoad );
-			InitializeActorGUI();
-			guiMenuToDraw = new DrawMenuGUI( DrawConfirmGUI );
-			showSubMenuGUI = false;
+			try
+			{
+				LoadFullXML( xmlFileToLoad );
+				InitializeActorGUI();
+				guiMenuToDraw = new DrawMenuGUI( DrawConfirmGUI );
+				showSubMenuGUI = false;
+			}
+			catch( TheatreXMLHandlerException ex )
+			{
+				ShowErrorMessage( ex.Message );
+			}
 		}
 		if( GUI.Button( new Rect( guiXMLLoaderRect.width - 90, 60, 31, 31 ), string.Empty, theatreGameManager.cancelStyle ) )
 		{
@@ -708,9 +715,16 @@ public class TheatreSetupHandler : MonoBehaviour
 
 		if( GUI.Button( new Rect( guiXMLLoaderRect.width - 170, guiXMLLoaderRect.height - 90, 110, 40 ), Local.STR[TheatreStrings.scriptLoad], buttonStyle ) )
 		{
-			LoadXMLActors( xmlFileToLoad );
-			InitializeActorGUI();
-			showSubMenuGUI = false;
+			try
+			{
+				LoadXMLActors( xmlFileToLoad );
+				InitializeActorGUI();
+				showSubMenuGUI = false;
+			}
+			catch( TheatreXMLHandlerException ex )
+			{
+				ShowErrorMessage( ex.Message );
+			}
 		}
 		if( GUI.Button( new Rect( guiXMLLoaderRect.width - 90, 60, 31, 31 ), string.Empty, theatreGameManager.cancelStyle ) )
 		{

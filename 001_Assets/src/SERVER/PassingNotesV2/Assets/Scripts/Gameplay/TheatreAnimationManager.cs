@@ -186,8 +186,8 @@ public class TheatreAnimationManager : MonoBehaviour
 
         UpdateSmoothMovementDirection(targetDirection, deltaTime);
 
-        Vector3 currentMovement = transform.TransformDirection(_movementDirection) * _movementSpeed * deltaTime;
-        transform.Translate(currentMovement);
+        Vector3 currentMovement = _movementDirection * _movementSpeed * deltaTime;
+        transform.Translate(currentMovement, Space.World);
 
         transform.rotation = Quaternion.LookRotation(_movementDirection);
 
