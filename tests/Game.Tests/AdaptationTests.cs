@@ -199,7 +199,7 @@ namespace Game.Tests {
 			Do("click Use", "frames 5");
 			Assert.Equal(new[] { null, "MediationObj_TalkOneAssertive", "FinalObj_ShieldAll" }, Chosen);
 			Until(() => Casting);
-			Assert.Equal(2, GUI.Controls.Count(c => c.image == "Theatre/GUI/objective"));
+			Assert.Equal(2, GUI.Controls.Count(c => c.image == "Theatre/GUI/objectiveMediation" || c.image == "Theatre/GUI/objectiveFinal"));
 			// played without a role objective, a badge still weighs its suggestion
 			Assert.Equal(60, Evaluator("CriticalTalkOneMaster").WeightOfSuggestion(TGM.GetComponent<SuggestionSystemPlayerManager>(), "ana0"));
 		}
