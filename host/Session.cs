@@ -56,7 +56,7 @@ namespace Host {
 
 		static KeyCode Key(string name) {
 			KeyCode k;
-			return Enum.TryParse(name, true, out k) ? k : Input.KeyFromName(name);
+			return name.Any(char.IsLetter) && Enum.TryParse(name, true, out k) ? k : Input.KeyFromName(name);
 		}
 
 		public static void Frames(int n) {

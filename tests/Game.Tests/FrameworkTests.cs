@@ -103,6 +103,10 @@ namespace Game.Tests {
 				Assert.False(Options.hasChanges);
 				Do("key P");
 				Assert.True(Options.GetKey("Inventory"));
+				Options.shadow.keyBindings.ChangeKeyBinding("Inventory", "1", false, false, false);
+				Options.Apply(Options.shadow);
+				Do("key 1");
+				Assert.True(Options.GetKey("Inventory"));
 			} finally {
 				Options.Apply(original);
 			}
