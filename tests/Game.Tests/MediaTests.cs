@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-	/// <summary>Sound, voice, assets, camera, nav meshes, response curves and web logging, in the nav-mesh test bed.</summary>
+	/// <summary>Sound, voice, assets, camera, nav meshes, response curves, sprite sheets and web logging, in the nav-mesh test bed.</summary>
 	public class MediaTests : GameTest {
 		WebServer.Server server;
 
@@ -225,6 +225,19 @@ namespace Game.Tests {
 			Assert.Null(ResponseCurves.get[CurveID.NONE]);
 			Assert.Null(ResponseCurves.get[(CurveID)42]);
 			Assert.Contains("No curve found for ID 42", Log);
+		}
+
+		[Fact]
+		public void ASpriteSheetShowsItsFramesColumnByColumnThenRowByRow() {
+			Start("NavMeshTestbed");
+			GameObject sheet = new GameObject("Sheet");
+			sheet.AddComponent<MeshRenderer>();
+			sheet.AddComponent("AnimateTiledTexture");
+			Do("frames 1");
+			Assert.Equal(new Vector2(0.5f, 0.5f), sheet.renderer.material.mainTextureScale);
+			Assert.Equal(new Vector2(0.5f, 0), sheet.renderer.material.mainTextureOffset);
+			Do("frames 3");
+			Assert.Equal(new Vector2(0, 0.5f), sheet.renderer.material.mainTextureOffset);
 		}
 	}
 }
