@@ -224,7 +224,7 @@ namespace UnityEngine {
 		internal static JsonArray Encode(object[] args) {
 			JsonArray a = new JsonArray();
 			foreach (object o in args) {
-				if (o is int || o is Enum) a.Add(new JsonObject { ["i"] = Convert.ToInt32(o) });
+				if (o is int) a.Add(new JsonObject { ["i"] = Convert.ToInt32(o) });
 				else if (o is float || o is double) a.Add(new JsonObject { ["f"] = Convert.ToSingle(o) });
 				else if (o is bool) a.Add(new JsonObject { ["b"] = (bool)o });
 				else if (o is string) a.Add(new JsonObject { ["s"] = (string)o });

@@ -212,6 +212,15 @@ namespace Game.Tests {
 			JsonArray mail = bo.Expect("ReceiveTrade");
 			Assert.Equal(new[] { (int)itemTypeEnum.ResourceWOOD, 3 }, new[] { mail.Int(0), mail.Int(1) });
 			Assert.Equal(0, Count(itemTypeEnum.ResourceWOOD));
+			// in the mail window: the second player of the list, the innkeeper
+			OtherPlayer innkeeper = new OtherPlayer(server.Port, "Innkeeper");
+			Until(() => GameGUI.get.playerNameElements.Count == 2);
+			Give(itemTypeEnum.ResourceWOOD, 1);
+			GameGUI.get.itemToSend = anna.playerInventory.RemoveItemFromInventory(0);
+			GameGUI.get.ShowMailGui();
+			Assert.Equal("", Do("click Send mail", "click Blacksmith", "click Innkeeper", "click Send"));
+			Assert.Equal((int)itemTypeEnum.ResourceWOOD, innkeeper.Expect("ReceiveTrade").Int(0));
+			innkeeper.Dispose();
 		}
 
 		[Fact]

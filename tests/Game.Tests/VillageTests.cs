@@ -135,6 +135,11 @@ namespace Game.Tests {
 			Assert.Equal(6, Count(itemTypeEnum.ResourceORE));
 			Assert.Equal(6, NetworkManager.get.playerSaveFile.playerItems.Single(i => i.item == itemTypeEnum.ResourceORE).amount);
 			Assert.Equal(1, NetworkManager.get.playerSaveFile.playerItems.Single(i => i.item == itemTypeEnum.ProduceHERB).amount);
+			// a right click on an empty slot splits nothing; two ore are taken from the stacks of 5 and 1 in turn
+			ClickControl(Slot(20), 1);
+			Assert.DoesNotContain("Exception", Log);
+			player.playerInventory.RemoveItemFromInventory(itemTypeEnum.ResourceORE, 2);
+			Assert.Equal(4, Count(itemTypeEnum.ResourceORE));
 		}
 
 		[Fact]
@@ -178,7 +183,8 @@ namespace Game.Tests {
 			Do("key P", "frames 1");
 			Craft();
 			Assert.Contains("\"You unlocked the badge: Jack of All Trades\"", Screen);
-			Do("frames 400", "key P", "frames 1");
+			// ore for the tools and for the first quest
+			Do("frames 400", "key P", "key P", "frames 1");
 			Craft();
 			Assert.DoesNotContain("You unlocked", Screen);
 			HandIn(5);
@@ -193,7 +199,8 @@ namespace Game.Tests {
 		public void HarvestsCraftsAndQuestsAreWrittenToTheResearchLog() {
 			Play();
 			ClickObject("OreRock", 70);
-			Do("key P", "frames 1");
+			// ore for the tools and for the quest
+			Do("key P", "key P", "frames 1");
 			Craft();
 			HandIn(5);
 			string file = Directory.GetFiles(temp, "Blacksmith_*.xml").Single();
@@ -296,6 +303,12 @@ namespace Game.Tests {
 			Assert.Equal(2, quest.activeQuestContainers.Last().questConditions.Count);
 			quest.SetAdaptationResponse(new AdaptationResponse(0, ValueChangeType.NONE));
 			Assert.Equal("questBlacksmith2Title", quest.activeQuestContainers.Last().questTitle);
+			// once the role's quests are used up, a level is drawn at random: this seed draws the lowest
+			quest.SetAdaptationResponse(new AdaptationResponse(0, ValueChangeType.NONE));
+			int quests = quest.activeQuestContainers.Count;
+			UnityEngine.Random.seed = 14;
+			quest.SetAdaptationResponse(new AdaptationResponse(0, ValueChangeType.NONE));
+			Assert.Equal(quests + 1, quest.activeQuestContainers.Count);
 		}
 
 		[Fact]

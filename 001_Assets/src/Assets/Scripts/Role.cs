@@ -102,7 +102,7 @@ public class Role : MonoBehaviour
 	private void StartCraftingObj(CraftedObject co)
 	{
 		int requiredResourcesToCreate = co.resourcesRequireToCreate;
-		resourceAmountUsedForcrafting = inventory.FindResourceInInventory(co.itemType, requiredResourcesToCreate);
+		resourceAmountUsedForcrafting = inventory.FindResourceInInventory(co.resourceTypeRequiredToCraftThis, requiredResourcesToCreate);
 
 		if(requiredResourcesToCreate <= resourceAmountUsedForcrafting)
 		{

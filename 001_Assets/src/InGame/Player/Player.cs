@@ -287,8 +287,8 @@ public class Player : MonoBehaviour {
 			{
 				ClickedMouseButton();
 			}
-			if(Application.platform == RuntimePlatform.OSXEditor 
-				||Application.platform == RuntimePlatform.WindowsEditor)
+			if((Application.platform == RuntimePlatform.OSXEditor 
+				||Application.platform == RuntimePlatform.WindowsEditor) && Application.loadedLevelName != "VillageTest")
 			{
 				DebugKeys();
 			}
@@ -357,6 +357,7 @@ public class Player : MonoBehaviour {
 	public void StartChanneling(MonoBehaviour sender,float channelTime,int channelCase,string callbackmeth,playerActionAnimEnum animenum)
 	{
 		isChanneling = true;
+		latestPlayerActionAnim = animenum;
 		networkView.RPC("PlayAnimationOnPlayer",RPCMode.All,(int)animenum,channelTime);
 		callerType = sender;
 		channelingCase = channelCase;
@@ -401,7 +402,7 @@ public class Player : MonoBehaviour {
 			break;
 
 		case 1:
-		
+			if(!GotResourcesForCrafting(latestCraftedObj)) break;
 			SuccessfulCrafting();
 			AudioController.get.PlaySound(successfullChannel);
 			RemoveEnerygy(1);
@@ -634,7 +635,7 @@ public class Player : MonoBehaviour {
 				if(rayHit.transform.GetComponent<Resource>().roleRes == playerRole.thisRole)
 				{
 					latestRes = rayHit.transform.GetComponent<Resource>();
-					int channelTimeRes = (int)getVillageItemFromLatestTypeEnum.channelTime;
+					float channelTimeRes = getVillageItemFromLatestTypeEnum.channelTime;
 					
 					StartChanneling(this,channelTimeRes,(int)ChannelingPossibilities.RESOURCES,"SuccessfulChanneling",playerActionAnimEnum.Harvest);
 					

@@ -1181,13 +1181,14 @@ public class GameGUI: InGameGUI
 			               Local.STR["mailSend"], 
 			               okButtonStyle))
 		{
-			if (itemToSend != null && selectedPlayer != player.playerID)
+			int recipient = selectedPlayer < playerNameElements.Count ? playerNameElements[selectedPlayer].mappingId : player.playerID;
+			if (itemToSend != null && recipient != player.playerID)
 			{
-				mailComponent.SendMail(itemToSend, selectedPlayer);
+				mailComponent.SendMail(itemToSend, recipient);
 			} else if (itemToSend == null)
 			{
 				Debug.Log("no item");
-			} else if (selectedPlayer == player.playerID)
+			} else if (recipient == player.playerID)
 			{
 				Debug.Log("can't send to yourself");
 			}

@@ -331,11 +331,11 @@ public class NetworkManager : MonoBehaviour
 
 	/// <summary>
 	/// The one place where the village's messages go to the village server: an RPC to the server on this object's view,
-	/// a game object as its JSON text.
+	/// an enum value as its number, a game object as its JSON text.
 	/// </summary>
 	private void SendToServer(string messageType, params object[] content)
 	{
-		object[] args = Array.ConvertAll(content, c => c.GetType().IsPrimitive || c is string || c is Enum || c is NetworkViewID
+		object[] args = Array.ConvertAll(content, c => c is Enum ? Convert.ToInt32(c) : c.GetType().IsPrimitive || c is string || c is NetworkViewID
 			? c : JsonSerializer.Serialize(c, c.GetType(), json));
 		networkView.RPC(messageType, RPCMode.Server, args);
 	}

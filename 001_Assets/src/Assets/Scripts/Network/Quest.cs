@@ -172,6 +172,7 @@ public class Quest : MonoBehaviour {
 				if(totalOfQuestItem[_currentlyActiveQuestContainer.questConditions[i].itemRequiredForQuest] < _currentlyActiveQuestContainer.questConditions[i].requiredAmountOfItem)
 				{
 					//Not Completed
+					_currentlyActiveQuestContainer.questComplete = false;
 					return;
 				}
 			}
@@ -307,7 +308,7 @@ public class Quest : MonoBehaviour {
 		}
 		else
 		{
-			DetermineNextQuest((questConflictLevelClassification) UnityEngine.Random.Range(0, Enum.GetValues(typeof(questConflictLevelClassification)).Length));
+			DetermineNextQuest((questConflictLevelClassification) UnityEngine.Random.Range((int)questConflictLevelClassification.LevelOne, Enum.GetValues(typeof(questConflictLevelClassification)).Length));
 
 		}
 	}

@@ -354,9 +354,11 @@ public class VillageInventory : MonoBehaviour
         {
             if (itemAtPos[i] != null)
             {
-                if (itemAtPos[i].ITenum == item)
+                if (itemAtPos[i].ITenum == item && amount > 0)
                 {
-                    itemAtPos[i].stackSize -= amount;
+                    int removed = Mathf.Min(amount, itemAtPos[i].stackSize);
+                    itemAtPos[i].stackSize -= removed;
+                    amount -= removed;
                     if (itemAtPos[i].stackSize <= 0)
                     {
                         itemAtPos[i] = null;
@@ -373,7 +375,7 @@ public class VillageInventory : MonoBehaviour
 
     public void SplitInventoryItem(VillageInventoryItem item)
     {
-        if (elementsInInventory <= 1 || item.stackSize <= 1)
+        if (item == null || elementsInInventory <= 1 || item.stackSize <= 1 || FindFreePosInInventory(item.fatherObj, false) < 0)
             return;
 
         item.stackSize -= 1;
