@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -37,6 +38,9 @@ namespace Game.Tests {
 			GUIController.get.CloseBlock(block);
 			Do("frames 3");
 			Assert.DoesNotContain("Score 12", Screen);
+			Assert.False(GUIController.get.IsBlockOnTopOfStack(block));
+			Assert.Equal(1, GUIController.get.noOfBlocksInStack);
+			Assert.False(GUIController.get.AreOnlyBlocksOpen(new List<GUIController.GUIBlock> { block }));
 		}
 
 		[Fact]
@@ -50,6 +54,12 @@ namespace Game.Tests {
 			InfoController.get.SetVariable("Inventory_Key");
 			InfoController.get.ClearVariable("Coins");
 			Assert.Equal(new[] { "0>3", "3>5", "Inventory_Key:1", "5>0" }, told);
+			PartialVariableChanged gone = (v, before, after) => told.Add("gone");
+			InfoController.get.SubscribeToPartialVariable("Score", gone);
+			InfoController.get.UnsubscribeFromVariable("Score", gone);
+			InfoController.get.SetVariable("HighScore", 9);
+			Assert.Equal(9f, InfoController.get.GetVariable("HighScore"));
+			Assert.Equal(4, told.Count);
 			Assert.False(InfoController.get.IsVariableSet("Coins"));
 			Assert.True(InfoController.get.HasVariable("Coins"));
 
@@ -83,10 +93,21 @@ namespace Game.Tests {
 			Do("frames 1");
 			Assert.True(Time.time > at);
 			Assert.Equal(new[] { "DoorOpened", "paused", "unpaused" }, heard);
+			Assert.False(GameController.get.SignalSentThisFrame("DoorOpened"));
 		}
 
 		[Fact]
 		public void StringsComeFromTheTableOfTheCurrentLanguageAndMissingKeysAreMarked() {
+			// On a Greek system, before the game sets its own language
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("el-GR");
+			try {
+				Host.Prefabs.Register();
+				Assert.Equal("Greek", LocalizationController.currentLanguage);
+			} finally {
+				CultureInfo.CurrentCulture = culture;
+			}
+
 			Start("TitleScreen");
 			Do("frames 2");
 			Assert.Equal("Danish", LocalizationController.currentLanguage);

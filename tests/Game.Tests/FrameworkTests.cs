@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -34,6 +35,17 @@ namespace Game.Tests {
 
 			Assert.Null(Store.Thaw("<plist version=\"1.0\"><savegame/></plist>"));
 			Assert.Contains("Unknown tag: savegame", Log);
+
+			// A component is saved as its path; doubles and decimals saved in a Danish culture
+			Renderer chest = GameObject.Find("Chest").GetComponent<Renderer>();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("da-DK");
+			try {
+				ArrayList things = (ArrayList)Store.Thaw(Store.Freeze(new ArrayList { chest, 2.5, 1.5m }));
+				Assert.Equal(new object[] { chest, 2.5, 1.5m }, things.ToArray());
+			} finally {
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
@@ -58,6 +70,18 @@ namespace Game.Tests {
 			LevelLoader.get.Load("GameRoom");
 			Do("frames 60");
 			Assert.Contains("No mission named NoSuchMission found in mission controller", Log);
+
+			// A mission slot left empty
+			MissionController.get.missions = new[] { null, MissionController.get.missions[0] };
+			Mission spawned = MissionController.get.currentMission;
+			GameController.get.spawnMissionName = "FindTheKey";
+			LevelLoader.get.Load(Scene.GameRoom);
+			Do("frames 60");
+			Assert.NotSame(spawned, MissionController.get.currentMission);
+
+			LevelLoader.get.Load(Scene.MainMenu);
+			Do("frames 40");
+			Assert.Equal("TitleScreen", Application.loadedLevelName);
 		}
 
 		[Fact]

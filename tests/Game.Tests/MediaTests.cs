@@ -96,6 +96,13 @@ namespace Game.Tests {
 			Do("frames 3");
 			Assert.Contains("AudioClip became null, this should only happen if a www error occured", Log);
 			Assert.False(AudioController.get.IsPlaying("VoiceController"));
+
+			// Paused while a pauseable clip is still downloading
+			AudioController.get.PlaySound("greeting", new WWW(server.Url + "/voice/english/welcome.ogg").audioClip, AudioController.Pauseable(true));
+			GameController.get.PauseGame();
+			GameController.get.UnpauseGame();
+			Do("frames 2");
+			Assert.True(AudioController.get.GetComponents<AudioSource>().Single(s => s.clip != null).isPlaying);
 		}
 
 		[Fact]
@@ -209,6 +216,8 @@ namespace Game.Tests {
 
 			Vector3 p = new Vector3(17, 0, 12);
 			Assert.Equal(1.7f, HeightFinder.get.GetMesh().GetNodeFromPosition(p).GetHeight(p), 3);
+			// Just off the mesh, nearest the edge of the back square
+			Assert.Same(HeightFinder.get.GetMesh().GetNodeFromPosition(new Vector3(2, 0, 18)), HeightFinder.get.GetMesh().GetNodeFromPosition(new Vector3(-0.2f, 0, 10.1f)));
 			MeshGraph<HeightNode> graph = HeightFinder.get.GetMesh().gameObject.AddComponent<MeshGraph<HeightNode>>();
 			graph.Init();
 			Assert.Equal(12, graph.allNodes.Length);

@@ -327,7 +327,7 @@ public class NavMesh : MonoBehaviour {
 				Debug.LogWarning(string.Format("Hit.triangleIndex was higher than nodes.Length ({0} > {1})", hit.triangleIndex, nodes.Length));
 			}
 		}
-		return canReturnNull ? null : FindClosestEdge(position);
+		return canReturnNull ? null : FindClosestEdge(position - Vector3.up * 1000);
 	}
 	
 	public bool GetPointFromRay(Ray ray) {

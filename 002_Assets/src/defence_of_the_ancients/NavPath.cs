@@ -176,7 +176,8 @@ public class NavPath : IEnumerable, IStorable {
 		}
 
 		retVal += "\nCurrent target:\n";
-		retVal += "\t" + processedPath[currentTarget] + "\n";
+		if(currentTarget < processedPath.Count)
+			retVal += "\t" + processedPath[currentTarget] + "\n";
 	
 		return retVal;
 	}

@@ -216,7 +216,7 @@ public class Store {
     }
     
     public Freezer Add(float f) {
-      writer.WriteElementString("real", f.ToString());
+      writer.WriteElementString("real", f.ToString("R"));
       return this;
     }
 
@@ -224,7 +224,7 @@ public class Store {
       Type type = f.GetType();
       writer.WriteStartElement("real");
       writer.WriteAttributeString("x", "type", kValbefenNameSpace, GetTypeName(type));
-      writer.WriteString(f.ToString());
+      writer.WriteString(Convert.ToString(f, CultureInfo.InvariantCulture));
       writer.WriteEndElement();
       return this;
     }
@@ -233,7 +233,7 @@ public class Store {
       Type type = i.GetType();
       writer.WriteStartElement("integer");
       writer.WriteAttributeString("x", "type", kValbefenNameSpace, GetTypeName(type));
-      writer.WriteString(i.ToString());
+      writer.WriteString(Convert.ToString(i, CultureInfo.InvariantCulture));
       writer.WriteEndElement();
       return this;
     }
@@ -595,6 +595,8 @@ public class Store {
             return ParseColor();
           } else if (reader.LocalName == "enum") {
             return ParseEnum();
+          } else if (reader.LocalName == "go") {
+            return ParseGameObject();
           } else {
             Debug.LogError(("Unknown tag: "+ reader.Name));
           }
@@ -663,6 +665,10 @@ public class Store {
 
     public Collections.ArrayList ParseArrayImpl() {
       Collections.ArrayList list = new Collections.ArrayList();
+      string refId = reader.GetAttribute("refId", kValbefenNameSpace);
+      if (refId != null) {
+        refCache[refId] = list;
+      }
 
       if (reader.IsEmptyElement) {
         Read();
@@ -788,6 +794,16 @@ public class Store {
       string typeName = reader.GetAttribute("type", kValbefenNameSpace);
       Type type = GetType(typeName);
       return Enum.Parse(type, ParseString());
+    }
+
+    // A component or game object is written as the transform path to it
+    public object ParseGameObject() {
+      Type type = GetType(reader.GetAttribute("type", kValbefenNameSpace));
+      GameObject go = GameObject.Find(ParseString());
+      if (go == null || type == typeof(GameObject)) {
+        return go;
+      }
+      return go.GetComponent(type);
     }
     
     public bool ParseTrue() {

@@ -188,7 +188,7 @@ public class MeshGraph<Node> : MonoBehaviour where Node : MeshNode, new()
 			return null;
 		}
 		
-		return FindClosestEdge (position);
+		return FindClosestEdge (position - Vector3.up * 1000);
 	}
 
 	/** Returns true if the ray hit the mesh */

@@ -108,7 +108,7 @@ public class InfoController : MonoBehaviour, IStorable
 
 		foreach(KeyValuePair<string, PartialVariableChanged> pair in partialVariableSubscriptions)
 		{
-			if(variable.Contains(pair.Key))
+			if(variable.Contains(pair.Key) && pair.Value != null)
 				pair.Value(variable, before, after);
 		}
 	}

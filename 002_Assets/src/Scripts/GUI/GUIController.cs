@@ -67,7 +67,7 @@ public class GUIController : MonoBehaviour
     }
 
     public bool IsBlockOnTopOfStack(GUIBlock block) {
-        return priorityStack.Peek() == block;
+        return priorityStack.Count > 0 && priorityStack.Peek() == block;
     }
 
     public void PutBlockOnTopOfstack(GUIBlock block) {
@@ -414,7 +414,7 @@ public class GUIController : MonoBehaviour
     }
 
     public bool AreOnlyBlocksOpen( List< GUIBlock > block ) {
-        if (blocks.Count == block.Count) {
+        if (blocks.Count == block.Count && block.TrueForAll(b => blocks.Contains(b))) {
             return true;
         }
         else {

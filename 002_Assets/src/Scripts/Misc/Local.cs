@@ -34,7 +34,7 @@ public class Local {
 		if (clearOldTable || localizedStrings == null) {
 			localizedStrings = new Dictionary<string, string>();
 		}
-		string[] lines = stringTable.text.Split(new char[] {'\n', '\r'});
+		string[] lines = stringTable.text.Replace("\r\n", "\n").Split(new char[] {'\n', '\r'});
 		
 		for (int i = 0; i < lines.Length; i++) {
 			string line = lines[i];

@@ -31,7 +31,8 @@ public class LocalizationController : MonoBehaviour {
 				instance.LoadLocalizedResources();
 				if (System.Array.IndexOf(instance.languages, systemLanguage) != -1)
 					instance._currentLanguage = systemLanguage;
-				instance.ChangeLanguage(defaultLanguage);
+				else
+					instance.ChangeLanguage(defaultLanguage);
 				instance.ChangeLanguage(PlayerPrefs.GetString("CurrentTextLanguage", currentLanguage), PlayerPrefs.GetString("CurrentVoiceLanguage", currentLanguage));
 			}
 			return instance;
@@ -332,7 +333,8 @@ public class LocalizationController : MonoBehaviour {
 						Local.LoadStringsAdditive(textTables[currentLanguage][stringFile.name], currentLanguage);
 					} else {
 						Debug.LogWarning(string.Format("{1} doesn't exist for current language ({0})", currentLanguage, stringFile.name));
-						Local.LoadStringsAdditive(textTables[defaultLanguage][stringFile.name], currentLanguage);
+						if (textTables[defaultLanguage].ContainsKey(stringFile.name))
+							Local.LoadStringsAdditive(textTables[defaultLanguage][stringFile.name], currentLanguage);
 					}
 				}
 			}

@@ -39,7 +39,7 @@ public class MissionController : MonoBehaviour {
 	
 	public Mission GetMissionTemplate(string missionName) {
 		foreach(Mission m in missions)
-			if(m.name == missionName)
+			if(m && m.name == missionName)
 				return m;
 		Debug.LogWarning(string.Format("No mission named {0} found in mission controller", missionName));
 		return new Mission();
@@ -61,7 +61,7 @@ public class MissionController : MonoBehaviour {
 	public string[] GetMissionNames() {
 		string[] tmp = new string[missions.Length];
 		for(int i = 0; i < missions.Length; i++) {
-			tmp[i] = missions[i].missionName;
+			tmp[i] = missions[i] ? missions[i].missionName : string.Empty;
 		}
 		return tmp;
 	}

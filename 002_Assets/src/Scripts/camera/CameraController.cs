@@ -155,7 +155,7 @@ public class CameraController : MonoBehaviour, IStorable {
 	}
 	public float orthographicSize {
 		get {
-			return orthographicCameras.Length > 0 ? orthographicCameras[0].orthographicSize : 47;
+			return orthographicCameras.Length > 0 ? orthographicCameras[0].orthographicSize : 0.6f;
 		}
 		set {
 			foreach (Camera cam in orthographicCameras) {
@@ -612,6 +612,7 @@ public class CameraController : MonoBehaviour, IStorable {
 	
 	private void Init() {
 		cachedTransform = transform;
+		cachedAudioListener = GetComponent(typeof(AudioListener)) as AudioListener;
 
 		if (!Application.isEditor) {
 			// At the moment, this is hardcoded to needing a black camera under the first camera.
@@ -631,7 +632,7 @@ public class CameraController : MonoBehaviour, IStorable {
 	private class CameraDepthComparer : IComparer<Camera> {
 		
 		public int Compare( Camera x, Camera y ) {
-			return (int)Mathf.Sign(x.depth - y.depth);
+			return x.depth.CompareTo(y.depth);
 		}
 		
 	}

@@ -419,14 +419,14 @@ public class AudioController : MonoBehaviour, IStorable {
 
 	void OnPause() {
 		foreach(SourceInfo info in autonomousSources) {
-			if (info != null && info.pauseable) {
+			if (info != null && info.pauseable && info.source) {
 				info.source.Pause ();
 			}
 		}
 	}
 	void OnUnpause() {
 		foreach(SourceInfo info in autonomousSources) {
-			if (info != null && info.pauseable) {
+			if (info != null && info.pauseable && info.source) {
 				info.source.Play ();
 			}
 		}

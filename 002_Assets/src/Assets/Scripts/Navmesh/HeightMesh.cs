@@ -181,7 +181,7 @@ public class HeightMesh : MonoBehaviour
 			return null;
 		}
 		
-		return FindClosestEdge (position);
+		return FindClosestEdge (position - Vector3.up * 1000);
 	}
 
 	/** Returns true if the ray hit the mesh */

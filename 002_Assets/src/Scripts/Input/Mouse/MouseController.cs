@@ -431,7 +431,7 @@ public class MouseController : MonoBehaviour
 				GUI.DrawTexture(cursorRect, cursorInfo.icon);
 			}
 		}
-		else
+		else if (cursorInfo != null)
 		{
 			Screen.showCursor = true;
 		}

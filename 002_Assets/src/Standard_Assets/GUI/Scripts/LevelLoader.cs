@@ -51,7 +51,11 @@ public class LevelLoader : MonoBehaviour {
 	}
 	
 	public void Load(Scene level) {
-		Load ( level == Scene.MainMenu ? string.Empty : level.ToString());
+		if(level == Scene.MainMenu) {
+			Load(0);	// The main menu is the first level
+		} else {
+			Load(level.ToString());
+		}
 	}
 	
 	public void Load(int levelIndex) {

@@ -225,7 +225,7 @@ public class GameController : MonoBehaviour, IStorable {
 
 	// Checks if a particular signal was sent during the frame it was registered
 	public bool SignalSentThisFrame(string signal) {
-		return sentSignals.Contains(signal);
+		return signalFrame == Time.frameCount && sentSignals.Contains(signal);
 	}
 
 	// Registers a signal, so it can be checked by SignalSentThisFrame

@@ -5,7 +5,7 @@ public class CameraModifier : MonoBehaviour {
     public Material black;
 
     void Awake() {
-        black = new Material("Shader \"\" { SubShader { Pass { Blend SrcAlpha OneMinusSrcAlpha Fog { Mode Off } Color (0,0,0,0) } } }");	// Default fade shader in here, because it's short
+        black = new Material("Shader \"\" { SubShader { Pass { Blend SrcAlpha OneMinusSrcAlpha Fog { Mode Off } BindChannels { Bind \"vertex\", vertex Bind \"color\", color } } } }");	// Default fade shader in here, because it's short
     }
 
     // The drawing is done in OnPostRender to ensure it's in front of everything
