@@ -32,6 +32,11 @@ public class DataCollectorTheatreWatcher : MonoBehaviour, ITheatreWatcher {
 
     protected void InitializeFile()
     {
+        if (!IsLogOn)
+        {
+            tw = TextWriter.Null;
+            return;
+        }
         if (!Directory.Exists(logDirectory))
         {
             Directory.CreateDirectory(logDirectory);

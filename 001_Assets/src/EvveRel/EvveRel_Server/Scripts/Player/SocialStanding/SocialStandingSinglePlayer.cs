@@ -99,8 +99,11 @@ public class SocialStandingOnePlayer:SocialStandingContainer{
 						ret = Local.STR[this.unLocalizedSenderPlayerName+"_subject"]+" "+Local.STR["socialTradedYou"]+" "+this.itemAmount+" "+this.itemPluralString+".";
 					}
 				}
+				else if(this.tradeResponse == tradeResponseType.decline){
+					ret = Local.STR["socialYouDidNotTrade"]+" "+Local.STR[this.unLocalizedAffectedPlayerName+"_object"]+".";
+				}
 				else{
-					ret = Local.STR["you"]+" "+Local.STR["socialTradedYou"]+" "+this.itemAmount+" "+this.itemPluralString+".";
+					ret = Local.STR["socialYouHaveTraded"]+" "+this.itemAmount+" "+this.itemPluralString+" "+Local.STR["socialTo"]+" "+Local.STR[this.unLocalizedAffectedPlayerName+"_object"]+".";
 				}
 			break;
 			default:
