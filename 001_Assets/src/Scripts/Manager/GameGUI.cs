@@ -2601,11 +2601,11 @@ public class GameGUI: InGameGUI
 
 	}
 
-	private void SendRumour(int selectedId, bool rumourtype, string rumourdesc)
+	private void SendRumour(int selectedId, bool positiveRumour, string rumourdesc)
 	{
 		int rumourTargetId = playerNameElements[selectedId].mappingId;
 		
-		player.SendRumourToServer(new RumourClass(rumourtype, rumourdesc, rumourTargetId, player.playerName, player.playerNameNotLocalized));
+		player.SendRumourToServer(new RumourClass(positiveRumour, rumourdesc, rumourTargetId, player.playerName, player.playerNameNotLocalized));
 		SetRumourType(RUMOURTYPE.none);
 		HideRumourGui();
 	}
