@@ -30,7 +30,7 @@ class AnimateTiledTexture : MonoBehaviour {
 				index = 0;
 			
 			// Build offset
-			Vector2 offset = new Vector2 (((float)index / (float)columns) - index / columns, (float)(index / columns) / (float)rows);
+			Vector2 offset = new Vector2 (((float)index / columns) - index / columns, (float)(index / columns) / rows);
 			renderer.material.SetTextureOffset ("_MainTex", offset);
 			yield return new WaitForSeconds(1.0f/framesPerSecond);	
 		}
