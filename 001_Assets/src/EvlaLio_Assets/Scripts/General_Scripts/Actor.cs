@@ -755,14 +755,14 @@ public class Actor : MonoBehaviour
 	
 	public void UpdateConflictLevel(int i)
 	{
-		int num = 0;
+		int delta = 0;
 		int tempConflict = ConflictLevel;
 
 		//increase or decrease
 		if(i < 0)
 		{
 			//no negative conflict levels
-			num = -Mathf.Min(Mathf.Abs(i), ConflictLevel);
+			delta = -Mathf.Min(Mathf.Abs(i), ConflictLevel);
 		}
 		else
 		{
@@ -774,17 +774,17 @@ public class Actor : MonoBehaviour
 			}
 
 			//make sure not to go above max ConflictLevel
-			num = Mathf.Min(i, MaxConflictLevel - ConflictLevel);
+			delta = Mathf.Min(i, MaxConflictLevel - ConflictLevel);
 		}
 
-		ConflictLevel = Mathf.Clamp(ConflictLevel + num, 0, MaxConflictLevel); 
+		ConflictLevel = Mathf.Clamp(ConflictLevel + delta, 0, MaxConflictLevel); 
 
 		if(tempConflict != ConflictLevel)
 		{
 			UpdateEmotionalState();
 
 			//let them blink a number of times to indicate the change
-			StartCoroutine(ShowBlinkingFrame(tempConflict, num));
+			StartCoroutine(ShowBlinkingFrame(tempConflict, delta));
 		}
 
 	}
@@ -1003,16 +1003,16 @@ public class Actor : MonoBehaviour
 		}
 		else
 		{
-			int a1p = a1.position;
-			int a2p = a2.position;
+			int a1Position = a1.position;
+			int a2Position = a2.position;
 			
-			if(a1p == a2p)
+			if(a1Position == a2Position)
 			{
 				return 0;
 			}
 			else
 			{
-				if(a1p > a2p)
+				if(a1Position > a2Position)
 				{
 					return 1;
 				}
@@ -1051,9 +1051,9 @@ public class Actor : MonoBehaviour
 		//calculate position of the gui depending on zero position and step length
 		if(relativeToActorPos)
 		{
-			Vector3 temp1 = Camera.main.WorldToScreenPoint(_initialPosition);
-			Vector3 temp2 = Camera.main.WorldToScreenPoint(_forwardPosition);
-			actorPos = temp2.x + ((temp1.x-temp2.x) - box.width)/2;
+			Vector3 initialScreenPos = Camera.main.WorldToScreenPoint(_initialPosition);
+			Vector3 forwardScreenPos = Camera.main.WorldToScreenPoint(_forwardPosition);
+			actorPos = forwardScreenPos.x + ((initialScreenPos.x-forwardScreenPos.x) - box.width)/2;
 		}
 		else
 		{
@@ -1118,7 +1118,7 @@ public class Actor : MonoBehaviour
 			Color orgColor = GUI.color;
 			
 			Vector2 mousePos = Event.current.mousePosition;
-			Vector2 mousePosIagig = new Vector2(mousePos.x - actorInfoGrpRect.x, mousePos.y - actorInfoGrpRect.y);
+			Vector2 mousePosInActorInfo = new Vector2(mousePos.x - actorInfoGrpRect.x, mousePos.y - actorInfoGrpRect.y);
 			
 			GUI.depth = _guiDepth + (tooltip != null ? 0 : 1);
 			
@@ -1137,11 +1137,11 @@ public class Actor : MonoBehaviour
 			GUI.BeginGroup(actorInfoGrpRect, actorSelected ? actorBackgroundActiveStyle.hover.background : actorBackgroundActiveStyle.normal.background);
 			
 				GUI.Label(nameRect, ActorName, nameStyle);
-				DrawPersonality(mousePosIagig);
-				DrawRoles(mousePosIagig);
-				DrawExperiencePoints(mousePosIagig);
-				DrawConflicResSkillPoints(mousePosIagig);
-				DrawConflictLevel(mousePosIagig);
+				DrawPersonality(mousePosInActorInfo);
+				DrawRoles(mousePosInActorInfo);
+				DrawExperiencePoints(mousePosInActorInfo);
+				DrawConflicResSkillPoints(mousePosInActorInfo);
+				DrawConflictLevel(mousePosInActorInfo);
 				if(showConflictOutline)
 				{
 					DrawConflictOutline();
