@@ -1310,9 +1310,7 @@ public class Actor : MonoBehaviour
 	{
 		float height = (level >= maxLevel) ? (conflictLvlGrpRect.height) : (conflictLvlGrpRect.height - guiThermLevelsRects[level].y + (level > 0 ? conflictStyle.border.top : 0) );
 				
-		Rect rekt = new Rect(0, (conflictLvlGrpRect.height - height), conflictStyle.normal.background.width, height);
-		
-		return rekt;
+		return new Rect(0, (conflictLvlGrpRect.height - height), conflictStyle.normal.background.width, height);
 	}
 	
 	
