@@ -858,9 +858,9 @@ public class TheatreGameManager : MonoBehaviour {
     
     #region Actor related methods
 	
-	protected void SetGameLoopMode(GAMELOOPTYPE glt){
-		theatreActorStateHandler.gameLoopType = glt;
-        theatreActorHandler.SetActorsGameState(glt);
+	protected void SetGameLoopMode(GAMELOOPTYPE gameLoopType){
+		theatreActorStateHandler.gameLoopType = gameLoopType;
+        theatreActorHandler.SetActorsGameState(gameLoopType);
 	}
 
     private int GetScore(){
@@ -982,8 +982,7 @@ public class TheatreGameManager : MonoBehaviour {
 	// called when continue is pressed on role assignment
 	//Organize the role assignment to state machine
     public IEnumerator SendRoleListToStateHandler(List<RoleContainer> rcList) {
-        RoleContainer[] rcArr = rcList.ToArray();
-        Watcher.PlayerRolesAttribution(rcArr);
+        Watcher.PlayerRolesAttribution(rcList.ToArray());
 
         yield return StartCoroutine(theatreActorStateHandler.ExecuteRoleAssignment(new List<RoleContainer>(rcList)));
     }
