@@ -130,19 +130,19 @@ public class DataCollectorTheatreWatcher : MonoBehaviour, ITheatreWatcher {
 
     public void ActorsConflictResolution(Dictionary<Actor, int> affectedActors)
     {
-        string nameDesire = "Action: Do not Intervene Actors: ";
+        string msg = "Action: Do not Intervene Actors: ";
         if (affectedActors.Count > 0)
         {
             foreach (KeyValuePair<Actor, int> ap in affectedActors)
             {
-                nameDesire += ap.Key.ActorName + " resolved " + ap.Value + " | ";
+                msg += ap.Key.ActorName + " resolved " + ap.Value + " | ";
             }
         }
         else
         {
-            nameDesire += "None";
+            msg += "None";
         }
-        Log(nameDesire);
+        Log(msg);
         tw.Flush();
     }
 
@@ -169,30 +169,30 @@ public class DataCollectorTheatreWatcher : MonoBehaviour, ITheatreWatcher {
         string msg = string.Empty;
         string unhappy = string.Empty;
         Dictionary<string, int> actorsOnStage = new Dictionary<string, int>();
-        foreach (RoleContainer arr in roleContainers)
+        foreach (RoleContainer rc in roleContainers)
         {
-            if (arr.hasBeenAssigned)
+            if (rc.hasBeenAssigned)
             {
-                msg += " " + arr.selectedActor.ActorName + "-> " + arr.roleType + " | ";
-                if (!arr.selectedActor.CheckActorDesireRole(arr))
+                msg += " " + rc.selectedActor.ActorName + "-> " + rc.roleType + " | ";
+                if (!rc.selectedActor.CheckActorDesireRole(rc))
                 {
-                    unhappy += " " + arr.selectedActor.ActorName + ";";
+                    unhappy += " " + rc.selectedActor.ActorName + ";";
 
-                    if (arr.selectedActor.HappyWithRole)
+                    if (rc.selectedActor.HappyWithRole)
                     {
-                        actorsOnStage.Add(arr.selectedActor.name, 1);
+                        actorsOnStage.Add(rc.selectedActor.name, 1);
 
                     }
                     else
                     {
-                        actorsOnStage.Add(arr.selectedActor.name, 2);
+                        actorsOnStage.Add(rc.selectedActor.name, 2);
                     }
                 }
 
             }
             else
             {
-                msg += "NotAssigned-->" + arr.roleType + " | ";
+                msg += "NotAssigned-->" + rc.roleType + " | ";
             }
         }
         Log("Player assignments:" + msg);

@@ -42,19 +42,19 @@ public class LoggerTheatreWatcher : MonoBehaviour, ITheatreWatcher {
     }
 
     public void ActorsConflictResolution(Dictionary<Actor, int> affectedActors) {
-        string nameDesire = "Actors resolved conflicts: ";
+        string msg = "Actors resolved conflicts: ";
         if (affectedActors.Count > 0)
         {
             foreach (KeyValuePair<Actor, int> ap in affectedActors)
             {
-                nameDesire += ap.Key.ActorName + "-->" + ap.Value + "; ";
+                msg += ap.Key.ActorName + "-->" + ap.Value + "; ";
             }
         }
         else
         {
-            nameDesire += "None";
+            msg += "None";
         }
-        this.Log(nameDesire);
+        this.Log(msg);
     }
 
     public void BeginRehearsal() {
@@ -75,14 +75,14 @@ public class LoggerTheatreWatcher : MonoBehaviour, ITheatreWatcher {
 
     public void PlayerRolesAttribution(RoleContainer[] roleContainers) {
         string msg = string.Empty;
-        foreach (RoleContainer arr in roleContainers) {
-            if (arr.hasBeenAssigned)
+        foreach (RoleContainer rc in roleContainers) {
+            if (rc.hasBeenAssigned)
             {
-                msg += " " + arr.selectedActor.ActorName + "-->" + arr.roleType+";";
+                msg += " " + rc.selectedActor.ActorName + "-->" + rc.roleType+";";
             }
             else
             {
-                msg += "NotAssigned-->" + arr.roleType + ";";
+                msg += "NotAssigned-->" + rc.roleType + ";";
             }
         }
         this.Log("Player assignments:" + msg);
