@@ -301,7 +301,7 @@ public class DataCollectorTheatreWatcher : MonoBehaviour, ITheatreWatcher {
 
     public void PerformanceEnd(int score)
     {
-        Log(string.Format(string.Format("Performance Score: {0}", score)));
+        Log(string.Format("Performance Score: {0}", score));
         tw.Flush();
     }
 

@@ -180,12 +180,12 @@ public class LoggerTheatreWatcher : MonoBehaviour, ITheatreWatcher {
 
     public void PerformanceEnd(int score)
     {
-        this.Log(string.Format(string.Format("Performance ended with {0} score",score)));
+        this.Log(string.Format("Performance ended with {0} score",score));
     }
 
     public void GameEnd(int finalScore)
     {
-        this.Log(string.Format(string.Format("Performance ended with {0} score", finalScore)));
+        this.Log(string.Format("Performance ended with {0} score", finalScore));
     }
 
     public void PlayerActionConflictResolved(PlayerAction action, Dictionary<Actor, int> conflictResolved)
