@@ -75,9 +75,8 @@ public class DataCollectorTheatreWatcher : MonoBehaviour, ITheatreWatcher {
         Log("Characters Generated!");
         foreach (Actor a in actors)
         {
-            List<RoleContainer> list = a.DesiredRoles;
             string desireRoles = string.Empty;
-            foreach(RoleContainer r in list)
+            foreach(RoleContainer r in a.DesiredRoles)
             {
                 desireRoles += r.roleType + " ";
             }
@@ -107,8 +106,7 @@ public class DataCollectorTheatreWatcher : MonoBehaviour, ITheatreWatcher {
     {
         Log("Game Loaded!");
 
-        string s = DateTime.Now.TimeOfDay.ToString();
-        Log("- Start Game - " + s);
+        Log("- Start Game - " + DateTime.Now.TimeOfDay.ToString());
     }
 
     public void BeginRound(int nRound)
@@ -309,8 +307,7 @@ public class DataCollectorTheatreWatcher : MonoBehaviour, ITheatreWatcher {
     {
         Log("Game ends. Final score " + finalScore);
 
-        string s = DateTime.Now.TimeOfDay.ToString();
-        Log("- Finish Game - " + s);
+        Log("- Finish Game - " + DateTime.Now.TimeOfDay.ToString());
 
         CloseFile();
     }
