@@ -206,7 +206,7 @@ public class TheatrePerformanceHandler : MonoBehaviour {
 	
 	//Performance scores
 	private List<int> performanceScores{ get; set; }
-	public int bestScore { get; private set; }
+	public int bestScoreIndex { get; private set; }
 	
 	//Gui Styles
 	private GUIStyle mainBoxStyle;
@@ -254,7 +254,7 @@ public class TheatrePerformanceHandler : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		performanceScores = new List<int>();
-		bestScore = -1;
+		bestScoreIndex = -1;
 		showBows = false;
 		TGM = GetComponent<TheatreGameManager>();
 		effectsHandler.Initialize();
@@ -324,7 +324,7 @@ public class TheatrePerformanceHandler : MonoBehaviour {
 	public IEnumerator StartPerformanceBow(List<Actor> actors, int score) {
 		
 		performanceScores.Add(score);
-		bestScore = bestScore == -1 ? 0 : performanceScores[bestScore] < score ? performanceScores.Count-1 : bestScore;
+		bestScoreIndex = bestScoreIndex == -1 ? 0 : performanceScores[bestScoreIndex] < score ? performanceScores.Count-1 : bestScoreIndex;
 		
 		if(actors.Count > 0) {
 			//prepare Effects
@@ -362,7 +362,7 @@ public class TheatrePerformanceHandler : MonoBehaviour {
 	}
 	
 	public int GetBestScore() {
-		return bestScore == -1 ? 0 : performanceScores[bestScore];
+		return bestScoreIndex == -1 ? 0 : performanceScores[bestScoreIndex];
 	}
 	
 	private void SetupGUI() {
