@@ -292,11 +292,9 @@ public class TheatrePerformanceHandler : MonoBehaviour {
 			}
 		}
 		if(mostValuable.Count > 0) {
-			Actor mv = mostValuable[Random.Range(0, mostValuable.Count)] as Actor;
-			return mv;
+			return mostValuable[Random.Range(0, mostValuable.Count)];
 		} else if(actors.Count > 0) {
-			Actor r = actors[Random.Range(0,actors.Count)];
-			return r;
+			return actors[Random.Range(0,actors.Count)];
 		} else {
 			return null;
 		}
