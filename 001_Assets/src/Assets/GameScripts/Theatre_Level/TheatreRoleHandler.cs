@@ -34,12 +34,12 @@ public class RoleContainer
 	}
 	
 	public static Texture2D GetSmallMultiRoleTexturePath(List<RoleContainer> roles) {
-		string rfp = roleTexturePath + "Small/";
+		string path = roleTexturePath + "Small/";
 		roles.Sort(CompareRolesAlphabetical);
 		for(int i = 0, n = roles.Count; i < n; i++) {
-			rfp += roles[i].roleType.ToString().ToLower();
+			path += roles[i].roleType.ToString().ToLower();
 		}
-		Texture2D tmp = Resources.Load(rfp, typeof(Texture2D)) as Texture2D;
+		Texture2D tmp = Resources.Load(path, typeof(Texture2D)) as Texture2D;
 		return tmp;
 	}
 	
@@ -272,15 +272,15 @@ public class TheatreRoleHandler : MonoBehaviour {
 	#endregion
 	
 	public static List<ROLETYPETHEATRE> RolesScrambler(List<ROLETYPETHEATRE> roles) {
-		List<ROLETYPETHEATRE> tmp = new List<ROLETYPETHEATRE>();
-		List<ROLETYPETHEATRE> scram = new List<ROLETYPETHEATRE>();
-		tmp.AddRange(roles);
+		List<ROLETYPETHEATRE> remaining = new List<ROLETYPETHEATRE>();
+		List<ROLETYPETHEATRE> shuffled = new List<ROLETYPETHEATRE>();
+		remaining.AddRange(roles);
 		for(int i = 0, n = roles.Count; i < n; i++) {
-			int num = Random.Range(0, tmp.Count);
-			scram.Add(tmp[num]);
-			tmp.RemoveAt(num);
+			int num = Random.Range(0, remaining.Count);
+			shuffled.Add(remaining[num]);
+			remaining.RemoveAt(num);
 		}
-		return scram;
+		return shuffled;
 	}
 	
 	#region Role Gui Stuff
@@ -400,12 +400,12 @@ public class TheatreRoleHandler : MonoBehaviour {
 	}
 	
 	
-	void DrawSelectedRole(RoleContainer rge) {
-		GUI.DrawTexture(new Rect(Input.mousePosition.x - rge.buttonStyle.normal.background.width/2, 
-			Screen.height - Input.mousePosition.y - rge.buttonStyle.normal.background.height/2, 
-			rge.buttonStyle.normal.background.width, 
-			rge.buttonStyle.normal.background.height),
-			rge.buttonStyle.normal.background);
+	void DrawSelectedRole(RoleContainer role) {
+		GUI.DrawTexture(new Rect(Input.mousePosition.x - role.buttonStyle.normal.background.width/2, 
+			Screen.height - Input.mousePosition.y - role.buttonStyle.normal.background.height/2, 
+			role.buttonStyle.normal.background.width, 
+			role.buttonStyle.normal.background.height),
+			role.buttonStyle.normal.background);
 	}
 	
 	void DrawRoleTooltip(Vector2 pos, RoleContainer role) {
