@@ -39,8 +39,7 @@ public class RoleContainer
 		for(int i = 0, n = roles.Count; i < n; i++) {
 			path += roles[i].roleType.ToString().ToLower();
 		}
-		Texture2D tmp = Resources.Load(path, typeof(Texture2D)) as Texture2D;
-		return tmp;
+		return Resources.Load(path, typeof(Texture2D)) as Texture2D;
 	}
 	
 	public string ReformatRoleTypeString()
