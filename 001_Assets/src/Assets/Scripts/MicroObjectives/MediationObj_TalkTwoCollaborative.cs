@@ -13,7 +13,7 @@ public class MediationObj_TalkTwoCollaborative : MicroObjective
 
     public override decimal EvaluateMediationSolution(List<Tuple<ACTIONTYPEENUM, List<AdaptationActor>>> solutionList)
     {
-        decimal max = (decimal)solutionList.Count;
+        decimal max = solutionList.Count;
         decimal eval = 0;
 
         foreach (Tuple<ACTIONTYPEENUM, List<AdaptationActor>> tuple in solutionList)
