@@ -17,17 +17,17 @@ public class MediationObj_Help3Actors : MicroObjective
 
     public override void CheckMediationObjective(PlayerAction action, Dictionary<Actor, int> conflictResolved)
     {
-        int ConflictResolved = 0;
+        int actorsResolved = 0;
 
         foreach (KeyValuePair<Actor, int> actor in conflictResolved)
         {
             if (actor.Value > 0)
             {
-                ConflictResolved++;
+                actorsResolved++;
             }
         }
 
-        if (ConflictResolved >= 3)
+        if (actorsResolved >= 3)
         {
             Achieved();
         }

@@ -35,8 +35,8 @@ public class MediationObj_TalkGroupCooperative : MicroObjective
         {
             if (tuple.First == ACTIONTYPEENUM.TalkGroup)
             {
-                List<AdaptationActor> clcActors = tuple.Second.FindAll(delegate(AdaptationActor x) { return x.IsCooperative(); });
-                if (clcActors.Count >= 2)
+                List<AdaptationActor> cooperativeActors = tuple.Second.FindAll(delegate(AdaptationActor x) { return x.IsCooperative(); });
+                if (cooperativeActors.Count >= 2)
                 {
                     eval++;
                 }

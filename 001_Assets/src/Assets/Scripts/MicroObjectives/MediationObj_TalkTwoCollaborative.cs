@@ -39,15 +39,15 @@ public class MediationObj_TalkTwoCollaborative : MicroObjective
     {
         if (action.actionTypeEnum == ACTIONTYPEENUM.TalkTwo)
         {
-            int clcActorsSolved = 0;
+            int collaborativeActorsSolved = 0;
             foreach (Actor actor in affectedActors)
             {
                 if (actor._actorPersonality == NPCPERSONALITYTHEATRE.Collaborative && actor._conflictLevel >= 2)
                 {
-                    clcActorsSolved++;
+                    collaborativeActorsSolved++;
                 }
             }
-            if (clcActorsSolved == 2)
+            if (collaborativeActorsSolved == 2)
             {
                 Achieved();
             }

@@ -29,15 +29,15 @@ public class FinalObj_ShieldAll : MicroObjective
         for (int i = 0; i < actorList.Count; i++)
         {
             int current = 0;
-            int test = actorList[i].resolutionSkill + ResolutionSkillGain[i];
+            int resolution = actorList[i].resolutionSkill + ResolutionSkillGain[i];
 
-            if (test >= this.totalResolution)
+            if (resolution >= this.totalResolution)
             {
                 current = this.totalResolution;
             }
             else
             {
-                current = test;
+                current = resolution;
             }
 
             eval += current;
