@@ -85,7 +85,7 @@ public class TalkToAGroup : PlayerAction {
     public void CalculateConflictDistribution() {
         int n = 1;
         _conflictRemoval = new Dictionary<Actor, int>();
-        List<Actor> actorsWith0Conflict = new List<Actor>();
+        List<Actor> actorsWithConflict = new List<Actor>();
         foreach (Actor tar in Targets) {
             foreach (PERSONALITYTYPE pT in tar.ActorsPersonality.thisPersonalityType) {
                 if (pT == personalityTypeOne) {
@@ -94,13 +94,13 @@ public class TalkToAGroup : PlayerAction {
             }
             _conflictRemoval.Add(tar, 0);
             if (tar.ConflictLevel > 0) {
-                actorsWith0Conflict.Add(tar);
+                actorsWithConflict.Add(tar);
             }
         }
-        while (actorsWith0Conflict.Count > 0 && n > 0) {
-            int i = Random.Range(0, actorsWith0Conflict.Count);
-            _conflictRemoval[actorsWith0Conflict[i]] += 1;
-            actorsWith0Conflict.RemoveAt(i);
+        while (actorsWithConflict.Count > 0 && n > 0) {
+            int i = Random.Range(0, actorsWithConflict.Count);
+            _conflictRemoval[actorsWithConflict[i]] += 1;
+            actorsWithConflict.RemoveAt(i);
             n--;
         }
     }
