@@ -30,7 +30,7 @@ public class TalkToTwoActors : PlayerAction {
     }
 
     public override bool IsTargetHoverEnabled(Actor actor) {
-        if (Targets.Count < 2) {
+        if (Targets.Count < MaxTargets) {
             return true;
         }
         if (Targets.Find(obj => {
