@@ -390,16 +390,16 @@ public class TheatreActorStateHandler : MonoBehaviour
      */
     public List<Actor> GetActorsSkipFromFlipOut()
     {
-        List<Actor> willFlipOut = new List<Actor>();
+        List<Actor> notReturning = new List<Actor>();
         foreach(Actor flippedOut in flippedOutActors)
         {
             if (!flippedOut.CheckReturnFromFlipOut())
             {
-                willFlipOut.Add(flippedOut);
+                notReturning.Add(flippedOut);
             }
         }
 
-        return willFlipOut;
+        return notReturning;
     }
     /**
      * If a flip out occurs, the curtains move up, the actors that flipped out are removed
