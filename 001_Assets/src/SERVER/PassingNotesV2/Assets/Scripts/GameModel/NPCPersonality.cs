@@ -65,15 +65,15 @@ public class NPCPersonality
 	
 	public bool CheckPersonalityType(PERSONALITYTYPE npcPerType)
 	{
-		bool happy=false;
+		bool hasType=false;
 		
 		foreach (PERSONALITYTYPE pers in thisPersonalityType) {
 			if(pers == npcPerType){
-				happy=true;				
+				hasType=true;				
 			}
 		}
 		
-		return happy;
+		return hasType;
 	}
 	
 	public bool CheckPersonality(NPCPERSONALITYTHEATRE npcPer)
