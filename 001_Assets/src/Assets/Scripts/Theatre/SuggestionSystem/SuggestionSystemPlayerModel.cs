@@ -106,11 +106,11 @@ public class SuggestionSystemPlayerModel {
 
     public void GrantRoleToActor(RoleContainer roleContainer)
     {
-        ActorFromMyModel numberOfTimeOccurred = allActors.Find(delegate(ActorFromMyModel obj)
+        ActorFromMyModel affectedActor = allActors.Find(delegate(ActorFromMyModel obj)
         {
             return obj.name.Equals(roleContainer.selectedActor.ActorName);
         });
-        numberOfTimeOccurred.UpdatePreferredRole(roleContainer);
+        affectedActor.UpdatePreferredRole(roleContainer);
     }
 
     public void UpdateRolesForActors(RoleContainer[] roleContainers)
