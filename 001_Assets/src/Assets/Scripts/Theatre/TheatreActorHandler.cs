@@ -219,10 +219,10 @@ public class TheatreActorHandler : MonoBehaviour
     private void SetActorAppearance(Actor actor)
     {
         List<SkinContainer> skinContainer = (actor.Gender == GENDER.Male) ? _maleActorSkins : _femaleActorSkins;
-        List<ClothesContainer> otherContainer = (actor.Gender == GENDER.Male) ? _maleActorClothes : _femaleActorClothes;
+        List<ClothesContainer> clothesContainer = (actor.Gender == GENDER.Male) ? _maleActorClothes : _femaleActorClothes;
 
         SkinContainer skin = skinContainer.Find(obj => obj.skin == actor.skin);
-        ClothesContainer clothes = otherContainer.Find(obj => obj.clothes == actor.clothes);
+        ClothesContainer clothes = clothesContainer.Find(obj => obj.clothes == actor.clothes);
 
         actor.SetAppearance(skin, clothes);
     }
@@ -236,8 +236,8 @@ public class TheatreActorHandler : MonoBehaviour
 
     private ClothesContainer GetClothesContainer(GENDER gender, CLOTHESCOLORS color)
     {
-        List<ClothesContainer> otherContainer = gender == GENDER.Male ? _maleActorClothes : _femaleActorClothes;
-        ClothesContainer clothes = otherContainer.Find(obj => obj.clothes == color);
+        List<ClothesContainer> clothesContainer = gender == GENDER.Male ? _maleActorClothes : _femaleActorClothes;
+        ClothesContainer clothes = clothesContainer.Find(obj => obj.clothes == color);
         return clothes;
     }
     #endregion
