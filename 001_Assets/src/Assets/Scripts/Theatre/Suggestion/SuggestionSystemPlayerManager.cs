@@ -36,8 +36,8 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 		PlayerPrefs.DeleteAll();
 
 		if (loggedIn) {
-			TheatreBadgeHandler achivements = gameObject.GetComponent<TheatreBadgeHandler>();
-			foreach (playerAchivement achivement in achivements.GetUnlockedAchievements()) {
+			TheatreBadgeHandler badgeHandler = gameObject.GetComponent<TheatreBadgeHandler>();
+			foreach (playerAchivement achivement in badgeHandler.GetUnlockedAchievements()) {
 				PlayerPrefs.SetInt(playerName + "" + number + achivement, 1);
 			}
 		} else {
@@ -57,7 +57,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 	}
 
 	public bool CheckForNonFinalObjBadges () {
-		TheatreBadgeHandler achivements = gameObject.GetComponent<TheatreBadgeHandler>();
+		TheatreBadgeHandler badgeHandler = gameObject.GetComponent<TheatreBadgeHandler>();
 		bool allCompleted = true;
 		List<string> generatedObjectives = new List<string>();
 		if (gameObject.GetComponent<TheatreAdaptationHandler>().IsUsingAdaptation) {
@@ -80,7 +80,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 					allCompleted = false;
 				} else if (!alreadyCompleted) {
 					playerAchivement pa = eval.GetPlayerAchievement ();
-					achivements.UnlockAchievement (pa);
+					badgeHandler.UnlockAchievement (pa);
 					gameObject.GetComponent<SuggestionSystemWatcher> ().writer.WriteBadgeWon (theBadge.badgeName);
 					Debug.Log (theBadge.badgeName + " got completed for the first time!");
 				}
@@ -91,7 +91,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 	}
 
 	public bool CheckForAllCompletedBadges() {
-		TheatreBadgeHandler achivements = gameObject.GetComponent<TheatreBadgeHandler>();
+		TheatreBadgeHandler badgeHandler = gameObject.GetComponent<TheatreBadgeHandler>();
 		bool allCompleted = true;
 		List<string> generatedObjectives = new List<string>();
 		if (gameObject.GetComponent<TheatreAdaptationHandler>().IsUsingAdaptation) {
@@ -117,7 +117,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 				allCompleted = false;
 			} else if (!alreadyCompleted) {
 				playerAchivement pa = eval.GetPlayerAchievement ();
-				achivements.UnlockAchievement (pa);
+				badgeHandler.UnlockAchievement (pa);
 				gameObject.GetComponent<SuggestionSystemWatcher>().writer.WriteBadgeWon (theBadge.badgeName);
 			}	
 			Debug.Log ("Badge " + theBadge.badgeName + " is completed? " + completed);
