@@ -2,15 +2,15 @@ public class SuggestionSystemBadge
 //Badge class used by suggestion system
 {
     public string badgeName;
+    public string title;
     public string description;
-    public string imgPath;
     public string scriptPath;
 
-    public SuggestionSystemBadge(string newName, string badgeDescription, string badgeImgPath, string badgeScript)
+    public SuggestionSystemBadge(string newName, string badgeTitle, string badgeDescription, string badgeScript)
     {
         badgeName = newName;
+        title = badgeTitle;
         description = badgeDescription;
-        imgPath = badgeImgPath;
         scriptPath = badgeScript;
     }
 
