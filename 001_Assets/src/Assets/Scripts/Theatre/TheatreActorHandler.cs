@@ -230,15 +230,13 @@ public class TheatreActorHandler : MonoBehaviour
     private SkinContainer GetSkinContainer(GENDER gender, SKINCOLORS color)
     {
         List<SkinContainer> skinContainer = gender == GENDER.Male ? _maleActorSkins : _femaleActorSkins;
-        SkinContainer skin = skinContainer.Find(obj => obj.skin == color);
-        return skin;
+        return skinContainer.Find(obj => obj.skin == color);
     }
 
     private ClothesContainer GetClothesContainer(GENDER gender, CLOTHESCOLORS color)
     {
         List<ClothesContainer> clothesContainer = gender == GENDER.Male ? _maleActorClothes : _femaleActorClothes;
-        ClothesContainer clothes = clothesContainer.Find(obj => obj.clothes == color);
-        return clothes;
+        return clothesContainer.Find(obj => obj.clothes == color);
     }
     #endregion
 

@@ -165,17 +165,14 @@ public class TheatreAdaptationHandler : MonoBehaviour, ExternalEventsGenerator, 
                                          }));
       }
       affectedActors.Sort(Actor.CompareActorsByPosition);
-      ExternalEvent theEvent = new ExternalEvent(affectedActors, GetExternalEventStory(affectedActors));
-      _preLoadedExternalEvent = theEvent;
+      _preLoadedExternalEvent = new ExternalEvent(affectedActors, GetExternalEventStory(affectedActors));
   }
 
 
 
   private int GetExternalEventStory(List<Actor> actors) {
-      int eventStory = (actors.Count > 1 ? Random.Range(4, int.Parse(Local.STR[TheatreStrings.externalEventStoryAmount]))
+      return (actors.Count > 1 ? Random.Range(4, int.Parse(Local.STR[TheatreStrings.externalEventStoryAmount]))
               : Random.Range(1, 5));
-
-      return eventStory;
   }
 
 
@@ -186,8 +183,7 @@ public class TheatreAdaptationHandler : MonoBehaviour, ExternalEventsGenerator, 
 	int minAffectActors = (int) list[1];
 	int maxAffectedActors = (int) list[2];
     _adaptationHandler.SetActorInitialState(actors);
-    List<AdaptationActor> externalEventFromAdaptation = _adaptationHandler.GetEvent(minAffectActors, maxAffectedActors);
-    _externalEventFromAdaptation = externalEventFromAdaptation;
+    _externalEventFromAdaptation = _adaptationHandler.GetEvent(minAffectActors, maxAffectedActors);
     _externalEventPreLoading = false;
   }
 
@@ -219,8 +215,7 @@ public class TheatreAdaptationHandler : MonoBehaviour, ExternalEventsGenerator, 
 
   private void StartPreLoadRoles(object actorList) {
     _adaptationHandler.SetActorInitialState((List<Actor>)actorList);
-    List<ROLETYPETHEATRE> roles = _adaptationHandler.GetRoles();
-    _preLoadedRoles = roles;
+    _preLoadedRoles = _adaptationHandler.GetRoles();
     _rolesPreLoading = false;
   }
 

@@ -187,9 +187,8 @@ using Random = UnityEngine.Random;
         float conflictY = (level < maxLevel) ?
             conflictLvlGrpRect.height - guiThermLevelsRects[level].y + ((level > 0) ? conflictStyle.border.top : 0) :
             conflictLvlGrpRect.height;
-        Rect conflictRect = new Rect(0,
+        return new Rect(0,
             conflictLvlGrpRect.height - conflictY, conflictStyle.normal.background.width, conflictY);
-        return conflictRect;
     }
 
     private void DrawPersonality(Vector2 mousePos) {

@@ -38,8 +38,7 @@ public class TheatreXMLWriter {
         // Iterate through all actors
         for (int i = 0, iMax = actors.Count; i < iMax; i++) {
 
-            string actorId = actors[i].id;
-            WriteActor(actors[i],actorId);
+            WriteActor(actors[i], actors[i].id);
         }
 
         xmlWriter.WriteEndElement();

@@ -150,9 +150,7 @@ public class TheatreRandomGenerator : MonoBehaviour, ExternalEventsGenerator, Ro
             affectedActors.Add(actor);
         }
 
-        ExternalEvent extEvent = new ExternalEvent(affectedActors, _externalEventsPool[randomEvt].storyId);
-
-        _externalEventGenerated = extEvent;
+        _externalEventGenerated = new ExternalEvent(affectedActors, _externalEventsPool[randomEvt].storyId);
         yield return null;
     }
 

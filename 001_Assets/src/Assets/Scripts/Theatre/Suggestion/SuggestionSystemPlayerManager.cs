@@ -79,8 +79,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 				if (!completed) {
 					allCompleted = false;
 				} else if (!alreadyCompleted) {
-					playerAchivement pa = eval.GetPlayerAchievement ();
-					badgeHandler.UnlockAchievement (pa);
+					badgeHandler.UnlockAchievement (eval.GetPlayerAchievement ());
 					gameObject.GetComponent<SuggestionSystemWatcher> ().writer.WriteBadgeWon (theBadge.badgeName);
 					Debug.Log (theBadge.badgeName + " got completed for the first time!");
 				}
@@ -116,8 +115,7 @@ public class SuggestionSystemPlayerManager : MonoBehaviour {
 			if (!completed) {
 				allCompleted = false;
 			} else if (!alreadyCompleted) {
-				playerAchivement pa = eval.GetPlayerAchievement ();
-				badgeHandler.UnlockAchievement (pa);
+				badgeHandler.UnlockAchievement (eval.GetPlayerAchievement ());
 				gameObject.GetComponent<SuggestionSystemWatcher>().writer.WriteBadgeWon (theBadge.badgeName);
 			}	
 			Debug.Log ("Badge " + theBadge.badgeName + " is completed? " + completed);

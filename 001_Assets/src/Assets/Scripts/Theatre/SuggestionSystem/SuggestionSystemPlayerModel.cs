@@ -156,8 +156,7 @@ public class SuggestionSystemPlayerModel {
         foreach (Actor actor in actors)
         {
             Debug.Log("Adding actor to suggestion system player model: " + actor.name);
-            ActorFromMyModel actorInfo = new ActorFromMyModel(actor);
-            allActors.Add(actorInfo);
+            allActors.Add(new ActorFromMyModel(actor));
         }
     }
 

@@ -125,8 +125,7 @@ public class TheatrePlayer : MonoBehaviour
         {
             if (hit.transform.tag == actorTag)
             {
-                Actor returningActor = hit.transform.gameObject.GetComponent<Actor>();
-                return returningActor;
+                return hit.transform.gameObject.GetComponent<Actor>();
             }
         }
         return null;
