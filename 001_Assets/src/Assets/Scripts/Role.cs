@@ -48,9 +48,7 @@ public class Role : MonoBehaviour
 	private void SetSkinBasedOnRole(int i)
 	{
 		//Dont want the script to break from outside values
-		int tempInt = i % Enum.GetNames(typeof(RoleEnum)).Length;
-
-		thisRole = (RoleEnum)tempInt;
+		thisRole = (RoleEnum)(i % Enum.GetNames(typeof(RoleEnum)).Length);
 		SetAvatarMaterials(roleSpecificContainer);
 	}
 
@@ -106,7 +104,7 @@ public class Role : MonoBehaviour
 
 		if(requiredResourcesToCreate <= resourceAmountUsedForcrafting)
 		{
-			latestCraftedObj = (CraftedObject)co;
+			latestCraftedObj = co;
 			player.StartChanneling(this, co.channelTime, (int)roleChannelingPossibilities.CRAFT, "SuccessfulChanneling", playerActionAnimEnum.Produce);
 		}
 		else
@@ -119,11 +117,10 @@ public class Role : MonoBehaviour
 	{
 		Debug.Log("Crafting successfull!!");
 
-		int index = i;
-		if(index == (int)roleChannelingPossibilities.CRAFT)
+		if(i == (int)roleChannelingPossibilities.CRAFT)
 		{
-			inventory.AddItemToInventory((VillageItem)latestCraftedObj);
-			player.RemoveItemFromInventory((itemTypeEnum)latestCraftedObj.resourceTypeRequiredToCraftThis, latestCraftedObj.resourcesRequireToCreate);
+			inventory.AddItemToInventory(latestCraftedObj);
+			player.RemoveItemFromInventory(latestCraftedObj.resourceTypeRequiredToCraftThis, latestCraftedObj.resourcesRequireToCreate);
 		}
 		else
 		{
