@@ -146,14 +146,12 @@ public class VillageInventory : MonoBehaviour
 
     public void AddItemToInventory(VillageItem invIt)
     {
-        VillageInventoryItem tmpVItems;
         int freePos = FindFreePosInInventory(invIt);
         if (freePos >= 0)
         {
             if (invIt.stackable == false)
             {
-                tmpVItems = new VillageInventoryItem(invIt);
-                _itemAtPos[freePos] = tmpVItems;
+                _itemAtPos[freePos] = new VillageInventoryItem(invIt);
             }
             else if (invIt.stackable == true)
             {
@@ -173,8 +171,7 @@ public class VillageInventory : MonoBehaviour
                 }
                 else
                 {
-                    tmpVItems = new VillageInventoryItem(invIt);
-                    _itemAtPos[freePos] = tmpVItems;
+                    _itemAtPos[freePos] = new VillageInventoryItem(invIt);
                 }
             }
 
@@ -196,14 +193,12 @@ public class VillageInventory : MonoBehaviour
 
     public void AddItemToInventory(VillageItem invIt, int amount, bool checkForStackable)
     {
-        VillageInventoryItem tmpVItems;
         int freePos = FindFreePosInInventory(invIt, checkForStackable);
         if (freePos >= 0)
         {
             if (invIt.stackable == false)
             {
-                tmpVItems = new VillageInventoryItem(invIt, amount);
-                _itemAtPos[freePos] = tmpVItems;
+                _itemAtPos[freePos] = new VillageInventoryItem(invIt, amount);
             }
             else if (invIt.stackable == true)
             {
@@ -223,8 +218,7 @@ public class VillageInventory : MonoBehaviour
                 }
                 else
                 {
-                    tmpVItems = new VillageInventoryItem(invIt, amount);
-                    _itemAtPos[freePos] = tmpVItems;
+                    _itemAtPos[freePos] = new VillageInventoryItem(invIt, amount);
                 }
             }
 
