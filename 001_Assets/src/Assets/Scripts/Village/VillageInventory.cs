@@ -301,24 +301,24 @@ public class VillageInventory : MonoBehaviour
 
     public itemTypeEnum GetRandomItemFromInventory()
     {
-        List<VillageInventoryItem> posToRemove = new List<VillageInventoryItem>();
+        List<VillageInventoryItem> heldItems = new List<VillageInventoryItem>();
 
         for (int i = 0; i < elementsInInventory; i++)
         {
             if (itemAtPos[i] != null)
             {
-                posToRemove.Add(itemAtPos[i]);
+                heldItems.Add(itemAtPos[i]);
             }
         }
 
         itemTypeEnum retVal = itemTypeEnum.None;
 
 
-        if (posToRemove.Count > 0)
+        if (heldItems.Count > 0)
         {
-            int rand = UnityEngine.Random.Range(0, posToRemove.Count);
-            retVal = posToRemove[rand].ITenum;
-            this.RemoveItemFromInventory(posToRemove[rand], 1);
+            int rand = UnityEngine.Random.Range(0, heldItems.Count);
+            retVal = heldItems[rand].ITenum;
+            this.RemoveItemFromInventory(heldItems[rand], 1);
         }
 
         return retVal;
@@ -389,11 +389,11 @@ public class VillageInventory : MonoBehaviour
         {
             if (itemAtPos[i] != null)
             {
-                VillageInventoryItem tmpvi = itemAtPos[i];
-                LogItemElement tmpLIE = retVal.Find(delegate(LogItemElement j) { return j.item == tmpvi.ITenum; });
-                if (tmpLIE != null)
+                VillageInventoryItem item = itemAtPos[i];
+                LogItemElement element = retVal.Find(delegate(LogItemElement j) { return j.item == item.ITenum; });
+                if (element != null)
                 {
-                    tmpLIE.amount += tmpvi.stackSize;
+                    element.amount += item.stackSize;
                 }
             }
         }
