@@ -83,9 +83,7 @@ public class House : MonoBehaviour
 
     protected void SetHouseMesh(bool destroyed)
     {
-        Mesh tmp = destroyed ? this.ruinedHouseMesh : this.normalHouseMesh;
-
-        this.meshFilter.mesh = tmp;
+        this.meshFilter.mesh = destroyed ? this.ruinedHouseMesh : this.normalHouseMesh;
     }
 
     protected void SetHouseRuinedTexture(int i)

@@ -81,15 +81,11 @@ public class HouseManager : MonoBehaviour
 
     public House GetHouseFromID(int id)
     {
-        House tmpHouse = houses.Find(delegate(House h) { return h._houseID == id; });
-
-        return tmpHouse;
+        return houses.Find(delegate(House h) { return h._houseID == id; });
     }
 
     public GameObject GetHouseGameObjectFromID(int id)
     {
-        GameObject tmpHouse = houseGOS.Find(delegate(GameObject h) { return h.GetComponent<House>()._houseID == id; });
-
-        return tmpHouse;
+        return houseGOS.Find(delegate(GameObject h) { return h.GetComponent<House>()._houseID == id; });
     }
 }

@@ -20,8 +20,7 @@ public class RumourClass {
 		DateTime time = DateTime.Now;
 		time = DateTime.SpecifyKind(time,DateTimeKind.Local);
 		
-		string t = time.ToString("hh:mm tt");
-		this.rumourTimeStamp = t;
+		this.rumourTimeStamp = time.ToString("hh:mm tt");
 		this.unLocalizedRumourDescription = rumour;
 	}
 	
