@@ -55,7 +55,7 @@ public class Player : MonoBehaviour {
 	//you need to enter the component BEFORE the method
 	private string callbackMethod;
 	private int channelingCase;
-	private MonoBehaviour callerType;
+	private MonoBehaviour caller;
 	
 	private ProduceObject produceComponent;
 	
@@ -359,7 +359,7 @@ public class Player : MonoBehaviour {
 		isChanneling = true;
 		latestPlayerActionAnim = animenum;
 		networkView.RPC("PlayAnimationOnPlayer",RPCMode.All,(int)animenum,channelTime);
-		callerType = sender;
+		caller = sender;
 		channelingCase = channelCase;
 		callbackMethod = callbackmeth;
 		channeling.ChannelingSetup(channelTime,this);
@@ -370,7 +370,7 @@ public class Player : MonoBehaviour {
 		isChanneling = false;
 		if(b)
 		{
-			callerType.StartCoroutine(callbackMethod,channelingCase);
+			caller.StartCoroutine(callbackMethod,channelingCase);
 			Debug.Log("Succesfully managed to stay still while channeling");
 		}
 		else
