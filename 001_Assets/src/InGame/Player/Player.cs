@@ -390,7 +390,7 @@ public class Player : MonoBehaviour {
 		switch(i)
 		{
 
-		case 0:
+		case (int)ChannelingPossibilities.RESOURCES:
 			LogHarvestResource(latestRes.itemType,1);
 			playerInventory.AddItemToInventory(getVillageItemFromLatestTypeEnum,1);			
 			AudioController.get.PlaySound(successfullChannel);
@@ -401,7 +401,7 @@ public class Player : MonoBehaviour {
 			villageBadgesHandler.CheckCreativeThinkingThree(playerActionEnum.Harvest);
 			break;
 
-		case 1:
+		case (int)ChannelingPossibilities.CRAFTING:
 			if(!GotResourcesForCrafting(latestCraftedObj)) break;
 			SuccessfulCrafting();
 			AudioController.get.PlaySound(successfullChannel);
