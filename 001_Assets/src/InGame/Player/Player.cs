@@ -365,10 +365,10 @@ public class Player : MonoBehaviour {
 		channeling.ChannelingSetup(channelTime,this);
 	}
 	
-	void ChannelingStatus(bool b)
+	void ChannelingStatus(bool successful)
 	{
 		isChanneling = false;
-		if(b)
+		if(successful)
 		{
 			caller.StartCoroutine(callbackMethod,channelingCase);
 			Debug.Log("Succesfully managed to stay still while channeling");
@@ -709,34 +709,34 @@ public class Player : MonoBehaviour {
 		var cursor = normalCursor;
 		if(!GameGUI.get.isMouseOverGUIElement && selectedItem == null)
 		{
-			var getIt = GetMouseHoverGameObject();
-			if(getIt != null)
+			var hoveredObject = GetMouseHoverGameObject();
+			if(hoveredObject != null)
 			{
-				switch (getIt.tag)
+				switch (hoveredObject.tag)
 					{
 					case "House":
-						if(getIt.GetComponent<House>()._houseID < 4)
+						if(hoveredObject.GetComponent<House>()._houseID < 4)
 						{
-							cursor = IsPlayerTransformWithinObjectMinDist(getIt.transform) ?
+							cursor = IsPlayerTransformWithinObjectMinDist(hoveredObject.transform) ?
 								harvestCursor : harvestFadeCursor;
 						}
 					break;
 					case "ProduceObject":
-						if(getIt == produceComponent.gameObject)
+						if(hoveredObject == produceComponent.gameObject)
 						{
-							cursor = IsPlayerTransformWithinObjectMinDist(getIt.transform) ?  
+							cursor = IsPlayerTransformWithinObjectMinDist(hoveredObject.transform) ?  
 							craftCursor : craftFadeCursor;
 						}
 					break;
 					case "Resource":
-						if(getIt.GetComponent<Resource>().roleRes == playerRole.thisRole)
+						if(hoveredObject.GetComponent<Resource>().roleRes == playerRole.thisRole)
 						{
-							cursor = IsPlayerTransformWithinObjectMinDist(getIt.transform) ?
+							cursor = IsPlayerTransformWithinObjectMinDist(hoveredObject.transform) ?
 								harvestCursor : harvestFadeCursor;
 						}
 					break;
 					case "VillageRumourObject":
-						cursor = IsPlayerTransformWithinObjectMinDist(getIt.transform) ?
+						cursor = IsPlayerTransformWithinObjectMinDist(hoveredObject.transform) ?
 								harvestCursor : harvestFadeCursor;
 					break;
 					default:
@@ -895,8 +895,8 @@ public class Player : MonoBehaviour {
 		var playerFile = NetworkManager.get.playerSaveFile;
 		for(int i = 0; i < playerFile.playerItems.Count; i++)
 		{
-			var vili = GetVillageItemFromEnumType(playerFile.playerItems[i].item);
-			playerInventory.AddItemToInventory(vili, playerFile.playerItems[i].amount);
+			var villageItem = GetVillageItemFromEnumType(playerFile.playerItems[i].item);
+			playerInventory.AddItemToInventory(villageItem, playerFile.playerItems[i].amount);
 		}
 		
 		energy = playerFile.playerEnergyLevel;
