@@ -94,15 +94,15 @@ public class Quest : MonoBehaviour {
 
 	private void SetNextQuest()
 	{
-		QuestContainer middlestepQuest = thisPlayersQuests[levelQuest];
+		QuestContainer nextQuest = thisPlayersQuests[levelQuest];
 		List<QuestRequirement> tempNewQuestRequirements = new List<QuestRequirement>();
 
-		for(int i = 0; i < middlestepQuest.questConditions.Count; ++i)
+		for(int i = 0; i < nextQuest.questConditions.Count; ++i)
 		{
-			tempNewQuestRequirements.Add(new QuestRequirement(middlestepQuest.questConditions[i].itemRequiredForQuest , middlestepQuest.questConditions[i].requiredAmountOfItem));
+			tempNewQuestRequirements.Add(new QuestRequirement(nextQuest.questConditions[i].itemRequiredForQuest , nextQuest.questConditions[i].requiredAmountOfItem));
 		}
 
-		CommonQuestSetup(tempNewQuestRequirements, middlestepQuest.questTitle, middlestepQuest.questDescription);
+		CommonQuestSetup(tempNewQuestRequirements, nextQuest.questTitle, nextQuest.questDescription);
 	}
 
 	private void SetNextQuestGeneric(List<QuestRequirement> requirements) 
@@ -450,45 +450,45 @@ public class Quest : MonoBehaviour {
 
 	private questConflictLevelClassification CalculateGenericQuest(AdaptationResponse ar)
 	{
-		float temp = (ar.valueChangeType == ValueChangeType.DOWN ? -ar.changeToConflictValue : ar.changeToConflictValue);
+		float change = (ar.valueChangeType == ValueChangeType.DOWN ? -ar.changeToConflictValue : ar.changeToConflictValue);
 		questConflictLevelClassification returner = questConflictLevelClassification.None;
 
-			if(temp < levelOneQuestsUpperbound  )
+			if(change < levelOneQuestsUpperbound  )
 			{
 				returner = questConflictLevelClassification.LevelOne;
 			}
 			else
-				if(temp >= levelOneQuestsUpperbound && temp < levelTwoQuestsUpperbound )
+				if(change >= levelOneQuestsUpperbound && change < levelTwoQuestsUpperbound )
 			{
 				returner = questConflictLevelClassification.LevelTwo;
 			}
 			else
-				if(temp >= levelTwoQuestsUpperbound && temp < levelThreeQuestsUpperbound)
+				if(change >= levelTwoQuestsUpperbound && change < levelThreeQuestsUpperbound)
 			{
 				returner = questConflictLevelClassification.LevelThree;
 			}
 			else
-				if(temp >= levelThreeQuestsUpperbound && temp < levelFourQuestsUpperbound)
+				if(change >= levelThreeQuestsUpperbound && change < levelFourQuestsUpperbound)
 			{
 				returner = questConflictLevelClassification.LevelFour;
 			}
 			else
-				if(temp >= levelFourQuestsUpperbound && temp < levelFiveQuestsUpperbound)
+				if(change >= levelFourQuestsUpperbound && change < levelFiveQuestsUpperbound)
 			{
 				returner = questConflictLevelClassification.LevelFive;
 			}
 			else
-				if(temp >= levelFiveQuestsUpperbound && temp < levelSixQuestsUpperbound)
+				if(change >= levelFiveQuestsUpperbound && change < levelSixQuestsUpperbound)
 			{
 				returner = questConflictLevelClassification.LevelSix;
 			}
 			else
-				if(temp >= levelSixQuestsUpperbound && temp < levelSevenQuestsUpperbound)
+				if(change >= levelSixQuestsUpperbound && change < levelSevenQuestsUpperbound)
 			{
 				returner = questConflictLevelClassification.LevelSeven;
 			}
 			else
-				if(temp >= levelSevenQuestsUpperbound)
+				if(change >= levelSevenQuestsUpperbound)
 			{
 				returner = questConflictLevelClassification.LevelEight;
 			}
