@@ -56,7 +56,7 @@ public class MeshGraph<Node> : MonoBehaviour where Node : MeshNode, new()
 			 
 			for (int i=0;i<mesh.subMeshCount;i++) {
 				int[] tris = mesh.GetTriangles (i);
-				Vector4 materialVector = (Vector4)materialOrder[i % materialOrder.Length];
+				Vector4 materialVector = materialOrder[i % materialOrder.Length];
 				for (int j=0;j<tris.Length;j+=3) {
 					Vector3[] vers = GetFace (tris, vertices, j);
 					vectorColors [vers[0]+vers[1]+vers[2]] = materialVector;
@@ -143,7 +143,7 @@ public class MeshGraph<Node> : MonoBehaviour where Node : MeshNode, new()
 	Node FindClosestEdge (Vector3 point)
 	{
 		float tmpDist = float.MaxValue;
-		Node node = (Node)null;
+		Node node = null;
 		
 		foreach (MeshEdge e in edges) {
 			float fc;
