@@ -142,14 +142,13 @@ public class MeshGraph<Node> : MonoBehaviour where Node : MeshNode, new()
 
 	Node FindClosestEdge (Vector3 point)
 	{
-		float tmpDist = float.MaxValue;
+		float closestSqrDistance = float.MaxValue;
 		Node node = null;
 		
 		foreach (MeshEdge e in edges) {
-			float fc;
-			fc = e.edge.SqrDistance (point);
-			if (fc < tmpDist) {
-				tmpDist = fc;
+			float sqrDistance = e.edge.SqrDistance (point);
+			if (sqrDistance < closestSqrDistance) {
+				closestSqrDistance = sqrDistance;
 				node = e.node;
 			}
 		}

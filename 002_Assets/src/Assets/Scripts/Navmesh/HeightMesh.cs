@@ -135,14 +135,13 @@ public class HeightMesh : MonoBehaviour
 
 	HeightNode FindClosestEdge (Vector3 point)
 	{
-		float tmpDist = float.MaxValue;
+		float closestSqrDistance = float.MaxValue;
 		HeightNode node = null;
 		
 		foreach (MeshEdge e in edges) {
-			float fc;
-			fc = e.edge.SqrDistance (point);
-			if (fc < tmpDist) {
-				tmpDist = fc;
+			float sqrDistance = e.edge.SqrDistance (point);
+			if (sqrDistance < closestSqrDistance) {
+				closestSqrDistance = sqrDistance;
 				node = e.node;
 			}
 		}
