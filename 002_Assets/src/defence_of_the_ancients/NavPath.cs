@@ -121,7 +121,7 @@ public class NavPath : IEnumerable, IStorable {
 	/// Path.
 	/// </param>
 	private Line[] GetEdgesInPath(List<NavNode> path) {
-		Line[] retval = new Line[path.Count + 1 - 1];
+		Line[] retval = new Line[path.Count];
 		for(int i = 0; i < path.Count - 1; i++) {
 			NavNode current = path[i];
 			NavNode next = path[i + 1];
