@@ -82,8 +82,8 @@ public class AssetController : MonoBehaviour {
 	// Recursive function that takes a list for ease of use
 	// Checks a directory and all folders contained in it for files of type T
 	private void FindPathsTo<T>(string dir, ref List<string> pathList) where T : UnityEngine.Object {
-		foreach (string directory in Directory.GetFiles(dir)) {
-			string path = directory.Replace(Application.dataPath + "/Resources/", string.Empty);
+		foreach (string file in Directory.GetFiles(dir)) {
+			string path = file.Replace(Application.dataPath + "/Resources/", string.Empty);
 			
 			if (Application.platform == RuntimePlatform.WindowsEditor) {
 				path = path.Replace("\\", "/");
@@ -94,9 +94,9 @@ public class AssetController : MonoBehaviour {
 				
 			}
 			
-			T type = Resources.Load(path, typeof(T)) as T;
+			T asset = Resources.Load(path, typeof(T)) as T;
 			
-			if (type) {
+			if (asset) {
 				path = path.Remove(0, path.IndexOf("/") + 1);
 				if (!pathList.Contains(path)) {
 					pathList.Add(path);
@@ -239,15 +239,15 @@ public class AssetController : MonoBehaviour {
 	}
 	private T LoadAsset<T>(string path) where T : UnityEngine.Object 
     {
-		T type = Resources.Load(string.Format("Shared Assets/{0}", path), typeof(T)) as T;
+		T asset = Resources.Load(string.Format("Shared Assets/{0}", path), typeof(T)) as T;
 		
 		// Stray files such as desktop.ini can end up in the asset folders and mess up builds,
 		// they are caught by their empty name.
-		if (type == null || type.name == string.Empty) {
+		if (asset == null || asset.name == string.Empty) {
 			Debug.LogWarning(string.Format("No resource of type {0} found for path Shared Assets/{1}", typeof(T), path));
 		}
 			
-    	return type;
+    	return asset;
    	}
 	#endregion
 	[ContextMenu("Print All Tables")]
