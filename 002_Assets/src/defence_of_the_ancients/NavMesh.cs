@@ -162,7 +162,7 @@ public class NavMesh : MonoBehaviour {
 	[ContextMenu("Recalculate")]
 	public void Init() {
 		if(collider.sharedMesh != null) {
-			Mesh meshFilterMesh = collider.sharedMesh;
+			Mesh mesh = collider.sharedMesh;
 			
 			// Make a list for storing cost factor lookups
 			Dictionary<Vector3, Vector4> materialCosts = new Dictionary<Vector3, Vector4>();
@@ -172,11 +172,11 @@ public class NavMesh : MonoBehaviour {
 			List<NavNode> nodeList = new List<NavNode>();
 			
 
-			Vector3[] vertices = MultiTransform(meshFilterMesh.vertices);
+			Vector3[] vertices = MultiTransform(mesh.vertices);
 
 			// Calculate material value for each triangle
-			for(int subMeshIndex = 0; subMeshIndex < meshFilterMesh.subMeshCount; subMeshIndex++) {
-				int[] indices = meshFilterMesh.GetTriangles(subMeshIndex);
+			for(int subMeshIndex = 0; subMeshIndex < mesh.subMeshCount; subMeshIndex++) {
+				int[] indices = mesh.GetTriangles(subMeshIndex);
 				Vector4 materialVector = materialOrder[subMeshIndex % materialOrder.Length];
 				
 				// access vertices
@@ -188,7 +188,7 @@ public class NavMesh : MonoBehaviour {
 			}
 			
 			// Recreate triangles
-			int[] triangles = meshFilterMesh.triangles;
+			int[] triangles = mesh.triangles;
 			for(int i = 0; i < triangles.Length; i += 3) {
 				// Get face
 				Vector3[] vectors = GetFace(triangles, vertices, i);
@@ -209,10 +209,10 @@ public class NavMesh : MonoBehaviour {
 					if(edgeLookup.ContainsKey(line)) {
 						MeshNodeIndexPair neighbor = edgeLookup[line];
 						if(neighbor.node.edgeNeighbors[neighbor.index] != null)
-							Debug.Log(string.Format("Multiple edgeNeighbors found for node {0}, edge: {1} in mesh: {2} on {3}", neighbor.node, line, meshFilterMesh.name, this.gameObject.name));
+							Debug.Log(string.Format("Multiple edgeNeighbors found for node {0}, edge: {1} in mesh: {2} on {3}", neighbor.node, line, mesh.name, this.gameObject.name));
 						neighbor.node.edgeNeighbors[neighbor.index] = node;
 						if(node.edgeNeighbors[edgeNeighborIndex] != null)
-							Debug.Log(string.Format("Multiple edgeNeighbors found for node {0}, edge: {1} in mesh: {2} on {3}", node, line, meshFilterMesh.name, this.gameObject.name));
+							Debug.Log(string.Format("Multiple edgeNeighbors found for node {0}, edge: {1} in mesh: {2} on {3}", node, line, mesh.name, this.gameObject.name));
 						node.edgeNeighbors[edgeNeighborIndex] = neighbor.node;
 					} else {
 						edgeLookup[line] = new MeshNodeIndexPair(node, edgeNeighborIndex);
