@@ -208,8 +208,8 @@ public class InfoController : MonoBehaviour, IStorable
 			object o = variables[var];
 			if(o is float)
 			{
-				float whatever = Mathf.Clamp((float)o + value, min, max);
-				NotifySubscribers(var, (float)o, whatever);
+				float newValue = Mathf.Clamp((float)o + value, min, max);
+				NotifySubscribers(var, (float)o, newValue);
 				
 				variables[var] = Mathf.Clamp((float)o + value, min, max);
 			}
@@ -228,9 +228,9 @@ public class InfoController : MonoBehaviour, IStorable
 			object o = variables[var];
 			if(o is string)
 			{
-				string whatever = (string)o + value;
-				NotifySubscribers(var, value, whatever);
-				variables[var] = whatever;
+				string newValue = (string)o + value;
+				NotifySubscribers(var, value, newValue);
+				variables[var] = newValue;
 			}
 		}
 		else
