@@ -116,13 +116,13 @@ public class KeyBindingSet : IStorable
 		if (keyBindingTable.ContainsKey(name))
 		{
 			KeyBinding oldKeys = keyBindingTable[name];
-			KeyBinding conlictKeys = FindBinding(binding, shift, ctrl, alt);
-			if (conlictKeys != null && conlictKeys != oldKeys)
+			KeyBinding conflictKeys = FindBinding(binding, shift, ctrl, alt);
+			if (conflictKeys != null && conflictKeys != oldKeys)
 			{
-				conlictKeys.binding = oldKeys.binding;
-				conlictKeys.shift = oldKeys.shift;
-				conlictKeys.ctrl = oldKeys.ctrl;
-				conlictKeys.alt = oldKeys.alt;
+				conflictKeys.binding = oldKeys.binding;
+				conflictKeys.shift = oldKeys.shift;
+				conflictKeys.ctrl = oldKeys.ctrl;
+				conflictKeys.alt = oldKeys.alt;
 			}
 			oldKeys.binding = binding;
 			oldKeys.shift = shift;
