@@ -51,7 +51,7 @@ public abstract class CameraEffect {
 	
 	/// <summary>
 	/// Gets a value indicating whether this effect is expired.
-	/// This is equivalent to expirationDate-Time.time > 0
+	/// This is equivalent to Time.time-expirationDate > 0
 	/// </summary>
 	/// <value><c>true</c> if this instance is expired; otherwise, <c>false</c>.</value>
 	public bool isExpired {
