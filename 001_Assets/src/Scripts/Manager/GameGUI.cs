@@ -3017,7 +3017,7 @@ public class GameGUI: InGameGUI
 		}
 	}
 	
-	public void isPlayerEligibleForTrade(string requesterName, int requesterid)
+	public void ReceiveTradeRequest(string requesterName, int requesterid)
 	{
 		if (busyWithTrade)
 		{

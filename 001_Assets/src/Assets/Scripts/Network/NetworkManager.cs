@@ -451,7 +451,7 @@ public class NetworkManager : MonoBehaviour
 	[RPC]
 	private void ReceiveTradeRequest(string requesterName, int requesterId)
 	{
-		GameGUI.get.isPlayerEligibleForTrade(requesterName, requesterId);
+		GameGUI.get.ReceiveTradeRequest(requesterName, requesterId);
 	}
 
 	[RPC]
