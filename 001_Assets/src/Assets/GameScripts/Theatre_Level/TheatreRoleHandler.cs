@@ -33,7 +33,7 @@ public class RoleContainer
 		return paths;
 	}
 	
-	public static Texture2D GetSmallMultiRoleTexturePath(List<RoleContainer> roles) {
+	public static Texture2D GetSmallMultiRoleTexture(List<RoleContainer> roles) {
 		string path = roleTexturePath + "Small/";
 		roles.Sort(CompareRolesAlphabetical);
 		for(int i = 0, n = roles.Count; i < n; i++) {

@@ -1108,7 +1108,7 @@ public class Actor : MonoBehaviour
 
 	private void UpdateDesiredRolesIcon()
 	{
-		guiDesiredRolesTexture = RoleContainer.GetSmallMultiRoleTexturePath(DesiredRoles);
+		guiDesiredRolesTexture = RoleContainer.GetSmallMultiRoleTexture(DesiredRoles);
 	}
 
 	private void OnGUI ()
