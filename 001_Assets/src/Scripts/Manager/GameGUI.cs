@@ -575,12 +575,12 @@ public class GameGUI: InGameGUI
 
 	#endregion
 	
-	public static GameGUI @get
+	public static GameGUI get
 	{
 		get
 		{
 			if(!InGameGUI.exist)
-				InGameGUI.@get.Init();
+				InGameGUI.get.Init();
 
 			return InGameGUI.instance as GameGUI;
 		}
@@ -594,7 +594,7 @@ public class GameGUI: InGameGUI
 		if (clickedHouseBlock == null)
 		{
 			SetClickedHouseGuiType(houseGuiType);
-			clickedHouseBlock = GUIController.@get.ShowBlock(DrawClickedHouseGUI);
+			clickedHouseBlock = GUIController.get.ShowBlock(DrawClickedHouseGUI);
 			clickedHouseBlock.depth = 10;
 			clickedOnHouseGroupRect = new Rect((nativeScreenWidth - clickedOnHouseGroupDimensions.x) /2,((nativeScreenHeight/2) - clickedOnHouseGroupDimensions.y), clickedOnHouseGroupDimensions.x, clickedOnHouseGroupDimensions.y);
 			clickedHouseID = house.GetComponent<House>()._houseID;
@@ -610,7 +610,7 @@ public class GameGUI: InGameGUI
 	{
 		if (clickedHouseBlock != null)
 		{
-			GUIController.@get.CloseBlock(clickedHouseBlock);
+			GUIController.get.CloseBlock(clickedHouseBlock);
 			clickedHouseBlock = null;
 			clickedHouseID = -1;
 			isHouseDestroyed = false;
@@ -750,12 +750,12 @@ public class GameGUI: InGameGUI
 	
 	public void UpdatePlayerNameArray(List<PlayerDataContainer> pdcs)
 	{
-		if (NetworkManager.@get.thisPlayer != null)
+		if (NetworkManager.get.thisPlayer != null)
 		{
 			playerNameElements = new List<PopupListElement>();
 			for (int i = 0; i < pdcs.Count; i++)
 			{
-				if(pdcs[i].playerId != NetworkManager.@get.thisPlayer.playerID)
+				if(pdcs[i].playerId != NetworkManager.get.thisPlayer.playerID)
 					playerNameElements.Add(new PopupListElement(pdcs[i].name, pdcs[i].playerId));
 			}
 		}
@@ -787,7 +787,7 @@ public class GameGUI: InGameGUI
 	{
 		get
 		{
-			return NetworkManager.@get.gameTimer;
+			return NetworkManager.get.gameTimer;
 		}
 	}
 	
@@ -814,7 +814,7 @@ public class GameGUI: InGameGUI
 		// Achievement got unlocked!
 		string achiev = Local.STR[string.Format("{0}_title", pa.ToString())];
 		string message = string.Format(Local.STR["ingame_you_unlocked"], achiev);
-		GUIController.@get.ShowFadingNotification(message, new Rect((Screen.width-badgeRect.width)/2, badgeRect.y, badgeRect.width, badgeRect.height), 10f, true, Color.cyan, Color.black);
+		GUIController.get.ShowFadingNotification(message, new Rect((Screen.width-badgeRect.width)/2, badgeRect.y, badgeRect.width, badgeRect.height), 10f, true, Color.cyan, Color.black);
 	}
 	#endregion	
 
@@ -836,7 +836,7 @@ public class GameGUI: InGameGUI
 	{
 		get
 		{
-			return (LocalizationController.@get._currentLanguage == "Greek");
+			return (LocalizationController.get._currentLanguage == "Greek");
 		}
 	}
 
@@ -884,7 +884,7 @@ public class GameGUI: InGameGUI
 	{
 		if (inventoryGuiBlock == null)
 		{			
-			inventoryGuiBlock = GUIController.@get.ShowBlock(DrawInventoryGui);
+			inventoryGuiBlock = GUIController.get.ShowBlock(DrawInventoryGui);
 			inventoryGuiBlock.depth = 1;
 			inventoryStyle.normal.background = inventoryActiveTex;
 		}
@@ -894,7 +894,7 @@ public class GameGUI: InGameGUI
 	{
 		if (inventoryGuiBlock != null && GUIController.exist)
 		{
-			GUIController.@get.CloseBlock(inventoryGuiBlock);
+			GUIController.get.CloseBlock(inventoryGuiBlock);
 
 			inventoryGuiBlock = null;
 
@@ -1023,7 +1023,7 @@ public class GameGUI: InGameGUI
 	{
 		if (mailGuiBlock == null)
 		{			
-			mailGuiBlock = GUIController.@get.ShowBlock(DrawMailGui);
+			mailGuiBlock = GUIController.get.ShowBlock(DrawMailGui);
 			mailGuiBlock.depth = 10;
 			mailStyle.normal.background = mailActiveTex;
 		}
@@ -1033,7 +1033,7 @@ public class GameGUI: InGameGUI
 	{
 		if (mailGuiBlock != null && GUIController.exist)
 		{
-			GUIController.@get.CloseBlock(mailGuiBlock);
+			GUIController.get.CloseBlock(mailGuiBlock);
 			
 			mailGuiBlock = null;
 			mailStyle.normal.background = mailDefaultTex;
@@ -1240,7 +1240,7 @@ public class GameGUI: InGameGUI
 	{
 		if (moodGuiBlock == null)
 		{			
-			moodGuiBlock = GUIController.@get.ShowBlock(DrawMoodGui, true);
+			moodGuiBlock = GUIController.get.ShowBlock(DrawMoodGui, true);
 			moodGuiBlock.depth = 20;
 		}
 	}
@@ -1249,7 +1249,7 @@ public class GameGUI: InGameGUI
 	{
 		if (moodGuiBlock != null && GUIController.exist)
 		{
-			GUIController.@get.CloseBlock(moodGuiBlock);
+			GUIController.get.CloseBlock(moodGuiBlock);
 			moodGuiBlock = null;
 		}
 	}
@@ -1349,7 +1349,7 @@ public class GameGUI: InGameGUI
 	{
 		if(mouseCursorBlock == null)
 		{
-			mouseCursorBlock = GUIController.@get.ShowBlock(DrawPlayerMouseCursor);
+			mouseCursorBlock = GUIController.get.ShowBlock(DrawPlayerMouseCursor);
 			mouseCursorBlock.depth = 100001;
 			Screen.showCursor = false;
 		}
@@ -1359,7 +1359,7 @@ public class GameGUI: InGameGUI
 	{
 		if(mouseCursorBlock != null)
 		{
-			GUIController.@get.CloseBlock(mouseCursorBlock);
+			GUIController.get.CloseBlock(mouseCursorBlock);
 			mouseCursorBlock = null;
 			Screen.showCursor = true;
 		}
@@ -1395,7 +1395,7 @@ public class GameGUI: InGameGUI
 	{
 		if (mainPlayerGuiBlock == null)
 		{			
-			mainPlayerGuiBlock = GUIController.@get.ShowBlock(DrawPlayerGui);
+			mainPlayerGuiBlock = GUIController.get.ShowBlock(DrawPlayerGui);
 			mainPlayerGuiBlock.depth = 10;
 		}
 	}
@@ -1404,7 +1404,7 @@ public class GameGUI: InGameGUI
 	{
 		if (mainPlayerGuiBlock != null && GUIController.exist)
 		{
-			GUIController.@get.CloseBlock(mainPlayerGuiBlock);
+			GUIController.get.CloseBlock(mainPlayerGuiBlock);
 
 			mainPlayerGuiBlock = null;
 		}
@@ -1449,7 +1449,7 @@ public class GameGUI: InGameGUI
 	{
 		get
 		{
-			if(GUIController.@get.noOfBlocksInStack > 2)
+			if(GUIController.get.noOfBlocksInStack > 2)
 			{
 				Vector2 mousePosition = new Vector2(Input.mousePosition.x, nativeScreenHeight - Input.mousePosition.y);
 				if(mailGuiBlock != null)
@@ -1524,7 +1524,7 @@ public class GameGUI: InGameGUI
 					}
 				}
 
-				if(GUIController.@get.IsNotificationInStack())
+				if(GUIController.get.IsNotificationInStack())
 				{
 					return true;
 				}
@@ -1598,7 +1598,7 @@ public class GameGUI: InGameGUI
 	{
 		get
 		{
-			float pct = gameTimer/NetworkManager.@get.gameSessionTotalTime;
+			float pct = gameTimer/NetworkManager.get.gameSessionTotalTime;
 			float lengthOfTimerBar = dayTimerBar.normal.background.width-currentDayTimerStyle.normal.background.width;
 
 			float actualLength = Mathf.Clamp(lengthOfTimerBar*pct,0,lengthOfTimerBar);
@@ -1780,7 +1780,7 @@ public class GameGUI: InGameGUI
 
 	bool showGlow {
 		get {
-			return ((int)NetworkManager.@get.gameTimer % 2) == 0;
+			return ((int)NetworkManager.get.gameTimer % 2) == 0;
 		}
 	}
 	
@@ -1943,7 +1943,7 @@ public class GameGUI: InGameGUI
 		if (questGuiBlock == null)
 		{
 			showQuestGlowEffect = false;
-			questGuiBlock = GUIController.@get.ShowBlock(DrawQuestGui);
+			questGuiBlock = GUIController.get.ShowBlock(DrawQuestGui);
 			questGuiBlock.depth = 10;
 			questStyle.normal.background = questActiveTex; 
 			shouldOpenQuestGui = false;
@@ -1954,7 +1954,7 @@ public class GameGUI: InGameGUI
 	{
 		if (questGuiBlock != null && GUIController.exist)
 		{
-			GUIController.@get.CloseBlock(questGuiBlock);
+			GUIController.get.CloseBlock(questGuiBlock);
 			
 			questGuiBlock = null;
 			questStyle.normal.background = questDefaultTex;
@@ -2196,7 +2196,7 @@ public class GameGUI: InGameGUI
 	{
 		if (roleGuiBlock == null)
 		{			
-			roleGuiBlock = GUIController.@get.ShowBlock(DrawRoleGui);
+			roleGuiBlock = GUIController.get.ShowBlock(DrawRoleGui);
 			roleGuiBlock.depth = 10;
 		}
 
@@ -2206,7 +2206,7 @@ public class GameGUI: InGameGUI
 	{
 		if (roleGuiBlock != null && GUIController.exist)
 		{
-			GUIController.@get.CloseBlock(roleGuiBlock);
+			GUIController.get.CloseBlock(roleGuiBlock);
 			
 			roleGuiBlock = null;
 		}
@@ -2325,7 +2325,7 @@ public class GameGUI: InGameGUI
 		
 		if (rumourGuiBlock == null)
 		{			
-			rumourGuiBlock = GUIController.@get.ShowBlock(DrawRumourGui);
+			rumourGuiBlock = GUIController.get.ShowBlock(DrawRumourGui);
 			rumourGuiBlock.depth = 10;
 			rumourStyle.normal.background = rumourActiveTex;
 		}
@@ -2335,7 +2335,7 @@ public class GameGUI: InGameGUI
 	{
 		if (rumourGuiBlock != null && GUIController.exist)
 		{
-			GUIController.@get.CloseBlock(rumourGuiBlock);
+			GUIController.get.CloseBlock(rumourGuiBlock);
 			rumourGuiBlock = null;
 			selectedRumour = null;
 			rumourStyle.normal.background = rumourDefaultTex;
@@ -2635,7 +2635,7 @@ public class GameGUI: InGameGUI
 	{
 		if (socialGuiBlock == null)
 		{			
-			socialGuiBlock = GUIController.@get.ShowBlock(DrawSocialStandingGui, true);
+			socialGuiBlock = GUIController.get.ShowBlock(DrawSocialStandingGui, true);
 			socialGuiBlock.depth = 20;
 		}
 	}
@@ -2644,7 +2644,7 @@ public class GameGUI: InGameGUI
 	{
 		if (socialGuiBlock != null && GUIController.exist)
 		{
-			GUIController.@get.CloseBlock(socialGuiBlock);
+			GUIController.get.CloseBlock(socialGuiBlock);
 			socialGuiBlock = null;
 		}
 	}
@@ -2695,7 +2695,7 @@ public class GameGUI: InGameGUI
 			ChangeWindowDimensions(1);
 			if (onePlayerSS.Count > 0)
 			{
-				onePlayerVal = NetworkManager.@get.GetPlayerContainerFromID(onePlayerSS[0].senderPlayerId).socialStandingValue;
+				onePlayerVal = NetworkManager.get.GetPlayerContainerFromID(onePlayerSS[0].senderPlayerId).socialStandingValue;
 			}
 			SocialGuiMethod = DrawSingleSocialSingleSituation;
 			break;
@@ -2857,7 +2857,7 @@ public class GameGUI: InGameGUI
 	public void AcceptSettingForMood(MoodIconType mit)
 	{
 		moodSS[0].moodIcon =  mit;
-		NetworkManager.@get.SendMoodSocialStandingResponseToServer(moodSS[0]);
+		NetworkManager.get.SendMoodSocialStandingResponseToServer(moodSS[0]);
 		moodSS.RemoveAt(0);
 		moodSS.TrimExcess();
 		RemoveSocialStandingElement();
@@ -2865,7 +2865,7 @@ public class GameGUI: InGameGUI
 	
 	protected void AcceptSettingForAllOtherPlayers()
 	{
-		NetworkManager.@get.SendAllPlayerSocialStandingResponseToServer(otherPlayersSS[0]);
+		NetworkManager.get.SendAllPlayerSocialStandingResponseToServer(otherPlayersSS[0]);
 		otherPlayersSS.RemoveAt(0);
 		otherPlayersSS.TrimExcess();
 		RemoveSocialStandingElement();
@@ -2874,7 +2874,7 @@ public class GameGUI: InGameGUI
 	protected void AcceptSettingForOverallSituation()
 	{
 		generalConflictSS[0].SetGeneralConflictValue(horizontalSocialSliderValue);
-		NetworkManager.@get.SendGeneralConflictSocialStandingResponseToServer(generalConflictSS[0]);
+		NetworkManager.get.SendGeneralConflictSocialStandingResponseToServer(generalConflictSS[0]);
 		generalConflictSS.RemoveAt(0);
 		generalConflictSS.TrimExcess();
 		RemoveSocialStandingElement();
@@ -2882,7 +2882,7 @@ public class GameGUI: InGameGUI
 	
 	protected void AcceptSettingForOnePlayer()
 	{
-		NetworkManager.@get.SendOnePlayerSocialStandingResponseToServer(onePlayerSS[0]);
+		NetworkManager.get.SendOnePlayerSocialStandingResponseToServer(onePlayerSS[0]);
 		onePlayerSS.RemoveAt(0);
 		onePlayerSS.TrimExcess();
 		RemoveSocialStandingElement();
@@ -2960,7 +2960,7 @@ public class GameGUI: InGameGUI
 	{
 		if (stealGuiBlock == null)
 		{			
-			stealGuiBlock = GUIController.@get.ShowBlock(DrawStealGui);
+			stealGuiBlock = GUIController.get.ShowBlock(DrawStealGui);
 			stealGuiBlock.depth = 10;
 		}
 	}	
@@ -2969,7 +2969,7 @@ public class GameGUI: InGameGUI
 	{
 		if (stealGuiBlock != null && GUIController.exist)
 		{
-			GUIController.@get.CloseBlock(stealGuiBlock);
+			GUIController.get.CloseBlock(stealGuiBlock);
 			
 			stealGuiBlock = null;
 		}
@@ -2992,7 +2992,7 @@ public class GameGUI: InGameGUI
 			}
 			busyWithTrade = true;
 			otherPlayerSetItem = false;
-			tradeGuiBlock = GUIController.@get.ShowBlock(DrawTradeGui);
+			tradeGuiBlock = GUIController.get.ShowBlock(DrawTradeGui);
 			tradeGuiBlock.depth = 9;
 			tradeStyle.normal.background = tradeActiveTex;
 			UpdateTradeExplanationString("tradeExplanation");
@@ -3005,7 +3005,7 @@ public class GameGUI: InGameGUI
 		{
 			HideInventoryGui();
 
-			GUIController.@get.CloseBlock(tradeGuiBlock);
+			GUIController.get.CloseBlock(tradeGuiBlock);
 			tradeGuiBlock = null;
 			tradingPlayerId = -1;
 			busyWithTrade = false;
@@ -3022,17 +3022,17 @@ public class GameGUI: InGameGUI
 		if (busyWithTrade)
 		{
 			//player is already busy trading :/
-			NetworkManager.@get.TradeRequestAnswer(requesterid, tradeResponseType.busy);
+			NetworkManager.get.TradeRequestAnswer(requesterid, tradeResponseType.busy);
 			return;
 		}
 		requesterID = requesterid;
 		busyWithTrade = true;		
-		GUIController.@get.ShowNotification(requesterName + " " + Local.STR["tradeDoYouWantToTrade"], Notification.OKButton(Local.STR["yes"], SendAcceptTradeResponseToServer), Notification.OKButton(Local.STR["no"], SendDeclineTradeResponseToServer));
+		GUIController.get.ShowNotification(requesterName + " " + Local.STR["tradeDoYouWantToTrade"], Notification.OKButton(Local.STR["yes"], SendAcceptTradeResponseToServer), Notification.OKButton(Local.STR["no"], SendDeclineTradeResponseToServer));
 	}
 	
 	protected void SendAcceptTradeResponseToServer()
 	{
-		NetworkManager.@get.TradeRequestAnswer(requesterID, tradeResponseType.accept);
+		NetworkManager.get.TradeRequestAnswer(requesterID, tradeResponseType.accept);
 		
 		tradingPlayerId = requesterID;
 		otherPlayerAcceptedTrade = true;
@@ -3043,7 +3043,7 @@ public class GameGUI: InGameGUI
 	
 	protected void SendDeclineTradeResponseToServer()
 	{
-		NetworkManager.@get.TradeRequestAnswer(requesterID, tradeResponseType.decline);
+		NetworkManager.get.TradeRequestAnswer(requesterID, tradeResponseType.decline);
 		player.SendInventorySnapshotToServer("reject trade");
 		busyWithTrade = false;
 	}
@@ -3060,19 +3060,19 @@ public class GameGUI: InGameGUI
 		tradingPlayerId = -1;
 		didPlayerRequestTrade = false;
 		HideTradeGui();
-		GUIController.@get.ShowFadingNotification(pname + " " + Local.STR["tradePlayerDeclined"], fadingNotificationRect, 4);
+		GUIController.get.ShowFadingNotification(pname + " " + Local.STR["tradePlayerDeclined"], fadingNotificationRect, 4);
 	}
 	
 	public void PlayerIsBusyTrading(string pname)
 	{
 		tradingPlayerId = -1;
 		didPlayerRequestTrade = false;
-		GUIController.@get.ShowFadingNotification(pname + " " + Local.STR["tradePlayerBusy"], fadingNotificationRect, 4);
+		GUIController.get.ShowFadingNotification(pname + " " + Local.STR["tradePlayerBusy"], fadingNotificationRect, 4);
 	}
 	
 	private void PlayerSetItemInTradeWindow()
 	{
-		NetworkManager.@get.SendSetItemInTradeBoxResponse(tradingPlayerId);
+		NetworkManager.get.SendSetItemInTradeBoxResponse(tradingPlayerId);
 		
 		UpdateTradeExplanationString("tradeWaitingForOtherPlayer");
 		
@@ -3094,7 +3094,7 @@ public class GameGUI: InGameGUI
 	
 	private void FinalizedTrade()
 	{
-		NetworkManager.@get.SendTradeFromPlayerToServer(tradingPlayerId, (int)itemToSend.ITenum, itemToSend.stackSize);
+		NetworkManager.get.SendTradeFromPlayerToServer(tradingPlayerId, (int)itemToSend.ITenum, itemToSend.stackSize);
 		
 		itemToSend = null;
 		didPlayerRequestTrade = false;
@@ -3104,7 +3104,7 @@ public class GameGUI: InGameGUI
 	
 	private void SendCancelledTrade()
 	{
-		NetworkManager.@get.SendCancelledTrade(tradingPlayerId);
+		NetworkManager.get.SendCancelledTrade(tradingPlayerId);
 		otherPlayerAcceptedTrade = false;
 		tradingPlayerId = -1;
 	}
@@ -3232,7 +3232,7 @@ public class GameGUI: InGameGUI
 			{
 				didPlayerRequestTrade = true;
 				
-				NetworkManager.@get.InitiateTradeWithPlayer(tradingPlayerId);				
+				NetworkManager.get.InitiateTradeWithPlayer(tradingPlayerId);				
 			}
 		}
 		GUI.enabled = true;
